@@ -1,0 +1,13 @@
+using System;
+using UnityEngine;
+
+namespace MeshBuffers
+{
+	[Serializable]
+	internal struct IndexedColor
+	{
+		public int index;
+
+		public Color color;
+	}
+}

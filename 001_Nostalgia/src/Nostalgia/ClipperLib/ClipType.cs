@@ -1,0 +1,10 @@
+namespace Nostalgia.ClipperLib
+{
+	public enum ClipType
+	{
+		Intersection,
+		Union,
+		Difference,
+		Xor
+	}
+}

@@ -1,0 +1,8 @@
+namespace Nostalgia.ClipperLib
+{
+	internal enum EdgeSide
+	{
+		Left,
+		Right
+	}
+}

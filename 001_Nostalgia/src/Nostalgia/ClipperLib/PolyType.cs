@@ -1,0 +1,8 @@
+namespace Nostalgia.ClipperLib
+{
+	public enum PolyType
+	{
+		Subject,
+		Clip
+	}
+}

@@ -1,0 +1,7 @@
+namespace Nostalgia.Pool
+{
+	public interface IReleaseReceiver
+	{
+		void OnRelease();
+	}
+}

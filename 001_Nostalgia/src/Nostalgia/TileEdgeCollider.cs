@@ -1,0 +1,85 @@
+using UnityEngine;
+using Nostalgia.Internal;
+
+namespace Nostalgia
+{
+	[DocumentMenu("TileEdgeCollider")]
+	public sealed class TileEdgeCollider : TileCollider<EdgeCollider2D>
+	{
+		public bool loop = true;
+		public Vector2[] points =
+		{
+			new Vector2(-0.5f, 0.5f),
+			new Vector2( 0.5f, 0.5f),
+			new Vector2( 0.5f, -0.5f),
+			new Vector2(-0.5f, -0.5f),
+		};
+
+		bool IsDifferentPoints(EdgeCollider2D c)
+		{
+			var pointCount1 = points.Length;
+			var pointCount2 = pointCount1;
+
+			if (loop && points.Length > 2)
+				pointCount2++;
+
+			var collider_pointCount = c.pointCount;
+			var collider_points = c.points;
+
+			if (pointCount2 != collider_pointCount)
+				return true;
+
+			for (int i = 0 ; i < pointCount2 ; i++)
+			{
+				var index = i % pointCount1;
+
+				if (points[index] != collider_points[i])
+					return true;
+			}
+
+			return false;
+		}
+
+		protected sealed override bool UpdateColliderProperty(Collider2D collider)
+		{
+			var edge = collider as EdgeCollider2D;
+
+			if (IsDifferentPoints(edge))
+			{
+				if (loop && points.Length > 2)
+				{
+					var pointCount1 = points.Length;
+					var pointCount2 = pointCount1 + 1;
+
+					var newPoints = new Vector2[pointCount2];
+
+					for (int i = 0 ; i < pointCount2 ; i++)
+					{
+						var index = i % pointCount1;
+						newPoints[i] = points[index];
+					}
+
+					edge.points = newPoints;
+				}
+				else
+				{
+					edge.points = points;
+				}
+
+				return true;
+			}
+
+			return false;
+		}
+
+		public override bool IsUpdateCollider(Collider2D collider, Vector2 cellPos)
+		{
+			if (base.IsUpdateCollider(collider, cellPos))
+				return true;
+
+			var edge = collider as EdgeCollider2D;
+
+			return IsDifferentPoints(edge);
+		}
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace EditorSupport
+{
+    internal interface IStyleApplicator
+    {
+        void ApplyStyle(GUIStyle style);
+    }
+}

@@ -1,0 +1,7 @@
+namespace EditorSupport
+{
+    internal sealed class ToolState : NostalgiaEditor.ScriptableSingleton<ToolState>
+    {
+        public bool IsChanged;
+    }
+}

@@ -1,0 +1,1212 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEditor;
+using NostalgiaEditor.UnityEditorBridge;
+using Object = UnityEngine.Object;
+using Material = UnityEngine.Material;
+
+
+namespace NostalgiaEditor
+{
+	using Nostalgia;
+	
+	
+	public class EditorTools
+	{
+		#region Stamp
+
+		public static Material blendMaterial {
+			get {
+				if (_blendMaterial == null) {
+					_blendMaterial = (Material)typeof (GUI).GetProperty ("blitMaterial", BindingFlags.NonPublic | BindingFlags.Static).GetValue (null);
+				}
+
+				return _blendMaterial;
+			}
+		}
+
+		private static Material _blendMaterial;
+
+		public static Texture2D helpWarnIcon {
+			get {
+				if (_helpWarnIcon == null) {
+					_helpWarnIcon = EditorGUIUtility.FindTexture("warning");
+				}
+
+				return _helpWarnIcon;
+			}
+		}
+		
+		private static Texture2D _helpWarnIcon;
+
+		public static Texture2D helpInfoIcon {
+			get {
+				if (_helpInfoIcon == null) {
+					_helpInfoIcon = EditorGUIUtility.FindTexture("console.infoicon");
+				}
+
+				return _helpInfoIcon;
+			}
+		}
+		
+		private static Texture2D _helpInfoIcon;
+
+		public static Texture2D helpErrorIcon {
+			get {
+				if (_helpErrorIcon == null) {
+					_helpErrorIcon = EditorGUIUtility.FindTexture("console.erroricon");
+				}
+
+				return _helpErrorIcon;
+			}
+		}
+		
+		private static Texture2D _helpErrorIcon;
+
+		private static Texture2D checker {
+			get {
+				if (EditorGUIUtility.isProSkin) {
+					return EditorGUIUtility.LoadRequired("GridBox.psd") as Texture2D;
+				} else {
+					return EditorGUIUtility.LoadRequired("GridBoxDark.psd") as Texture2D;
+				}
+			}
+		}
+
+
+		public static void DrawCheckerTexture(Rect position)
+		{
+			if (Event.current.type != EventType.Repaint) {
+				return;
+			}
+
+			float xScale = position.width / checker.width;
+			float yScale = position.height / checker.height;
+			
+			GUI.DrawTextureWithTexCoords (
+				position, checker,
+				new Rect (-0.5f * xScale, -0.5f * yScale, xScale, yScale),
+				false
+			);
+		}
+		
+		
+		public static void DrawTile(Rect position, Tile tile)
+		{
+			if (Event.current.type != EventType.Repaint) {
+				return;
+			}
+
+			var tileSet = tile.tileSet;
+
+			
+			var texture = tileSet.material.mainTexture;
+			if (texture == null) {
+				texture = EditorGUIUtility.whiteTexture;
+			}
+			
+			float texScaleX = texture.width;
+			float texScaleY = texture.height;
+			
+			StartDraw(tileSet);
+			
+			var temp = new Rect(
+				tile.position.x / texScaleX,
+				1.0f - (tile.position.y + tile.size) / texScaleY,
+				tile.size / texScaleX,
+				tile.size / texScaleY
+			);
+
+			DrawUv(position, temp, tile.color);
+
+			EndDraw();
+		}
+
+		static void DrawUv(Rect a, Rect u, Color color)
+		{
+			GL.Color(color);
+
+			GL.TexCoord2(u.xMin, u.yMax);
+			GL.Vertex3(a.xMin, a.yMin, 0);
+			
+			GL.TexCoord2(u.xMin, u.yMin);
+			GL.Vertex3(a.xMin, a.yMax, 0);
+			
+			GL.TexCoord2(u.xMax, u.yMin);
+			GL.Vertex3(a.xMax, a.yMax, 0);
+			
+			GL.TexCoord2(u.xMax, u.yMax);
+			GL.Vertex3(a.xMax, a.yMin, 0);
+		}
+
+		static void DrawCell(Rect rect, Tile tile, ushort partsID, Vector2Int tilePos)
+		{
+			if (tile == null) {
+				return;
+			}
+			
+			
+			var texture = tile.tileSet.material.mainTexture;
+			if (texture == null) {
+				texture = EditorGUIUtility.whiteTexture;
+			}
+			
+			float texScaleX = texture.width;
+			float texScaleY = texture.height;
+			
+			var tileSize = tile.size * 0.5f;
+			var shiftInside = tile.uvShiftInside;
+			
+			var u = (tileSize - shiftInside) / texScaleX;
+			var v = (tileSize - shiftInside) / texScaleY;
+			var partRect = new Rect (rect.x, rect.y, rect.width * 0.5f, rect.height * 0.5f);
+			for (int y = 0; y < 2; y++) {
+				for (int x = 0; x < 2; x++) {
+					var defaultID = Cell.GetPartsIndex(partsID, x, y);
+					
+					var uv = tile.IndexToPos (defaultID, x, y, tilePos);
+					
+					uv.x += shiftInside;
+					uv.y += shiftInside;
+					
+					var u2 = new Rect (uv.x / texScaleX, 1.0f - (uv.y + tileSize) / texScaleY, u, v);
+					
+					DrawUv(partRect, u2, tile.color);
+
+					partRect.x += partRect.width;
+				}
+
+				partRect.x = rect.x;
+				
+				partRect.y += partRect.height;
+			}
+		}
+
+		static void StartDraw(TileSet tileSet)
+		{
+			var mainTexture = tileSet.material.mainTexture;
+			if (mainTexture == null) {
+				mainTexture = EditorGUIUtility.whiteTexture;
+			}
+
+			var mat = blendMaterial;
+			
+			mat.SetTexture("guiTex", mainTexture);
+			mat.SetPass(0);
+			
+			GL.PushMatrix();
+			GL.Begin(GL.QUADS);
+		}
+
+		static void EndDraw()
+		{
+			GL.End();
+			GL.PopMatrix();
+		}
+		
+		public static void DrawTile(Rect position, Tile tile, ushort partsID, Vector2Int tilePos)
+		{
+			if (Event.current.type != EventType.Repaint) {
+				return;
+			}
+
+			if (tile == null) {
+				return;
+			}
+			
+			StartDraw(tile.tileSet);
+			DrawCell(position, tile, partsID, tilePos);
+			EndDraw();
+		}
+
+		public static ushort SelectPartsField(Tile tile, ushort value)
+		{
+			float s = 24;
+			
+			float size = s * 2 + 32;
+
+			var position = GUILayoutUtility.GetRect(
+				size,
+				size,
+				GUILayout.ExpandWidth(true),
+				GUILayout.ExpandHeight(true)
+			);
+
+			
+			
+			float delta = Mathf.Min(position.width, position.height) - s * 2;
+
+			var on = new bool[9];
+			for (int y = 0; y < 2; y++)
+			{
+				for (int x = 0; x < 2; x++)
+				{
+					int shape = Cell.GetPartsIndex(value, x, y);
+
+					int up = (x == 0 ? 0 : 2);
+					int side = (y == 0 ? 0 : 2);
+
+					int center = side * 3 + 1;
+					int left = 3 + up;
+					int down = side * 3 + up;
+
+					switch (shape) {
+						case 4:
+							break;
+						
+						case 3:
+							on[center] = true;
+							on[left] = true;
+							break;
+						
+						case 1:
+							on[left] = true;
+							break;
+								
+						case 2:
+							on[center] = true;
+							break;
+						
+						case 0:
+							on[center] = true;
+							on[left] = true;
+							on[down] = true;
+							break;
+								
+						default:
+							break;
+					}
+				}
+			}
+
+			if (tile != null && tile.type != 0) {
+				EditorGUI.BeginChangeCheck ();
+				for (int x = 0; x < 3; x++) {
+					for (int y = 0; y < 3; y++) {
+						if (x == 1 && y == 1) {
+							continue;
+						}
+
+						var rect = new Rect(position.x, position.y, 16, 16);
+
+						switch (x) {
+							case 0:
+								rect.x += (s - 16) * 0.5f;
+								break;
+							case 1:
+								rect.x += s + (delta - 16) * 0.5f;
+								break;
+							case 2:
+								rect.x += s + delta + (s - 16) * 0.5f;
+								break;
+						}
+						
+						switch (y) {
+							case 0:
+								rect.y += (s - 16) * 0.5f;
+								break;
+							case 1:
+								rect.y += s + (delta - 16) * 0.5f;
+								break;
+							case 2:
+								rect.y += s + delta + (s - 16) * 0.5f;
+								break;
+						}
+						
+						EditorGUI.BeginChangeCheck ();
+						on[y * 3 + x] = EditorGUI.Toggle(rect, on[y * 3 + x]);
+						if( EditorGUI.EndChangeCheck() && on[y * 3 + x] ) {
+							if (x == 0 && y == 0) {
+								on[1] = true;
+								on[3] = true;
+							} else if (x == 2 && y == 0) {
+								on[1] = true;
+								on[5] = true;
+							} else if (x == 0 && y == 2) {
+								on[3] = true;
+								on[7] = true;
+							} else if (x == 2 && y == 2) {
+								on[5] = true;
+								on[7] = true;
+							}
+						}
+					}
+				}
+				if( EditorGUI.EndChangeCheck()) {
+					value = 0;
+					for (int y = 0; y < 2; y++) {
+						for (int x = 0; x < 2; x++) {
+							int up = (y == 0 ? 0 : 2);
+							int down = (x == 0 ? 0 : 2);
+
+							int center = down * 3 + 1;
+
+							int left = 3 + up;
+
+							int bottom = down * 3 + up;
+
+							int partsIndex = 4;
+
+							if (on[center] && on[left] && on[bottom]) {
+								partsIndex = 0;
+							} else if (on[center] && on[left]) {
+								partsIndex = 3;
+							} else if (on[center]) {
+								partsIndex = 2;
+							} else if (on[left]) {
+								partsIndex = 1;
+							}
+
+							value = Nostalgia.Cell.SetPartsIndex (value, y, x, partsIndex);
+						}
+					}
+				}
+			}
+
+			if (tile != null) {
+				
+				var previewRect = new Rect (position.x + s, position.y + s, delta, delta);
+				if (Event.current.type == EventType.Repaint) {
+					var style = Styles.border;
+					var borderRect = style.border.Add(previewRect);
+					borderRect.xMin += 1;
+					borderRect.xMax -= 1;
+					borderRect.yMin += 1;
+					borderRect.yMax -= 1;
+					
+					style.Draw (borderRect, GUIContent.none, false, false, false, false);
+				}
+				DrawTile (previewRect, tile, value, Vector2Int.zero);
+			}
+
+			return value;
+		}
+
+		public static Vector2 CalcSize(TileSet tileSet)
+		{
+			int rowCount = Mathf.CeilToInt(tileSet.tileCount / 7.0f);
+            
+			return new Vector2 (32 * 7 + 4, rowCount * 32 + 4);
+		}
+
+		public static void DrawStamp(Rect position, Stamp stamp ) {
+			if (Event.current.type != EventType.Repaint) {
+				return;
+			}
+			
+			var w = position.width;
+			var h = position.height;
+			if (stamp.width > stamp.height) {
+				h *= (float)stamp.height / (float)stamp.width;
+			} else {
+				w *= (float)stamp.width / (float)stamp.height;
+			}
+
+			var lastCenter = position.center;
+			position.size = new Vector2 (w, h);
+			position.center = lastCenter;
+
+			var cellSize = new Vector2 (w / stamp.width, h / stamp.height);
+			
+			StartDraw (stamp.map.tileSet);
+			
+			for (int i = 0, count = stamp.cells.Count; i < count; i++) {
+				var cell = stamp.cells [i];
+
+				DrawCell (
+					new Rect (
+						position.x + cell.position.x * cellSize.x,
+						position.y + (stamp.height - cell.position.y - 1) * cellSize.y,
+						cellSize.x,
+						cellSize.y
+					),
+					cell.tile,
+					cell.partsID,
+					cell.tilePos
+				);
+			}
+			
+			EndDraw();
+		}
+		public static CombinationSideFlags CombinationSideFlagsField(Rect rect, CombinationSideFlags value)
+		{
+			for (var y = 0; y < 3; y++) {
+				for (var x = 0; x < 3; x++) {
+					if (x == 1 && y == 1) {
+						continue;
+					}
+					
+					var r = new Rect (
+						rect.x + 32 * x + 8,
+						rect.y + 32 * y + 8,
+						16, 16
+					);
+
+					var i = x + y * 3;
+					if (i >= 4) {
+						i -= 1;
+					}
+					var flag = (CombinationSideFlags)(1 << i);
+					
+					EditorGUI.BeginChangeCheck ();
+					var compareValue = EditorGUI.Toggle (r, (value & flag) == flag);
+					if (EditorGUI.EndChangeCheck ()) {
+						if (compareValue) {
+							value |= flag;
+						} else {
+							value &= ~flag;
+						}
+					}
+				}
+			}
+
+			return value;
+		}
+		
+		static void DrawRect(Vector2 a, Vector2 b)
+		{
+			GL.Vertex(a);
+			GL.Vertex(b);
+		}
+		
+		public static void DrawGrid(Rect rect, float gridSize, Color gridColor)
+		{
+			if (Event.current.type != EventType.Repaint) {
+				return;
+			}
+			
+
+			HandleUtilityBridge.ApplyWireMaterial ();
+			
+			GL.PushMatrix ();
+			GL.Begin (GL.LINES);
+			GL.Color (gridColor);
+			
+			float x;
+			for (x = rect.xMin - rect.xMin % gridSize; x < rect.xMax || Mathf.Approximately (x, rect.xMax);) {
+				DrawRect (new Vector2 (x, rect.yMin), new Vector2 (x, rect.yMax));
+				var p = x;
+				x += gridSize;
+				if (p == x) {
+					break;
+				}
+			}
+			GL.Color (gridColor);
+			float y;
+			for (y = rect.yMin - rect.yMin % gridSize; y < rect.yMax || Mathf.Approximately (y, rect.yMax);) {
+				DrawRect (new Vector2 (rect.xMin, y), new Vector2 (rect.xMax, y));
+				var p = y;
+				y += gridSize;
+				if (p == y) {
+					break;
+				}
+			}
+			GL.End ();
+			GL.PopMatrix ();
+		}
+		
+		public static void DrawRect(Rect rect)
+		{
+			GL.Vertex(new Vector3(rect.xMin, rect.yMin));
+			GL.Vertex(new Vector3(rect.xMax, rect.yMin));
+
+			GL.Vertex(new Vector3(rect.xMax, rect.yMin));
+			GL.Vertex(new Vector3(rect.xMax, rect.yMax));
+
+			GL.Vertex(new Vector3(rect.xMax, rect.yMax));
+			GL.Vertex(new Vector3(rect.xMin, rect.yMax));
+
+			GL.Vertex(new Vector3(rect.xMin, rect.yMax));
+			GL.Vertex(new Vector3(rect.xMin, rect.yMin));
+		}
+
+
+		public static void DrawSolidRect(Vector2 min, Vector2 max, Color color)
+		{
+			HandleUtilityBridge.ApplyWireMaterial ();
+			
+			GL.PushMatrix ();
+			GL.MultMatrix (Handles.matrix);
+			GL.Begin (GL.TRIANGLES);
+			GL.Color (color);
+			GL.Vertex (new Vector3(min.x, min.y, 0));
+			GL.Vertex (new Vector3(max.x, min.y, 0));
+			GL.Vertex (new Vector3(max.x, max.y, 0));
+			GL.Vertex (new Vector3(max.x, max.y, 0));
+			GL.Vertex (new Vector3(min.x, max.y, 0));
+			GL.Vertex (new Vector3(min.x, min.y, 0));
+			GL.End ();
+			GL.PopMatrix ();
+		}
+		
+		public static void DrawSolidRect(Rect rect, Color color)
+		{
+			HandleUtilityBridge.ApplyWireMaterial ();
+			
+			GL.PushMatrix ();
+			GL.MultMatrix (Handles.matrix);
+			GL.Begin (GL.TRIANGLES);
+			GL.Color (color);
+			
+			GL.Vertex(new Vector3(rect.xMin, rect.yMin));
+			GL.Vertex(new Vector3(rect.xMax, rect.yMin));
+
+			GL.Vertex(new Vector3(rect.xMax, rect.yMax));
+			GL.Vertex(new Vector3(rect.xMax, rect.yMax));
+
+			GL.Vertex(new Vector3(rect.xMin, rect.yMax));
+			GL.Vertex(new Vector3(rect.xMin, rect.yMin));
+			
+			GL.End ();
+			GL.PopMatrix ();
+		}
+
+		public static void DrawSolidRect (int controlId, Rect rect)
+		{
+			DrawSolidRect (rect, (GUIUtility.hotControl != controlId) ? Handles.color : Handles.selectedColor);
+		}
+		
+		#endregion
+		
+		#region Util
+		
+		public static readonly bool useNewSearchField;
+
+		const string searchFieldAssemblyName = "SEARCH_FIELD_ASSEMBLY";
+		const string searchFieldTypeName = "SEARCH_FIELD_TYPE";
+		const string searchFieldMethodName = "SEARCH_FIELD_METHOD";
+
+		static EditorTools()
+		{
+			var searchFieldType = Assembly.Load (searchFieldAssemblyName).GetType (searchFieldTypeName, false);
+
+			useNewSearchField = searchFieldType != null && searchFieldType.GetMethod (
+				searchFieldMethodName,
+				BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.NonPublic
+			) == null;
+		}
+
+		const int searchWordHistoryMaxCount = 7;
+
+		public static void DrawPreviewTexture(
+			Rect r, 
+			Texture2D texture, 
+			GUIStyle background
+		) {
+			GUI.BeginGroup(r, background);
+			r.x = (r.y = 0f);
+			if (Event.current.type == EventType.Repaint)
+			{
+				float num = Mathf.Min(Mathf.Min(r.width / (float)texture.width, r.height / (float)texture.height), 1f);
+				Rect position = new Rect(r.x + (r.width - (float)texture.width * num) * 0.5f, r.y + (r.height - (float)texture.height * num) * 0.5f, (float)texture.width * num, (float)texture.height * num);
+				if (texture != null && texture.alphaIsTransparency)
+				{
+					EditorGUI.DrawTextureTransparent(position, texture);
+				}
+				else
+				{
+					EditorGUI.DrawPreviewTexture(position, texture);
+				}
+			}
+			GUI.EndGroup();
+		}
+
+		public static void DrawTileSetPreview(
+			Rect r, 
+			TileSet tileSet,
+			GUIStyle background,
+			bool select,
+			int selectedIndex
+			)
+		{
+			if (Event.current.type == EventType.Repaint)
+			{
+				background.Draw(r, false, false, false, false);
+			}			
+			
+			var tex = tileSet.material.mainTexture as Texture2D;
+			if (tex == null) {
+				tex = EditorGUIUtility.whiteTexture;
+			}
+
+			var num = Mathf.Min(Mathf.Min(r.width / (float)tex.width, r.height / (float)tex.height), 1f);
+			var num2 = (float)tex.width * num;
+			var num3 = (float)tex.height * num;
+			var rect = new Rect(r.x + (r.width - num2) * 0.5f, r.y + (r.height - num3) * 0.5f, num2, num3);
+			
+			if (tex != null && tex.alphaIsTransparency)
+			{
+				EditorGUI.DrawTextureTransparent(rect, tex);
+			}
+			else
+			{
+				EditorGUI.DrawPreviewTexture(rect, tex);
+			}
+
+			if (tileSet.tileCount > 0) {
+
+				HandleUtilityBridge.ApplyWireMaterial ();
+				GL.PushMatrix ();
+				GL.MultMatrix (Handles.matrix);
+				GL.Begin (GL.LINES);
+				for (int i = 0; i < tileSet.tileCount; i++) {
+					var tile = tileSet.GetTile (i);
+					if (tile == null) {
+						continue;
+					}
+
+					GL.Color (select && i == selectedIndex ? Color.cyan : new Color(1,1,1,0.5f));
+
+					Rect rect2 = default(Rect);
+					switch (tile.type) {
+						
+						case Tile.Type.SINGLE:
+							rect2 = new Rect (
+								tile.position.x,
+								tile.position.y,
+								tile.size * tile.width,
+								tile.size * tile.height
+							);
+							break;
+						
+						case Tile.Type.DOUBLE:
+							rect2 = new Rect (
+								tile.position.x,
+								tile.position.y,
+								tile.size * 2,
+								tile.size * 3
+							);
+							break;
+							
+						case Tile.Type.TRIPLE:
+							rect2 = new Rect (
+								tile.position.x,
+								tile.position.y,
+								tile.size,
+								tile.size * 5
+							);
+							break;
+
+						default:
+							break;
+					}
+					
+					DrawRect(
+						new Rect() {
+							xMin = rect.xMin + (rect2.xMin / tex.width) * rect.width,
+							xMax = rect.xMin + (rect2.xMax / tex.width) * rect.width,
+							
+							yMin = rect.yMin + (rect2.yMin / tex.height) * rect.height,
+							yMax = rect.yMin + (rect2.yMax / tex.height) * rect.height
+						}
+					);
+				}
+				GL.End ();
+				GL.PopMatrix ();
+			} 
+
+		}
+
+		public static bool ButtonMouseDown(Rect position, GUIContent content, GUIStyle style)
+		{
+			Event current = Event.current;
+			int controlID = GUIUtility.GetControlID("ButtonMouseDown".GetHashCode(), FocusType.Passive, position);
+			EventType eventType = current.type;
+			if (eventType != EventType.MouseDown)
+			{
+				if (eventType == EventType.Repaint)
+				{
+					style.Draw(position, content, controlID, false);
+				}
+			}
+			else if (position.Contains(current.mousePosition) && current.button == 0)
+			{
+				Event.current.Use();
+				return true;
+			}
+			return false;
+		}
+
+		public static bool IntMinField (SerializedProperty property, int min) {
+			EditorGUI.BeginChangeCheck ();
+			var value = EditorGUILayout.IntField (
+				ObjectNames.NicifyVariableName (property.name),
+				property.intValue
+			);
+			
+			if (EditorGUI.EndChangeCheck ()) {
+				if (value >= min) {
+					property.intValue = value;
+					return true;
+				}
+			}
+
+			return false;
+		}
+		
+		static Dictionary<string, GUIContent> _guiContent = new Dictionary<string, GUIContent>();
+		
+		public static GUIContent GetContent(string text)
+		{
+			GUIContent content;
+			if (_guiContent.TryGetValue(text, out content)) {
+				return content;
+			}
+
+			content = new GUIContent(text);
+			_guiContent.Add(text, content);
+
+			return content;
+		}
+
+		public static Vector2 GUIToHandlesVector(Vector2 position)
+		{
+			return Handles.inverseMatrix.MultiplyVector(position);
+		}
+
+		public static Vector2 GUIToHandlesPoint(Vector2 position)
+		{
+			return Handles.inverseMatrix.MultiplyPoint(position);
+		}
+
+		public static float GetHandleSize()
+		{
+			var v = GUIToHandlesVector (Vector2.right * 10);
+			return v.x;
+		}
+
+		public static Rect GetHandleRect(Vector2 handlePos)
+		{
+			var size = GetHandleSize ();
+			return new Rect (
+				handlePos.x - size * 0.5f,
+				handlePos.y - size * 0.5f,
+				size,
+				size
+			);
+		}
+		
+		public static float Slider(float value, Vector2 startPosition, Vector2 endPosition, int controlId)
+		{
+			var handleRect = GetHandleRect (Vector2.Lerp(startPosition, endPosition, value));
+			
+			var guiEvent = Event.current;
+			var mousePos = GUIToHandlesPoint (guiEvent.mousePosition);
+			
+			switch (guiEvent.GetTypeForControl(controlId))
+			{
+				case EventType.MouseDown:
+					if (GUIUtility.hotControl == 0 && guiEvent.button == 0 && handleRect.Contains(mousePos))
+					{
+						GUIUtility.hotControl = controlId;
+						guiEvent.Use();
+					}
+					break;
+						
+				case EventType.MouseUp:
+					if (GUIUtility.hotControl == controlId)
+					{
+						GUIUtility.hotControl = 0;
+						guiEvent.Use();
+					}
+					break;
+					
+				case EventType.MouseDrag:
+					if (GUIUtility.hotControl == controlId)
+					{
+						var lineDir = (endPosition - startPosition);
+						value = Mathf.Clamp01(Vector2.Dot(mousePos - startPosition, lineDir.normalized) / lineDir.magnitude);
+						GUI.changed = true;
+						guiEvent.Use();
+					}
+					break;
+						
+				case EventType.Repaint:
+					DrawSolidRect (controlId, handleRect);
+					break;
+				
+			}
+
+			return value;
+		}
+
+
+		static readonly int controlHint = "kb_slide".GetHashCode();
+		public static float Slider(float value, Vector2 startPosition, Vector2 endPosition)
+		{
+			var controlId = GUIUtility.GetControlID(controlHint, FocusType.Passive);
+			
+			return Slider (value, startPosition, endPosition, controlId);
+		}
+
+		public static Vector2 Slider2D(Vector2 handlePos, Rect rect, int controlId)
+		{
+			var handleRect = GetHandleRect (handlePos);
+			
+			var guiEvent = Event.current;
+			var mousePos = GUIToHandlesPoint (guiEvent.mousePosition);
+			
+			switch (guiEvent.GetTypeForControl(controlId))
+			{
+				case EventType.MouseDown:
+					if (GUIUtility.hotControl == 0 && guiEvent.button == 0 && handleRect.Contains(mousePos))
+					{
+						GUIUtility.hotControl = controlId;
+						guiEvent.Use();
+					}
+					break;
+						
+				case EventType.MouseUp:
+					if (GUIUtility.hotControl == controlId)
+					{
+						GUIUtility.hotControl = 0;
+						guiEvent.Use();
+					}
+					break;
+					
+				case EventType.MouseDrag:
+					if (GUIUtility.hotControl == controlId)
+					{
+						handlePos = mousePos;
+						handlePos.x = Mathf.Clamp(handlePos.x, rect.xMin, rect.xMax);
+						handlePos.y = Mathf.Clamp(handlePos.y, rect.yMin, rect.yMax);
+						
+						GUI.changed = true;
+						guiEvent.Use();
+					}
+					break;
+						
+				case EventType.Repaint:
+					DrawSolidRect (controlId, handleRect);
+					break;
+				
+			}
+
+			return handlePos;
+		}
+
+		static readonly int hash2D = "kb_slide_2d".GetHashCode(); 
+		public static Vector2 Slider2D(Vector2 handlePos, Rect rect)
+		{
+			var hashCode = GUIUtility.GetControlID(hash2D, FocusType.Passive);
+
+			return Slider2D (handlePos, rect, hashCode);
+		}
+
+		public static bool ShouldRethrowException(Exception exception)
+		{
+			while (
+				   exception is TargetInvocationException 
+				&& exception.InnerException != null
+			) {
+				exception = exception.InnerException;
+			}
+			return exception is ExitGUIException;
+		}
+
+		static Dictionary<Object, GUIContent> _thumbnailDic = new Dictionary<Object, GUIContent>();
+
+		public static GUIContent GetThumbnailContent (Object obj) {
+			GUIContent value = null;
+			
+			if (!_thumbnailDic.TryGetValue (obj, out value)) {
+				value = new GUIContent (AssetPreview.GetMiniThumbnail (obj));
+				_thumbnailDic.Add (obj, value);
+			}
+
+			return value;
+		}
+
+		public static MonoScript GetMonoScript (Object obj) {
+			var monoBehaviour = obj as MonoBehaviour;
+			if (monoBehaviour != null) {
+				return MonoScript.FromMonoBehaviour (monoBehaviour);
+			}
+			
+			var scriptableObject = obj as ScriptableObject;
+			if (scriptableObject != null) {
+				return MonoScript.FromScriptableObject (scriptableObject);
+			}
+
+			return null;
+		}
+		
+		static Texture2D GetIconForMessageType(MessageType type)
+		{
+			switch (type)
+			{
+				default:
+					return null;
+				
+				case MessageType.Info:
+					return helpInfoIcon;
+				
+				case MessageType.Warning:
+					return helpWarnIcon;
+				
+				case MessageType.Error:
+					return helpErrorIcon;
+			}
+		}
+
+		const string helpBoxStyleName = "HELP_BOX_STYLE";
+
+		static GUIContent helpLabel;
+
+		public static bool HelpButton (
+			string message, 
+			string buttonText, 
+			MessageType messageType
+			) {		
+			EditorGUILayout.BeginVertical ((GUIStyle)helpBoxStyleName);
+
+			if (helpLabel == null) {
+				helpLabel = new GUIContent ();
+			}
+			helpLabel.text = message;
+			helpLabel.image = GetIconForMessageType(messageType);
+
+			GUILayout.Box (
+				helpLabel, 
+				EditorStyles.wordWrappedMiniLabel
+			);
+			
+			var result = GUILayout.Button (buttonText); 
+
+			EditorGUILayout.EndVertical ();
+
+			return result;
+		}
+		
+		
+		public static void ToolbarLabel (GUIContent label)
+		{
+		    var style = EditorStyles.miniBoldLabel;
+		    var extents = style.CalcSize (label);
+		    var rect = GUILayoutUtility.GetRect (extents.x, extents.y);
+			
+		    if (Event.current.type == EventType.Repaint) {
+				style.Draw (rect, label, false, false, false, false);
+		    }
+		}
+
+		public static void DrawBorderLastRect()
+		{
+			if (Event.current.type == EventType.Repaint) {
+				Styles.grey_border.Draw (GUILayoutUtility.GetLastRect (), false, false, false, false);
+			}
+		}
+
+		static readonly Color splitColorPro = new Color(0.12f, 0.12f, 0.12f, 1.333f);
+		static readonly Color splitColorBasic = new Color(0.6f, 0.6f, 0.6f, 1.333f);
+		
+		public static Color GetSplitColor(bool isDarkSkin)
+		{
+			return isDarkSkin ? splitColorPro : splitColorBasic;
+		}
+
+		public static Color GetSplitColor()
+		{
+			return GetSplitColor (EditorGUIUtility.isProSkin);
+		}
+
+		public static void OpenAssetStore(string storeURL)
+		{
+			storeURL = storeURL.Substring(storeURL.IndexOf("content/", StringComparison.Ordinal));
+			UnityEditorInternal.AssetStore.Open(storeURL);
+		}
+
+		public static bool CircleButton(GUIContent iconContent, params GUILayoutOption[] options)
+		{
+			var result = false;
+
+			var style = Styles.circleButton;
+			
+			var position = GUILayoutUtility.GetRect(iconContent, style, options);
+			
+			var radius = position.width * 0.5f;
+			
+			var controlId = GUIUtility.GetControlID("kbButton".GetHashCode(), FocusType.Passive, position);
+			
+			var current = Event.current;
+			
+			var isHover = Vector2.Distance(position.center, current.mousePosition) <= radius;
+
+			switch (current.GetTypeForControl(controlId)) {
+				
+				case EventType.MouseDown:
+					if (current.button == 0 & isHover) {
+						GUIUtility.hotControl = controlId;
+						current.Use();
+					}
+
+					break;
+				
+				case EventType.MouseUp:
+					if (GUIUtility.hotControl == controlId) {
+						if (current.button == 0) {
+							if (isHover) {
+								result = true;
+							}
+
+							GUIUtility.hotControl = 0;
+						}
+
+						current.Use();
+					}
+
+					break;
+					
+				case EventType.Repaint:
+					style.Draw(
+						position, 
+						iconContent,
+						isHover || GUIUtility.hotControl == controlId,
+						GUIUtility.hotControl == controlId,
+						false,
+						false
+					);
+
+					break;
+			}
+			
+			return result;
+		}
+		
+		
+		public static bool IconButton(GUIContent content, out Rect buttonPosition)
+		{
+			var style = Styles.iconButton;
+			buttonPosition = GUILayoutUtility.GetRect(content, style);
+			return GUI.Button (buttonPosition, content, style);
+		}
+
+		public static bool IconButton(GUIContent content)
+		{
+			return IconButton (content, out var _);
+		}
+
+		static GUIContent iconContent;
+
+		public static void HelpButton (Rect position, string url, string tooltip, GUIStyle style) {
+			if (iconContent == null) {
+				iconContent = new GUIContent (EditorGUIBridge.GUIContents.helpIcon);
+			}
+			
+			iconContent.tooltip = tooltip;
+
+			if (GUI.Button (position, iconContent, style)) {
+				Help.BrowseURL (url);
+			}
+		}
+		
+		public static void HelpButton (Rect position, string url, string tooltip) {
+			HelpButton (position, url, tooltip, Styles.iconButton);
+		}
+
+		public static bool HasHelpButton (Object obj) {
+			return !string.IsNullOrEmpty(
+				ScriptInfoUtility.GetScriptInfo(
+					obj
+				).helpUrl
+			) || Help.HasHelpForObject (
+				obj
+			);
+		}
+		
+		public static bool HelpButton (Rect position, Object obj, GUIStyle style) 
+		{
+			var scriptInfo = ScriptInfoUtility.GetScriptInfo(obj);
+			
+			var url = scriptInfo.helpUrl;
+			var tooltip = scriptInfo.helpTooltip;
+			if (string.IsNullOrEmpty (url)) {
+				if (Help.HasHelpForObject (obj)) {
+					url = Help.GetHelpURLForObject (obj);
+					var niceName = HelpBridge.GetNiceHelpNameForObject (obj);
+					tooltip = string.Format("Open {0} Scripting Reference", niceName);
+				}
+			}
+
+			if (!string.IsNullOrEmpty (url)) {
+				HelpButton (position, url, tooltip, style);
+				return true;
+			}
+
+			return false;
+		}
+		
+		public static bool HelpButton (Rect position, Object obj) {
+			return HelpButton (position, obj, Styles.iconButton);
+		}
+
+		public static bool HelpButton (Rect position, Type type, GUIStyle style) {
+			var scriptInfo = ScriptInfoUtility.GetScriptInfo(type);
+			
+			var url = scriptInfo.helpUrl;
+			var tooltip = scriptInfo.helpTooltip;
+			if (!string.IsNullOrEmpty (url)) {
+				HelpButton (position, url, tooltip, style);
+				return true;
+			}
+			return false;
+		}
+		public static bool HelpButton (Rect position, Type type) {
+			return HelpButton (position, type, Styles.iconButton);
+		}
+
+		public static string DropdownSearchField(string searchWord)
+		{
+			Rect position;
+			string value;
+			if (useNewSearchField) {
+				position = GUILayoutUtility.GetRect (0f, Styles.toolbarSearchField.fixedHeight, Styles.toolbarSearchField);
+				position.height = Styles.toolbarSearchField.fixedHeight;
+
+				position.xMin += 1;
+				position.xMax -= 1;
+				position.yMin += 1;
+
+				value = EditorGUIBridge.ToolbarSearchField (position, searchWord, false);
+			} else {
+				position = GUILayoutUtility.GetRect (10, 20);
+				position.x += 8;
+				position.width -= 16;
+				value = EditorGUIBridge.SearchField (position, searchWord);
+			}
+
+			return value;
+		}
+		
+		public static Rect GetSettingsRect(Rect position, GUIStyle baseStyle, GUIStyle iconButtonStyle)
+		{
+			var settingsIconSize = 
+				iconButtonStyle.CalcSize(EditorGUIBridge.GUIContents.titleSettingsIcon);
+			
+			return new Rect (
+				position.xMax 
+				- baseStyle.padding.right
+				- EditorGUIBridge.kInspTitlebarSpacing
+				- EditorGUIBridge.kInspTitlebarIconWidth,
+				position.y 
+				+ (baseStyle.fixedHeight - settingsIconSize.y) / 2 
+				+ baseStyle.padding.top,
+				settingsIconSize.x,
+				settingsIconSize.y
+			);
+		}
+		
+		public static Rect GUIToScreenRect(Rect guiRect)
+		{
+			var point = GUIUtility.GUIToScreenPoint (new Vector2 (guiRect.x, guiRect.y));
+			guiRect.x = point.x;
+			guiRect.y = point.y;
+			return guiRect;
+		}
+
+		#endregion
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace NostalgiaEditor
+{
+    public enum LanguageMode
+    {
+        Custom,
+        System,
+        UnityEditor
+    }
+}
