@@ -142,7 +142,7 @@ namespace MeshBuffers
             using (ProfilerScope profilerScope = new ProfilerScope(StringTable.GetString9()))
             {
                 Tile tile = cell.tile;
-                Vector3 position = map.MapPointToLocalPoint(cell.position, posZ : false);
+                Vector3 position = map.MapPointToLocalPoint(cell.position, cellCenter : false);
                 
                 int animation = tile.animation;
                 if (animation == 0) animation = 1; //for prevent error asset which animation might be 0

@@ -315,7 +315,7 @@ namespace Nostalgia
                 mesh.Clear();
 
                 if (map == null || map.tileSet == null || map.tileSet.material == null)
-                    return;
+                    { MeshBuffer.ReleaseBuffers(); return; }
 
                 //if mesh was destroyded
                 if (_MeshFilter != null && _MeshFilter.sharedMesh != mesh)
@@ -385,10 +385,10 @@ namespace Nostalgia
             chunk._Map = map;
             chunk.position = position;
 
+            chunk.Initialize();
+
             chunk.sortingLayerID = map.sortingLayerID;
             chunk.sortingOrder = map.sortingOrder;
-
-            chunk.Initialize();
 
             ComponentUtility.RegisterCreatedObjectUndo(go, StringTable.GetString6());
 
@@ -583,7 +583,7 @@ namespace Nostalgia
 
                     if (cell.cellObject != null)
                     {
-                        cell.cellObject.Destroy();
+                        cell.cellObject.Discard();
                     }
                     else if (cell.collider != null)
                     {

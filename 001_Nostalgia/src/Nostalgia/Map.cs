@@ -559,7 +559,7 @@ namespace Nostalgia {
 
                     for(int i = 0, iMax = _Cells.Count; i < iMax; ++i) {
                         Cell cell = _Cells[i];
-                        GetChunk(cell).AddCell(cell);
+                        (GetChunk(cell) ?? CreateChunk(Chunk.CellToChunkPos(cell))).AddCell(cell);
                     }
                     _Cells.Clear();
                     _SerializeVersion = 210;
@@ -941,7 +941,7 @@ namespace Nostalgia {
             return false;
         }
 
-        public bool Raycast(Ray ray, ref Vector2 localPos) {
+        public bool Raycast(Ray ray, out Vector2 localPos) {
             var plane = new Plane(transform.forward, transform.position);
             var dist = 0f;
             if(plane.Raycast(ray, out dist)) {
@@ -950,6 +950,7 @@ namespace Nostalgia {
                 var mapPos = LocalPointToMapPoint(localPos);
                 return IsInside(mapPos);
             }
+            localPos = default(Vector2);
             return false;
         }
 
@@ -966,6 +967,10 @@ namespace Nostalgia {
                 MapCollider mapCollider = GetMapCollider(cell);
                 if(mapCollider != null) {
                     mapCollider.RemoveCell(cell);
+                }
+                if(cell.collider != null) {
+                    m_CameFromCollider?.Remove(cell.collider);
+                    s_FastColliders.Remove(cell.collider);
                 }
             }
 
@@ -1304,7 +1309,7 @@ namespace Nostalgia {
                 }
 
                 // タイル内の位置
-                var tilePosition = tile.type == TileType.Multiple
+                var tilePosition = tile.type == Tile.Type.Plane
                     ? new Vector2Int(Mod(tilePos.x, tile.width), Mod(tilePos.y, tile.height))
                     : Vector2Int.zero;
                 if(cell.tilePos != tilePosition) {
@@ -1671,6 +1676,10 @@ namespace Nostalgia {
                 // オブジェクトを削除
                 using(new ProfilerScope(StringTable.GetString45())) {
                     if(cell.cellObject != null) {
+                        if(cell.collider != null) {
+                            m_CameFromCollider?.Remove(cell.collider);
+                            s_FastColliders.Remove(cell.collider);
+                        }
                         cell.cellObject.Discard();
                     } else if(cell.collider != null) {
                         using(new ProfilerScope(StringTable.GetString46())) {
@@ -2106,7 +2115,7 @@ namespace Nostalgia {
                         }
                     }
 
-                    var lf = (viy == -1) ? CombinationSideFlags.LENGTH_MINUS : CombinationSideFlags.LENGTH_PLUS;
+                    var lf = (viy == -1) ? CombinationSideFlags.BottomCenter : CombinationSideFlags.TopCenter;
                     bool lBool = (tile.combinationSideFlags & lf) == lf;
                     bool lBool2 = tile.IsCombinationTile(lt);
 
@@ -2120,7 +2129,7 @@ namespace Nostalgia {
                             ct = null;
                         }
                     }
-                    var cf = (vix == -1) ? CombinationSideFlags.DEPTH_MINUS : CombinationSideFlags.DEPTH_PLUS;
+                    var cf = (vix == -1) ? CombinationSideFlags.CenterLeft : CombinationSideFlags.CenterRight;
                     bool cBool = (tile.combinationSideFlags & cf) == cf;
                     bool cBool2 = tile.IsCombinationTile(ct);
 
@@ -2137,9 +2146,9 @@ namespace Nostalgia {
 
                     CombinationSideFlags rf;
                     if(vix == -1) {
-                        rf = (viy == -1) ? CombinationSideFlags.RIGHT_UP : CombinationSideFlags.RIGHT_DOWN;
+                        rf = (viy == -1) ? CombinationSideFlags.BottomLeft : CombinationSideFlags.TopLeft;
                     } else {
-                        rf = (viy == -1) ? CombinationSideFlags.LEFT_UP : CombinationSideFlags.LEFT_DOWN;
+                        rf = (viy == -1) ? CombinationSideFlags.BottomRight : CombinationSideFlags.TopRight;
                     }
 
                     bool rBool = (tile.combinationSideFlags & rf) == rf;
@@ -2800,7 +2809,7 @@ namespace Nostalgia {
             for(int i = _Chunks.Count - 1; i >= 0; --i) {
                 Chunk chunk = _Chunks[i];
                 if(chunk == null) {
-                    return;
+                    continue;
                 }
 
                 for(int j = chunk.cellCount - 1; j >= 0; --j) {
@@ -2878,7 +2887,7 @@ namespace Nostalgia {
         private void Handle_CollisionEnterOrStayOrExit(Collision2D collision) {
             // キャッシュをクリアする
             foreach(var pair in m_CellToCachedCollision) {
-                pair.Value.ClearContacts();
+                pair.Value.ResetContact();
             }
 
             var otherCollider = collision.otherCollider;
@@ -2935,7 +2944,7 @@ namespace Nostalgia {
             }
 
             foreach(var pair in m_TileToCachedCollision) {
-                pair.Value.ClearCells();
+                pair.Value.ResetCollision();
             }
 
             foreach(var pair in m_CellToCachedCollision) {
@@ -2952,7 +2961,7 @@ namespace Nostalgia {
                     m_TileToCachedCollision.Add(tile, tileCached);
                 }
                 tileCached.collision = collision;
-                tileCached.AddCell(cached);
+                tileCached.AddCollision(cached);
             }
         }
 

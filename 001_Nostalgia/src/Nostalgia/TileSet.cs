@@ -116,7 +116,7 @@ namespace Nostalgia
 
                 var index = -1;
 
-                if (cell.tile != null && cell.tile.tileSet != this)
+                if (cell.tile != null)
                     index = cell.tile.tileSet._Tiles.IndexOf(cell.tile);
 
                 if (0 <= index && index < _Tiles.Count)

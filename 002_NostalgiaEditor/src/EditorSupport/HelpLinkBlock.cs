@@ -4,6 +4,7 @@ using UnityEngine;
 
 namespace EditorSupport
 {
+    using Localization = NostalgiaEditor.Localization;
     internal class HelpLinkBlock : InfoBlock
     {
         private string url;

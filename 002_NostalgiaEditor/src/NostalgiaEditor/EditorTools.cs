@@ -575,9 +575,9 @@ namespace NostalgiaEditor
 		
 		public static readonly bool useNewSearchField;
 
-		const string searchFieldAssemblyName = "SEARCH_FIELD_ASSEMBLY";
-		const string searchFieldTypeName = "SEARCH_FIELD_TYPE";
-		const string searchFieldMethodName = "SEARCH_FIELD_METHOD";
+		const string searchFieldAssemblyName = "UnityEditor";
+		const string searchFieldTypeName = "UnityEditor.AddComponent.AddComponentWindow";
+		const string searchFieldMethodName = "OnGUI";
 
 		static EditorTools()
 		{
@@ -663,7 +663,7 @@ namespace NostalgiaEditor
 					Rect rect2 = default(Rect);
 					switch (tile.type) {
 						
-						case Tile.Type.SINGLE:
+						case Tile.Type.Plane:
 							rect2 = new Rect (
 								tile.position.x,
 								tile.position.y,
@@ -952,7 +952,7 @@ namespace NostalgiaEditor
 			}
 		}
 
-		const string helpBoxStyleName = "HELP_BOX_STYLE";
+		const string helpBoxStyleName = "HelpBox";
 
 		static GUIContent helpLabel;
 

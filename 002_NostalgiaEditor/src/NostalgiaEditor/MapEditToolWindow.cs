@@ -994,7 +994,7 @@ namespace NostalgiaEditor
 
                     if (_SelectedTile != null)
                     {
-                        if (_SelectedTile.type == Tile.Type.Image)
+                        if (_SelectedTile.type == Tile.Type.Plane)
                         {
                             w = Mathf.Max(w, _SelectedTile.width);
                             h = Mathf.Max(h, _SelectedTile.height);

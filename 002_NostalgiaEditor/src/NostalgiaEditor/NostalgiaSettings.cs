@@ -314,7 +314,7 @@ namespace NostalgiaEditor
 
         public static void OpenPreferences()
         {
-            SettingsService.OpenUserPreferences(NPreferences.PATH);
+            SettingsService.OpenUserPreferences(PREFERENCES_PATH);
         }
 
         [SettingsProvider]
@@ -334,7 +334,7 @@ namespace NostalgiaEditor
 
                 keywords.AddRange(SettingsProvider.GetSearchKeywordsFromSerializedObject(serializedObject));
 
-                provider = new SettingsProvider(NPreferences.PATH, SettingsScope.User)
+                provider = new SettingsProvider(PREFERENCES_PATH, SettingsScope.User)
                 {
                     label = "Nostalgia",
                     guiHandler = (searchContext) =>

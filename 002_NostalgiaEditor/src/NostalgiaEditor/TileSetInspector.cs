@@ -6,7 +6,7 @@ using UnityEditor.UIElements;
 using UnityEngine;
 using UnityEngine.UIElements;
 using Nostalgia;
-using Nostalgia.ComponentUtility;
+using static Nostalgia.ComponentUtility;
 using TextureImporterUtility = NostalgiaEditor.UnityEditorBridge.TextureImporterUtility;
 using EditorWindowUtility = NostalgiaEditor.UnityEditorBridge.EditorWindowUtility;
 

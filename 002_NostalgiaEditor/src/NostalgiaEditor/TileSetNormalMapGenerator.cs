@@ -180,7 +180,7 @@ namespace NostalgiaEditor
                                                             case 0:
                                                                 if (isRight == 0 && tile.type == Tile.Type.Plane && tilePos.x - 1 < 0)
                                                                 {
-                                                                    CombinationSideFlags combinationSideFlags = up ? CombinationSideFlags.TopLeft : down ? CombinationSideFlags.BottomLeft : CombinationSideFlags.Left;
+                                                                    CombinationSideFlags combinationSideFlags = up ? CombinationSideFlags.TopLeft : down ? CombinationSideFlags.BottomLeft : CombinationSideFlags.CenterLeft;
                                                                     if (string.IsNullOrEmpty(tile.combinationGroupName) == false && (tile.combinationSideFlags & combinationSideFlags) == combinationSideFlags)
                                                                     {
                                                                         var newTile = GetTileWithCombinationGroupName(tile.combinationGroupName);
@@ -252,7 +252,7 @@ namespace NostalgiaEditor
                                                             case 0:
                                                                 if (isRight == 1 && tile.type == Tile.Type.Plane && tilePos.x + 1 >= tileSize.x)
                                                                 {
-                                                                    CombinationSideFlags combinationSideFlags = up ? CombinationSideFlags.TopRight : down ? CombinationSideFlags.BottomRight : CombinationSideFlags.Right;
+                                                                    CombinationSideFlags combinationSideFlags = up ? CombinationSideFlags.TopRight : down ? CombinationSideFlags.BottomRight : CombinationSideFlags.CenterRight;
                                                                     if (string.IsNullOrEmpty(tile.combinationGroupName) == false && (tile.combinationSideFlags & combinationSideFlags) == combinationSideFlags)
                                                                     {
                                                                         var newTile = GetTileWithCombinationGroupName(tile.combinationGroupName);
@@ -322,7 +322,7 @@ namespace NostalgiaEditor
                                                             case 0:
                                                                 if (isDown == 0 && tile.type == Tile.Type.Plane && tilePos.y - 1 < 0)
                                                                 {
-                                                                    CombinationSideFlags combinationSideFlags = left ? CombinationSideFlags.TopLeft : right ? CombinationSideFlags.TopRight : CombinationSideFlags.Top;
+                                                                    CombinationSideFlags combinationSideFlags = left ? CombinationSideFlags.TopLeft : right ? CombinationSideFlags.TopRight : CombinationSideFlags.TopCenter;
                                                                     if (string.IsNullOrEmpty(tile.combinationGroupName) == false && (tile.combinationSideFlags & combinationSideFlags) == combinationSideFlags)
                                                                     {
                                                                         var newTile = GetTileWithCombinationGroupName(tile.combinationGroupName);
@@ -397,7 +397,7 @@ namespace NostalgiaEditor
 
                                                                 if (isDown == 1 && tile.type == Tile.Type.Plane && tilePos.y + 1 >= tileSize.y)
                                                                 {
-                                                                    CombinationSideFlags combinationSideFlags = left ? CombinationSideFlags.BottomLeft : right ? CombinationSideFlags.BottomRight : CombinationSideFlags.Bottom;
+                                                                    CombinationSideFlags combinationSideFlags = left ? CombinationSideFlags.BottomLeft : right ? CombinationSideFlags.BottomRight : CombinationSideFlags.BottomCenter;
                                                                     if (string.IsNullOrEmpty(tile.combinationGroupName) == false && (tile.combinationSideFlags & combinationSideFlags) == combinationSideFlags)
                                                                     {
                                                                         var newTile = GetTileWithCombinationGroupName(tile.combinationGroupName);

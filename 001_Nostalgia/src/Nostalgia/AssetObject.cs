@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Nostalgia
+{
+	/// <summary>
+	/// Nostalgiaのアセットの基底クラス
+	/// </summary>
+	public abstract class AssetObject : ScriptableObject
+	{
+	}
+}

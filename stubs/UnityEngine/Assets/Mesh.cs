@@ -1,0 +1,109 @@
+// Stand-in for Unity (UnityEngine), written from this project's calls. Not Unity's code.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    // Keeps copies of the lists it is given, as the engine copies mesh data.
+    public sealed class Mesh : Object
+    {
+        private readonly List<Vector3> m_Vertices = new List<Vector3>();
+        private readonly List<Vector3> m_Normals = new List<Vector3>();
+        private readonly List<Vector4> m_Tangents = new List<Vector4>();
+        private readonly List<Color> m_Colors = new List<Color>();
+        private readonly List<Vector4>[] m_UVs = { new List<Vector4>(), new List<Vector4>(), new List<Vector4>(), new List<Vector4>() };
+        private readonly List<int> m_Triangles = new List<int>();
+        private Bounds m_Bounds;
+        private bool m_Dynamic;
+
+        public int vertexCount { get { return m_Vertices.Count; } }
+        public Bounds bounds { get { return m_Bounds; } set { m_Bounds = value; } }
+
+        public Vector3[] vertices { get { return m_Vertices.ToArray(); } set { SetVertices(new List<Vector3>(value)); } }
+        public int[] triangles { get { return m_Triangles.ToArray(); } set { SetTriangles(new List<int>(value), 0); } }
+        public Vector3[] normals { get { return m_Normals.ToArray(); } }
+        public Color[] colors { get { return m_Colors.ToArray(); } }
+
+        public Vector2[] uv
+        {
+            get
+            {
+                var result = new Vector2[m_UVs[0].Count];
+                for (int i = 0; i < result.Length; i++) result[i] = m_UVs[0][i];
+                return result;
+            }
+        }
+
+        public void MarkDynamic() { m_Dynamic = true; }
+
+        public void Clear()
+        {
+            m_Vertices.Clear();
+            m_Normals.Clear();
+            m_Tangents.Clear();
+            m_Colors.Clear();
+            foreach (var uvs in m_UVs) uvs.Clear();
+            m_Triangles.Clear();
+            m_Bounds = default(Bounds);
+        }
+
+        private static void Copy<T>(List<T> from, List<T> to)
+        {
+            to.Clear();
+            to.AddRange(from);
+        }
+
+        public void SetVertices(List<Vector3> inVertices) { Copy(inVertices, m_Vertices); }
+        public void SetNormals(List<Vector3> inNormals) { Copy(inNormals, m_Normals); }
+        public void SetTangents(List<Vector4> inTangents) { Copy(inTangents, m_Tangents); }
+        public void SetColors(List<Color> inColors) { Copy(inColors, m_Colors); }
+        public void SetTriangles(List<int> triangles, int submesh) { Copy(triangles, m_Triangles); }
+
+        public void SetUVs(int channel, List<Vector2> uvs)
+        {
+            m_UVs[channel].Clear();
+            foreach (var uv in uvs) m_UVs[channel].Add(uv);
+        }
+
+        public void SetUVs(int channel, List<Vector4> uvs) { Copy(uvs, m_UVs[channel]); }
+
+        public void GetVertices(List<Vector3> vertices) { Copy(m_Vertices, vertices); }
+        public void GetNormals(List<Vector3> normals) { Copy(m_Normals, normals); }
+        public void GetTangents(List<Vector4> tangents) { Copy(m_Tangents, tangents); }
+        public void GetColors(List<Color> colors) { Copy(m_Colors, colors); }
+        public void GetTriangles(List<int> triangles, int submesh) { Copy(m_Triangles, triangles); }
+
+        public void GetUVs(int channel, List<Vector2> uvs)
+        {
+            uvs.Clear();
+            foreach (var uv in m_UVs[channel]) uvs.Add(uv);
+        }
+
+        public void GetUVs(int channel, List<Vector4> uvs) { Copy(m_UVs[channel], uvs); }
+
+        // Each vertex gets the normalized sum of the normals of the triangles that use it.
+        public void RecalculateNormals()
+        {
+            var sums = new Vector3[m_Vertices.Count];
+            for (int i = 0; i + 2 < m_Triangles.Count; i += 3)
+            {
+                int a = m_Triangles[i], b = m_Triangles[i + 1], c = m_Triangles[i + 2];
+                var n = Vector3.Cross(m_Vertices[b] - m_Vertices[a], m_Vertices[c] - m_Vertices[a]);
+                sums[a] += n; sums[b] += n; sums[c] += n;
+            }
+            m_Normals.Clear();
+            foreach (var n in sums) m_Normals.Add(n.normalized);
+        }
+
+        public void RecalculateBounds()
+        {
+            if (m_Vertices.Count == 0)
+            {
+                m_Bounds = default(Bounds);
+                return;
+            }
+            var b = new Bounds(m_Vertices[0], Vector3.zero);
+            foreach (var v in m_Vertices) b.Encapsulate(v);
+            m_Bounds = b;
+        }
+    }
+}

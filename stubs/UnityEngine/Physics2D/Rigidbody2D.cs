@@ -1,0 +1,7 @@
+// Stand-in for Unity (UnityEngine), written from this project's calls. Not Unity's code.
+namespace UnityEngine
+{
+    public sealed class Rigidbody2D : Component
+    {
+    }
+}
