@@ -17,5 +17,15 @@ namespace UnityEditor
         {
             s_Values[key] = value;
         }
+
+        public static string GetString(string key, string defaultValue)
+        {
+            return s_Values.TryGetValue(key, out var value) && value is string s ? s : defaultValue;
+        }
+
+        public static void SetString(string key, string value)
+        {
+            s_Values[key] = value;
+        }
     }
 }

@@ -390,7 +390,7 @@ namespace NostalgiaEditor
 			int value = -1;
 			if (!isShowDetails.TryGetValue(tile, out value) || value == -1)
 			{
-				value = InternalEditorUtility.GetIsInspectorExpanded(target) ? 1 : 0;
+				value = InternalEditorUtility.GetIsInspectorExpanded(tile) ? 1 : 0;
 				isShowDetails.Add(tile, value);
 			}
 			return value == 1 ? true : false;
@@ -489,7 +489,7 @@ namespace NostalgiaEditor
 
 			mtile.tileSet = tileSet;
 			mtile.currentTile = tileSet.GetTile(tileIndex);
-			mtile.Scroll(GUILayout.ExpandHeight(true));
+			mtile.OnGUILayout(GUILayout.ExpandHeight(true));
 
 			int newIndex = tileSet.IndexOfTile(mtile.currentTile);
 			if (newIndex != tileIndex)

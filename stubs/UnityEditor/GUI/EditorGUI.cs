@@ -128,10 +128,25 @@ namespace UnityEditor
         public static void DrawTextureTransparent(Rect position, Texture image) { }
         public static void DrawTextureTransparent(Rect position, Texture image, ScaleMode scaleMode) { }
 
-        // A popup of sorting layers: with no popup opened, the property keeps its value.
+        // A popup of sorting layers, showing the property's layer: a click drops down a menu of the layers
+        // (GenericMenu.lastShown); picking one sets the property and applies it.
         internal static void SortingLayerField(Rect position, GUIContent label, SerializedProperty layerID, GUIStyle style, GUIStyle labelStyle)
         {
-            PrefixLabel(position, 0, label);
+            Rect field = PrefixLabel(position, 0, label);
+            GUIHost.Record(field, UnityEditorInternal.InternalEditorUtility.GetSortingLayerNameFromUniqueID(layerID.intValue));
+            if (!GUI.Clicked(field))
+                return;
+            var menu = new GenericMenu();
+            foreach (var layer in UnityEditorInternal.InternalEditorUtility.s_SortingLayers)
+            {
+                int id = layer.Value;
+                menu.AddItem(new GUIContent(layer.Key), id == layerID.intValue, () =>
+                {
+                    layerID.intValue = id;
+                    layerID.serializedObject.ApplyModifiedProperties();
+                });
+            }
+            menu.DropDown(field);
         }
 
         internal static string SearchField(Rect position, string text)

@@ -131,6 +131,13 @@ namespace UnityEditor
 
         public static bool PropertyField(SerializedProperty property, GUIContent label, bool includeChildren, params GUILayoutOption[] options)
         {
+            // A field with a [CustomPropertyDrawer] is drawn by that drawer, on one line.
+            var drawer = PropertyDrawer.GetDrawer(property);
+            if (drawer != null)
+            {
+                drawer.OnGUI(GUILayoutUtility.Place(new Vector2(EditorGUIUtility.labelWidth + kFieldWidth, EditorGUIUtility.singleLineHeight), true, options), property, label ?? Content(property.displayName));
+                return false;
+            }
             Rect line = FieldLine(label ?? Content(property.displayName), options);
             if (property.propertyType == SerializedPropertyType.Boolean)
             {
@@ -208,6 +215,12 @@ namespace UnityEditor
         public static int Popup(string label, int selectedIndex, string[] displayedOptions, params GUILayoutOption[] options)
         {
             FieldLine(Content(label), options);
+            return selectedIndex;
+        }
+
+        public static int Popup(GUIContent label, int selectedIndex, GUIContent[] displayedOptions, GUIStyle style, params GUILayoutOption[] options)
+        {
+            FieldLine(label, options);
             return selectedIndex;
         }
 

@@ -69,6 +69,8 @@ namespace UnityEditor
                         ((PropertyInfo)member).SetValue(target, pair.Value);
                 }
                 EditorUtility.SetDirty(target);
+                // As Unity's inspector does after a change: the target's OnValidate.
+                Object.SendMessageMethod(target, "OnValidate");
             }
             m_Modified = false;
             return true;

@@ -45,17 +45,12 @@ namespace UnityEditor
 
         public static Editor CreateEditor(Object targetObject)
         {
-            return CreateEditor(targetObject, null);
-        }
-
-        public static Editor CreateEditor(Object targetObject, Type editorType)
-        {
             if (targetObject == null)
                 return null;
             s_PendingTargets = new[] { targetObject };
             try
             {
-                return (Editor)CreateInstance(editorType ?? EditorTypeFor(targetObject.GetType()));
+                return (Editor)CreateInstance(EditorTypeFor(targetObject.GetType()));
             }
             finally
             {

@@ -78,21 +78,6 @@ namespace UnityEditor
     [CustomEditor(typeof(Material))]
     public class MaterialEditor : Editor
     {
-        // What a shader declares: its properties and the ShaderGUI class that draws them.
-        internal sealed class ShaderDescription
-        {
-            internal string customEditor;
-            internal readonly List<(string name, string description, MaterialProperty.PropType type, Vector2 range)> properties = new List<(string, string, MaterialProperty.PropType, Vector2)>();
-        }
-
-        // By shader name; filled from the project's shader files.
-        internal static readonly Dictionary<string, ShaderDescription> s_ShaderDescriptions = new Dictionary<string, ShaderDescription>();
-
-        static ShaderDescription DescriptionOf(Shader shader)
-        {
-            return shader != null && s_ShaderDescriptions.TryGetValue(shader.name, out var description) ? description : null;
-        }
-
         ShaderGUI m_CustomShaderGUI;
         Shader m_CustomShaderGUIShader;
 
@@ -112,11 +97,11 @@ namespace UnityEditor
 
         static ShaderGUI CreateShaderGUI(Shader shader)
         {
-            var description = DescriptionOf(shader);
-            if (description == null || string.IsNullOrEmpty(description.customEditor))
+            // The shader file's CustomEditor line names the class.
+            if (shader == null || string.IsNullOrEmpty(shader.customEditor))
                 return null;
             foreach (var type in EditorHost.EditorTypes())
-                if ((type.FullName == description.customEditor || type.Name == description.customEditor) && type.IsSubclassOf(typeof(ShaderGUI)))
+                if ((type.FullName == shader.customEditor || type.Name == shader.customEditor) && type.IsSubclassOf(typeof(ShaderGUI)))
                     return (ShaderGUI)Activator.CreateInstance(type, true);
             return null;
         }
@@ -124,10 +109,11 @@ namespace UnityEditor
         public static MaterialProperty[] GetMaterialProperties(Object[] mats)
         {
             var results = new List<MaterialProperty>();
-            var description = DescriptionOf(((Material)mats[0]).shader);
-            if (description != null)
-                foreach (var p in description.properties)
-                    results.Add(new MaterialProperty(mats, p.name, p.description, p.type, p.range));
+            // The properties of the shader file, in its order.
+            var shader = ((Material)mats[0]).shader;
+            if (shader != null)
+                foreach (var p in shader.properties)
+                    results.Add(new MaterialProperty(mats, p.name, p.description, (MaterialProperty.PropType)p.type, p.range));
             return results.ToArray();
         }
 

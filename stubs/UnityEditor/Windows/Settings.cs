@@ -72,7 +72,7 @@ namespace UnityEditor
         // Stand-in-only: the settings path the Preferences or Project Settings window last opened.
         public static string lastOpenedSettingsPath { get; private set; }
 
-        // Opens the Preferences window on the page and runs one GUI pass of it.
+        // Opens the Preferences window on the page and runs one GUI pass of it, unless inside another GUI pass.
         public static EditorWindow OpenUserPreferences(string settingsPath = null)
         {
             return Open(settingsPath, SettingsScope.User);
@@ -88,7 +88,8 @@ namespace UnityEditor
             lastOpenedSettingsPath = settingsPath;
             var window = EditorWindow.GetWindow<SettingsWindow>(scope == SettingsScope.User ? "Preferences" : "Project Settings");
             window.provider = SettingsProvider.Find(settingsPath, scope);
-            window.SendEvent(new Event { type = EventType.Repaint });
+            if (GUIView.current == null)
+                window.SendEvent(new Event { type = EventType.Repaint });
             return window;
         }
     }

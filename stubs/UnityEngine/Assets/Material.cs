@@ -30,6 +30,8 @@ namespace UnityEngine
         public Material(Shader shader)
         {
             this.shader = shader;
+            if (shader != null)
+                shader.SetDefaults(this);
         }
 
         public Material(Material source)
@@ -67,16 +69,9 @@ namespace UnityEngine
 
         public MaterialGlobalIlluminationFlags globalIlluminationFlags { get; set; }
 
-        public bool HasProperty(string name)
-        {
-            int id = Shader.PropertyToID(name);
-            return m_Floats.ContainsKey(id) || m_Colors.ContainsKey(id) || m_Textures.ContainsKey(id);
-        }
-
         public float GetFloat(int nameID) { return m_Floats.TryGetValue(nameID, out var v) ? v : 0f; }
         public float GetFloat(string name) { return GetFloat(Shader.PropertyToID(name)); }
         public void SetFloat(string name, float value) { m_Floats[Shader.PropertyToID(name)] = value; }
-        public int GetInt(string name) { return (int)GetFloat(name); }
         public void SetInt(string name, int value) { SetFloat(name, value); }
 
         public Color GetColor(int nameID) { return m_Colors.TryGetValue(nameID, out var v) ? v : default(Color); }
@@ -90,13 +85,7 @@ namespace UnityEngine
         public void DisableKeyword(string keyword) { m_Keywords.Remove(keyword); }
         public bool IsKeywordEnabled(string keyword) { return m_Keywords.Contains(keyword); }
 
-        public string[] shaderKeywords
-        {
-            get { return new List<string>(m_Keywords).ToArray(); }
-        }
-
         public void SetOverrideTag(string tag, string val) { m_Tags[tag] = val; }
-        public string GetTag(string tag, bool searchFallbacks) { return m_Tags.TryGetValue(tag, out var v) ? v : ""; }
 
         // Drawing is not rebuilt: there is no pass to activate.
         public bool SetPass(int pass) { return true; }

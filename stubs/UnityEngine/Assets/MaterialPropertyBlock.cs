@@ -5,22 +5,18 @@ namespace UnityEngine
 {
     public sealed class MaterialPropertyBlock
     {
-        private readonly Dictionary<int, Color> m_Colors = new Dictionary<int, Color>();
+        private readonly Dictionary<int, Color> m_Colors;
 
-        public bool isEmpty { get { return m_Colors.Count == 0; } }
+        public MaterialPropertyBlock()
+        {
+            m_Colors = new Dictionary<int, Color>();
+        }
+
+        internal MaterialPropertyBlock(MaterialPropertyBlock source)
+        {
+            m_Colors = new Dictionary<int, Color>(source.m_Colors);
+        }
 
         public void SetColor(int nameID, Color value) { m_Colors[nameID] = value; }
-        public void SetColor(string name, Color value) { SetColor(Shader.PropertyToID(name), value); }
-
-        public Color GetColor(int nameID) { return m_Colors.TryGetValue(nameID, out var v) ? v : default(Color); }
-
-        public void Clear() { m_Colors.Clear(); }
-
-        internal void CopyFrom(MaterialPropertyBlock other)
-        {
-            m_Colors.Clear();
-            foreach (var pair in other.m_Colors)
-                m_Colors.Add(pair.Key, pair.Value);
-        }
     }
 }

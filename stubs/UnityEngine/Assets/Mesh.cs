@@ -16,11 +16,10 @@ namespace UnityEngine
         private bool m_Dynamic;
 
         public int vertexCount { get { return m_Vertices.Count; } }
-        public Bounds bounds { get { return m_Bounds; } set { m_Bounds = value; } }
+        public Bounds bounds { get { return m_Bounds; } }
 
-        public Vector3[] vertices { get { return m_Vertices.ToArray(); } set { SetVertices(new List<Vector3>(value)); } }
-        public int[] triangles { get { return m_Triangles.ToArray(); } set { SetTriangles(new List<int>(value), 0); } }
-        public Vector3[] normals { get { return m_Normals.ToArray(); } }
+        public Vector3[] vertices { get { return m_Vertices.ToArray(); } }
+        public int[] triangles { get { return m_Triangles.ToArray(); } }
         public Color[] colors { get { return m_Colors.ToArray(); } }
 
         public Vector2[] uv

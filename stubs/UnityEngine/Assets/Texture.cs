@@ -8,21 +8,13 @@ namespace UnityEngine
         Trilinear = 2,
     }
 
-    public enum TextureWrapMode
-    {
-        Repeat = 0,
-        Clamp = 1,
-    }
-
-    public class Texture : Object
+    public abstract class Texture : Object
     {
         private FilterMode m_FilterMode = FilterMode.Bilinear;
-        private TextureWrapMode m_WrapMode = TextureWrapMode.Repeat;
 
-        public virtual int width { get; set; }
-        public virtual int height { get; set; }
+        public abstract int width { get; }
+        public abstract int height { get; }
 
         public FilterMode filterMode { get { return m_FilterMode; } set { m_FilterMode = value; } }
-        public TextureWrapMode wrapMode { get { return m_WrapMode; } set { m_WrapMode = value; } }
     }
 }

@@ -5,34 +5,29 @@ namespace UnityEngine
 {
     public enum TextureFormat
     {
-        Alpha8 = 1,
-        RGB24 = 3,
-        RGBA32 = 4,
         ARGB32 = 5,
     }
 
-    // Keeps its pixels, row 0 at the bottom as in Unity. PNG goes through BigGustave.
+    // Keeps its pixels, row 0 at the bottom as in Unity. PNG is decoded by BigGustave.
     public sealed class Texture2D : Texture
     {
         private int m_Width;
         private int m_Height;
         private Color[] m_Pixels;
-        private TextureFormat m_Format;
 
-        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true)
+        public Texture2D(int width, int height)
         {
-        }
-
-        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
-        {
-            m_Format = textureFormat;
             Resize(width, height);
         }
 
-        public override int width { get { return m_Width; } set { } }
-        public override int height { get { return m_Height; } set { } }
+        // Pixels are kept as colours whatever the format; there are no mipmaps.
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
+        {
+            Resize(width, height);
+        }
 
-        public TextureFormat format { get { return m_Format; } }
+        public override int width { get { return m_Width; } }
+        public override int height { get { return m_Height; } }
 
         public bool alphaIsTransparency { get; set; }
 
@@ -45,23 +40,19 @@ namespace UnityEngine
 
         public Color GetPixel(int x, int y)
         {
-            // Out-of-range coordinates wrap or clamp by the wrap mode.
+            // Out-of-range coordinates repeat, as the default wrap mode does.
             x = Wrap(x, m_Width);
             y = Wrap(y, m_Height);
             return m_Pixels.Length == 0 ? default(Color) : m_Pixels[y * m_Width + x];
         }
 
-        private int Wrap(int v, int size)
+        private static int Wrap(int v, int size)
         {
             if (size == 0)
                 return 0;
-            if (wrapMode == TextureWrapMode.Clamp)
-                return Mathf.Clamp(v, 0, size - 1);
             v %= size;
             return v < 0 ? v + size : v;
         }
-
-        public Color[] GetPixels() { return (Color[])m_Pixels.Clone(); }
 
         public void SetPixel(int x, int y, Color color)
         {
@@ -99,18 +90,6 @@ namespace UnityEngine
                     m_Pixels[y * m_Width + x] = new Color32(p.R, p.G, p.B, p.A);
                 }
             return true;
-        }
-
-        public byte[] EncodeToPNG()
-        {
-            var builder = PngBuilder.Create(m_Width, m_Height, true);
-            for (int y = 0; y < m_Height; y++)
-                for (int x = 0; x < m_Width; x++)
-                {
-                    Color32 c = m_Pixels[y * m_Width + x];
-                    builder.SetPixel(new Pixel(c.r, c.g, c.b, c.a, false), x, m_Height - 1 - y);
-                }
-            return builder.Save();
         }
     }
 }

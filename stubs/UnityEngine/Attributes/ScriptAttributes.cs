@@ -21,7 +21,8 @@ namespace UnityEngine
         public string componentMenu { get; }
     }
 
-    [AttributeUsage(AttributeTargets.Class, Inherited = false)]
+    // Inherited, so that subclasses of an edit-mode class (UI graphics) run in edit mode too.
+    [AttributeUsage(AttributeTargets.Class, Inherited = true)]
     public sealed class ExecuteInEditMode : Attribute
     {
     }

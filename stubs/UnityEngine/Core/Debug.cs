@@ -6,7 +6,6 @@ namespace UnityEngine
     // The console is the log.
     public static class Debug
     {
-        public static void Log(object message) { Console.Out.WriteLine(message); }
         public static void LogWarning(object message) { Console.Error.WriteLine("Warning: " + message); }
         public static void LogWarning(object message, Object context) { LogWarning(message); }
         public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }

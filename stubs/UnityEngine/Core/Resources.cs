@@ -1,5 +1,4 @@
 // Stand-in for Unity (UnityEngine), written from this project's calls. Not Unity's code.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -7,15 +6,6 @@ namespace UnityEngine
     public static class Resources
     {
         // Every loaded object of the type: assets, scene objects, hidden ones, editor windows.
-        public static Object[] FindObjectsOfTypeAll(Type type)
-        {
-            var results = new List<Object>();
-            foreach (var obj in Object.liveObjects)
-                if (type.IsInstanceOfType(obj))
-                    results.Add(obj);
-            return results.ToArray();
-        }
-
         public static T[] FindObjectsOfTypeAll<T>() where T : Object
         {
             var results = new List<T>();

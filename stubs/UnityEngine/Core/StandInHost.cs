@@ -43,6 +43,12 @@ namespace UnityEngine
             return results;
         }
 
+        // Leaves the editor, if it was started, and plays as a built game: Application.isEditor is false from here on.
+        public static void PlayBuiltGame()
+        {
+            Application.isEditor = false;
+        }
+
         // Destroys every GameObject of the scene.
         public static void ClearScene()
         {

@@ -87,6 +87,10 @@ namespace UnityEngine
             return result;
         }
 
+        // The material GUI textures are blitted with; painting does nothing, so it only keeps its properties.
+        static Material s_BlitMaterial;
+        internal static Material blitMaterial { get { return s_BlitMaterial ?? (s_BlitMaterial = new Material((Shader)null)); } }
+
         public static void DrawTexture(Rect position, Texture image) { }
 
         public static void DrawTextureWithTexCoords(Rect position, Texture image, Rect texCoords) { }

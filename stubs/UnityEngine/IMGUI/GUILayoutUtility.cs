@@ -1,7 +1,8 @@
 // Stand-in for Unity (UnityEngine), written from this project's calls. Not Unity's code.
 // Layout is done in one pass: each rect is placed as it is asked for. A vertical group puts each
-// rect under the one before it and stretches it across the group's width; a horizontal group puts
-// rects side by side at their own width. Flexible space takes no room.
+// rect under the one before it, stretched across the group when the group's width is known; a
+// horizontal group puts rects side by side at their own width. A stretching rect or group in a
+// horizontal group takes all the room left. Flexible space takes no room.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -46,22 +47,27 @@ namespace UnityEngine
             return otherwise;
         }
 
-        static float InnerWidth(Group g) { return g.area.width - g.padding.horizontal; }
-        static float Remaining(Group g) { return g.area.xMax - g.padding.right - g.cursor; }
+        static float InnerWidth(Group g) { return Mathf.Max(0, g.area.width - g.padding.horizontal); }
+        static float Remaining(Group g) { return g.horizontal ? Mathf.Max(0, g.area.xMax - g.padding.right - g.cursor) : InnerWidth(g); }
+
+        // Whether a child stretches: as its options say, else as its style says inside a vertical group of known width.
+        static bool Expands(Group g, GUILayoutOption[] options, bool stretch)
+        {
+            return Option(options, GUILayoutOption.Type.ExpandWidth, stretch && !g.horizontal && g.knownWidth ? 1 : 0) != 0;
+        }
 
         // Places a rect of the given natural size in the current group.
         internal static Rect Place(Vector2 natural, bool stretch, GUILayoutOption[] options, GUIContent content = null, GUIStyle style = null)
         {
             Group g = s_Top;
             float fixedWidth = Option(options, GUILayoutOption.Type.Width, -1);
-            bool expand = Option(options, GUILayoutOption.Type.ExpandWidth, stretch && !g.horizontal ? 1 : 0) != 0;
-            float w = natural.x;
+            float w;
             if (fixedWidth >= 0)
                 w = fixedWidth;
-            else if (!g.horizontal)
-                w = expand && g.knownWidth ? InnerWidth(g) : Mathf.Min(natural.x, InnerWidth(g));
-            else if (expand)
-                w = Mathf.Max(natural.x, Remaining(g));
+            else if (Expands(g, options, stretch))
+                w = Mathf.Max(g.knownWidth && !g.horizontal ? 0 : natural.x, Remaining(g));
+            else
+                w = g.knownWidth && !g.horizontal ? Mathf.Min(natural.x, InnerWidth(g)) : natural.x;
             w = Mathf.Max(w, Option(options, GUILayoutOption.Type.MinWidth, 0));
             float h = style != null && style.wordWrap && content != null ? style.CalcHeight(content, w) : natural.y;
             h = Option(options, GUILayoutOption.Type.Height, h);
@@ -77,7 +83,7 @@ namespace UnityEngine
             {
                 r = new Rect(g.area.x + g.padding.left, g.cursor, w, h);
                 g.cursor += h;
-                g.cross = Mathf.Max(g.cross, fixedWidth >= 0 ? w : Mathf.Min(natural.x, w));
+                g.cross = Mathf.Max(g.cross, w);
             }
             s_LastRect = r;
             return r;
@@ -95,17 +101,18 @@ namespace UnityEngine
             s_Top.cursor += pixels;
         }
 
+        // A group's width is fixed, or all the room there is when it stretches; otherwise it is known
+        // only at its end, from its children, and they are laid out at their own widths.
         internal static void BeginGroup(bool horizontal, GUIStyle style, GUILayoutOption[] options)
         {
             Group p = s_Top;
             float fixedWidth = Option(options, GUILayoutOption.Type.Width, style != null && style.fixedWidth > 0 ? style.fixedWidth : -1);
-            bool expand = Option(options, GUILayoutOption.Type.ExpandWidth, p.horizontal ? 0 : 1) != 0;
             var g = new Group
             {
                 horizontal = horizontal,
                 area = new Rect(p.horizontal ? p.cursor : p.area.x + p.padding.left, p.horizontal ? p.area.y + p.padding.top : p.cursor,
-                    fixedWidth >= 0 ? fixedWidth : p.horizontal ? Remaining(p) : InnerWidth(p), 0),
-                knownWidth = fixedWidth >= 0 || (expand && p.knownWidth),
+                    fixedWidth >= 0 ? fixedWidth : Remaining(p), 0),
+                knownWidth = fixedWidth >= 0 || Expands(p, options, true),
                 padding = style != null ? style.padding : new RectOffset(),
                 style = style,
                 options = options
@@ -139,8 +146,9 @@ namespace UnityEngine
                 h = g.style.fixedHeight;
             h = Option(g.options, GUILayoutOption.Type.Height, h);
             h = Mathf.Max(h, Option(g.options, GUILayoutOption.Type.MinHeight, 0));
-            float w = g.knownWidth ? g.area.width : Mathf.Min(naturalWidth, g.area.width);
-            var r = new Rect(g.scroll ? g.origin : g.area.position, new Vector2(w, h));
+            float w = g.knownWidth ? g.area.width : naturalWidth;
+            Vector2 at = g.scroll ? g.origin : g.area.position;
+            var r = new Rect(at.x, at.y, w, h);
             if (p.horizontal)
             {
                 p.cursor += w;
@@ -149,7 +157,7 @@ namespace UnityEngine
             else
             {
                 p.cursor += h;
-                p.cross = Mathf.Max(p.cross, g.knownWidth && Option(g.options, GUILayoutOption.Type.Width, -1) < 0 ? naturalWidth : w);
+                p.cross = Mathf.Max(p.cross, w);
             }
             s_LastRect = r;
             return r;
@@ -163,6 +171,15 @@ namespace UnityEngine
         public static Rect GetRect(float width, float height, params GUILayoutOption[] options)
         {
             return Place(new Vector2(width, height), true, options);
+        }
+
+        // The rect takes its smallest size, widening across a vertical group up to maxWidth.
+        public static Rect GetRect(float minWidth, float maxWidth, float minHeight, float maxHeight, params GUILayoutOption[] options)
+        {
+            Rect r = Place(new Vector2(minWidth, minHeight), true, options);
+            r.width = Mathf.Min(r.width, Mathf.Max(minWidth, maxWidth));
+            s_LastRect = r;
+            return r;
         }
 
         public static Rect GetRect(float width, float height, GUIStyle style, params GUILayoutOption[] options)

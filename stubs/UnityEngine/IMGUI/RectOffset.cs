@@ -20,5 +20,15 @@ namespace UnityEngine
 
         public int horizontal { get { return left + right; } }
         public int vertical { get { return top + bottom; } }
+
+        public Rect Add(Rect rect)
+        {
+            return new Rect(rect.x - left, rect.y - top, rect.width + horizontal, rect.height + vertical);
+        }
+
+        public Rect Remove(Rect rect)
+        {
+            return new Rect(rect.x + left, rect.y + top, rect.width - horizontal, rect.height - vertical);
+        }
     }
 }

@@ -8,8 +8,6 @@ namespace UnityEngine.SceneManagement
 
         internal Scene(int handle) { m_Handle = handle; }
 
-        public int handle { get { return m_Handle; } }
-
         public bool IsValid() { return m_Handle != 0; }
 
         public static bool operator ==(Scene a, Scene b) { return a.m_Handle == b.m_Handle; }

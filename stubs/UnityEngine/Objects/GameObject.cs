@@ -15,10 +15,6 @@ namespace UnityEngine
         private bool m_ActiveSelf = true;
         private int m_Layer;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name)
         {
             this.name = name;
@@ -156,48 +152,6 @@ namespace UnityEngine
             var results = new List<Component>();
             GetComponents(type, results);
             return results.ToArray();
-        }
-
-        public T GetComponentInChildren<T>(bool includeInactive = false)
-        {
-            var results = new List<T>();
-            CollectInChildren(results, includeInactive);
-            return results.Count > 0 ? results[0] : default(T);
-        }
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
-        {
-            var results = new List<T>();
-            CollectInChildren(results, includeInactive);
-            return results.ToArray();
-        }
-
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
-        {
-            results.Clear();
-            CollectInChildren(results, includeInactive);
-        }
-
-        private void CollectInChildren<T>(List<T> results, bool includeInactive)
-        {
-            if (!includeInactive && !activeInHierarchy)
-                return;
-            foreach (var component in m_Components)
-                if (component is T found && !component.isDestroyed)
-                    results.Add(found);
-            for (int i = 0; i < m_Transform.childCount; i++)
-                m_Transform.GetChild(i).gameObject.CollectInChildren(results, includeInactive);
-        }
-
-        public T GetComponentInParent<T>()
-        {
-            for (var t = m_Transform; t != null; t = t.parent)
-            {
-                var found = t.gameObject.GetComponent<T>();
-                if (found != null)
-                    return found;
-            }
-            return default(T);
         }
 
         internal void RemoveComponent(Component component)

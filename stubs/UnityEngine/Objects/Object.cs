@@ -95,11 +95,6 @@ namespace UnityEngine
             }
         }
 
-        internal static bool HasMessage(Type type, string methodName)
-        {
-            return FindMessage(type, methodName) != null;
-        }
-
         private static MethodInfo FindMessage(Type type, string methodName)
         {
             var key = (type, methodName);

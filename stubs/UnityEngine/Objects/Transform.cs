@@ -53,10 +53,6 @@ namespace UnityEngine
         public Vector3 TransformPoint(Vector3 position) { return localToWorldMatrix.MultiplyPoint3x4(position); }
         public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
         public Vector3 InverseTransformPoint(Vector3 position) { return worldToLocalMatrix.MultiplyPoint3x4(position); }
-        public Vector3 TransformVector(Vector3 vector) { return localToWorldMatrix.MultiplyVector(vector); }
-        public Vector3 InverseTransformVector(Vector3 vector) { return worldToLocalMatrix.MultiplyVector(vector); }
-        public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
-        public Vector3 InverseTransformDirection(Vector3 direction) { return Quaternion.Inverse(rotation) * direction; }
 
         public Transform parent
         {
@@ -64,16 +60,9 @@ namespace UnityEngine
             set { SetParent(value, true); }
         }
 
-        public Transform root { get { return m_Parent == null ? this : m_Parent.root; } }
-
         public int childCount { get { return m_Children.Count; } }
 
         public Transform GetChild(int index) { return m_Children[index]; }
-
-        public int GetSiblingIndex()
-        {
-            return m_Parent == null ? GameObject.s_SceneObjects.IndexOf(gameObject) : m_Parent.m_Children.IndexOf(this);
-        }
 
         public void SetParent(Transform parent)
         {

@@ -4,7 +4,6 @@ namespace UnityEngine
     public class Renderer : Component
     {
         private bool m_Enabled = true;
-        private Material m_SharedMaterial;
         private MaterialPropertyBlock m_PropertyBlock;
 
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
@@ -13,29 +12,12 @@ namespace UnityEngine
 
         public int sortingOrder { get; set; }
 
-        public Material sharedMaterial
-        {
-            get { return m_SharedMaterial; }
-            set { m_SharedMaterial = value; }
-        }
+        public Material sharedMaterial { get; set; }
 
+        // Keeps a copy of the block, as the engine copies its values.
         public void SetPropertyBlock(MaterialPropertyBlock properties)
         {
-            if (properties == null)
-            {
-                m_PropertyBlock = null;
-                return;
-            }
-            if (m_PropertyBlock == null)
-                m_PropertyBlock = new MaterialPropertyBlock();
-            m_PropertyBlock.CopyFrom(properties);
-        }
-
-        public void GetPropertyBlock(MaterialPropertyBlock dest)
-        {
-            dest.Clear();
-            if (m_PropertyBlock != null)
-                dest.CopyFrom(m_PropertyBlock);
+            m_PropertyBlock = properties == null ? null : new MaterialPropertyBlock(properties);
         }
     }
 

@@ -3,37 +3,20 @@ using System.Collections.Generic;
 
 namespace UnityEngine.UIElements
 {
-    // A tree of named elements with style classes; layout is the rect the owner gave it.
+    // A tree of named elements with style classes; layout is the rect its owner gave it.
     public class VisualElement
     {
-        private readonly List<VisualElement> m_Children = new List<VisualElement>();
-        private readonly List<string> m_Classes = new List<string>();
+        internal readonly List<VisualElement> children = new List<VisualElement>();
+        internal readonly List<string> classes = new List<string>();
 
         public string name { get; set; }
 
         public Rect layout { get; internal set; }
 
-        public VisualElement parent { get; private set; }
-
-        public void Add(VisualElement child)
-        {
-            child.parent?.m_Children.Remove(child);
-            child.parent = this;
-            m_Children.Add(child);
-        }
-
-        public void AddToClassList(string className)
-        {
-            if (!m_Classes.Contains(className))
-                m_Classes.Add(className);
-        }
-
-        public bool ClassListContains(string cls) { return m_Classes.Contains(cls); }
-
         internal IEnumerable<VisualElement> SelfAndDescendants()
         {
             yield return this;
-            foreach (var child in m_Children)
+            foreach (var child in children)
                 foreach (var e in child.SelfAndDescendants())
                     yield return e;
         }
@@ -44,7 +27,7 @@ namespace UnityEngine.UIElements
         public ScrollView()
         {
             contentViewport = new VisualElement();
-            Add(contentViewport);
+            children.Add(contentViewport);
         }
 
         public VisualElement contentViewport { get; }
@@ -65,7 +48,7 @@ namespace UnityEngine.UIElements
                     continue;
                 if (!string.IsNullOrEmpty(name) && element.name != name)
                     continue;
-                if (!string.IsNullOrEmpty(className) && !element.ClassListContains(className))
+                if (!string.IsNullOrEmpty(className) && !element.classes.Contains(className))
                     continue;
                 return found;
             }

@@ -135,6 +135,7 @@ namespace Nostalgia.Tests.Colliders
             tc.paths[0].points = V(0, 0, 0.5f, 0, 0.5f, 0.5f);
             tc.isTrigger = true;
             tc.QueueRefresh();   // what OnValidate does
+            StandInHost.RunFrame();
             foreach (var m in maps)
             {
                 var pc = (PolygonCollider2D)m.GetCell(Vector2Int.zero).collider;
@@ -144,7 +145,8 @@ namespace Nostalgia.Tests.Colliders
 
             tc.isCombine = true;
             tc.QueueRefresh();
-            StandInHost.RunFrame();
+            StandInHost.RunFrame();   // the commit (delayed where an editor processor is set)
+            StandInHost.RunFrame();   // the map colliders' update
             foreach (var m in maps)
             {
                 Assert.Null(m.GetCell(Vector2Int.zero).collider);

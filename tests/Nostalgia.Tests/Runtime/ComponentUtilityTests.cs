@@ -8,6 +8,7 @@ namespace Nostalgia.Tests.Runtime
         [Fact]
         public void WithoutEditorProcessorComponentUtilityActsDirectlyAsInABuiltGame()
         {
+            StandInHost.PlayBuiltGame();
             StandInHost.ClearScene();
             var go = new GameObject("Host");
             var added = ComponentUtility.AddComponent<MeshFilter>(go);

@@ -11,6 +11,7 @@ namespace Nostalgia.Tests.Runtime
 
         public RuntimeFixture()
         {
+            StandInHost.PlayBuiltGame();
             StandInHost.ClearScene();
             var material = new Material(Shader.Find("Nostalgia/Sprites-Default"));
             material.mainTexture = new Texture2D(128, 192);

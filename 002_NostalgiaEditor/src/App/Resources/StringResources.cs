@@ -133,7 +133,7 @@ namespace App.Resources
         public static string StringResource245() => "MiniPopup";
         public static string StringResource246() => "EditCollider";
         public static string StringResource247() => "TileInspector.OnInspectorGUI";
-        public static string StringResource248() => "m_Script";
+        public static string StringResource248() => "_TileSet";
         public static string StringResource249() => "_Type";
         public static string StringResource250() => "_Position";
         public static string StringResource251() => "_Size";
@@ -261,6 +261,7 @@ namespace App.Resources
         public static string StringResource440() => "OL Minus";
         public static string StringResource441() => "paths";
         public static string StringResource442() => "Tiles";
+        public static string StringResource443() => "Stamps";
         public static string StringResource444() => "PreBackground";
         public static string StringResource448() => "Albedo";
         public static string StringResource449() => "Albedo (RGB) and Transparency (A)";

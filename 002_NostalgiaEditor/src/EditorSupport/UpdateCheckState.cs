@@ -1,0 +1,82 @@
+using System;
+using System.Runtime.Serialization;
+using NostalgiaEditor.UpdateCheck;
+using UnityEngine;
+using UnityEngine.Networking;
+
+namespace EditorSupport {
+	/// <summary>
+	/// アップデート確認の状態 (NostalgiaEditor.ScriptableSingleton で一つだけ)
+	/// </summary>
+	internal sealed class UpdateCheckState : ScriptableObject {
+		[SerializeField]
+		private string _resultText;
+		[SerializeField]
+		private UpdateInfo _updateInfo;
+
+		/// <summary>
+		/// サーバーに今のバージョンを問い合わせます。問い合わせ先が未設定なら何もしません
+		/// </summary>
+		/// <param name="onDone">結果が届いたとき (失敗したときも) に呼ばれます</param>
+		/// <param name="skipIfChecked">true なら、結果がすでにあるときは問い合わせません</param>
+		public void ExecAssetStoreVersionCheckRequest(Action onDone, bool skipIfChecked) {
+			if (skipIfChecked && _resultText != null) {
+				onDone?.Invoke();
+				return;
+			}
+
+			string url = NostalgiaVersion.updateCheckURL;
+			if (string.IsNullOrEmpty(url)) {
+				return;
+			}
+
+			_resultText = null;
+			_updateInfo = null;
+
+			var request = UnityWebRequest.Get(url + "?version=" + NostalgiaVersion.version);
+			request.SendWebRequest().completed += operation => {
+				if (request.result == UnityWebRequest.Result.Success) {
+					try {
+						_updateInfo = UpdateInfo.FromJson(request.downloadHandler.text);
+						_resultText = request.downloadHandler.text;
+					} catch (SerializationException) {
+						_updateInfo = null;
+					}
+				}
+				request.Dispose();
+				onDone?.Invoke();
+			};
+		}
+
+		public string GetUpdateResultText() {
+			return _resultText;
+		}
+
+		public UpdateInfo GetDataList() {
+			return _updateInfo;
+		}
+
+		public bool CanUpgrade() {
+			return _updateInfo != null && _updateInfo.Upgrade != null;
+		}
+
+		public bool IsRelease() {
+			return _updateInfo != null && _updateInfo.Release != null;
+		}
+
+		// リリースタブに出すもの (新しいリリースかパッチ) があるか
+		public bool HasPatch() {
+			return IsRelease() || (_updateInfo != null && _updateInfo.Patch != null);
+		}
+
+		// アセットストアで更新できるか
+		public bool HasUpdate() {
+			return CanUpgrade() || IsRelease();
+		}
+
+		// アセットストアに無いパッチのお知らせがあるか
+		public bool HasNotification() {
+			return _updateInfo != null && _updateInfo.Patch != null;
+		}
+	}
+}

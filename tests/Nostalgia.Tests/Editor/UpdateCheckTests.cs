@@ -1,0 +1,196 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
+using System.Threading;
+using EditorSupport;
+using NostalgiaEditor;
+using UnityEditor;
+using UnityEditorInternal;
+using UnityEngine;
+using UpdateServer;
+using Xunit;
+
+namespace Nostalgia.Tests.Editor
+{
+    // Issue 7: the update check against the replacement update server (stubs/UpdateServer), and the Update Check window.
+    public class UpdateCheckTests : IDisposable
+    {
+        const string k_URLKey = "Nostalgia.UpdateCheckURL";
+
+        // Other tests start with no check address and no check result.
+        public void Dispose()
+        {
+            EditorPrefs.SetString(k_URLKey, "");
+            UnityEngine.Object.DestroyImmediate(NostalgiaEditor.ScriptableSingleton<UpdateCheckState>.instance);
+        }
+
+        static UpdateCheckState Setup(string url)
+        {
+            EditorHost.StartEditor();
+            NostalgiaSettings.languageMode = LanguageMode.Custom;
+            NostalgiaSettings.language = SystemLanguage.English;
+            EditorPrefs.SetString(k_URLKey, url);
+            return NostalgiaEditor.ScriptableSingleton<UpdateCheckState>.instance;
+        }
+
+        // Runs frames (the answer arrives on a frame) until the condition holds.
+        static void Frames(Func<bool> until)
+        {
+            for (int i = 0; i < 500 && !until(); i++)
+            {
+                StandInHost.RunFrame();
+                Thread.Sleep(10);
+            }
+        }
+
+        static UpdateCheckState Check(string url)
+        {
+            var state = Setup(url);
+            bool done = false;
+            state.ExecAssetStoreVersionCheckRequest(() => done = true, false);
+            Frames(() => done || url == "");
+            return state;
+        }
+
+        static EditorWindow OpenMapEditTool()
+        {
+            Assert.True(EditorApplication.ExecuteMenuItem("Window/Nostalgia/MapEditTool"));
+            var tool = EditorWindow.focusedWindow;
+            tool.SendEvent(new Event { type = EventType.Repaint });
+            return tool;
+        }
+
+        // A versions file written by the test: Release entries, and one Patch of the current version (2.1.0).
+        static string VersionsFile(params string[] releases)
+        {
+            string Entry(string type, string version, string url) =>
+                $"{{\"buildType\":\"{type}\",\"version\":\"{version}\",\"baseVersion\":\"2.1.0\",\"storeURL\":\"{url}\",\"documentVersion\":\"{version}\",\"message\":{{\"English\":\"{version} notes\",\"Japanese\":\"{version} ノート\"}}}}";
+            var path = Path.GetTempFileName();
+            var entries = releases.Select(v => Entry("Release", v, "https://store/content/" + v)).Append(Entry("Patch", "2.1.0.1", "https://download/2.1.0.1"));
+            File.WriteAllText(path, "[" + string.Join(",", entries) + "]");
+            return path;
+        }
+
+        static UpdateCheckWindow OpenWindow()
+        {
+            foreach (var open in Resources.FindObjectsOfTypeAll<UpdateCheckWindow>())
+                open.Close();
+            UpdateCheckWindow.ShowWindow();
+            var window = EditorWindow.GetWindow<UpdateCheckWindow>();
+            window.SendEvent(new Event { type = EventType.Repaint });
+            return window;
+        }
+
+        static void Click(EditorWindow window, string text)
+        {
+            window.SendEvent(new Event { type = EventType.MouseDown, mousePosition = GUIHost.FindControl(text).center, button = 0 });
+            window.SendEvent(new Event { type = EventType.Repaint });
+        }
+
+        // Opening the Map Edit Tool checks; its notification opens the Update Check window on the upgrade tab.
+        [Fact]
+        public void Job1_NewerVersionShowsTheNotificationAndTheUpgradeTab()
+        {
+            using (var server = new VersionServer())
+            {
+                var state = Setup(server.url);
+                var tool = OpenMapEditTool();
+                Frames(() => state.GetUpdateResultText() != null);
+                Assert.True(state.HasUpdate());
+                Assert.Equal("3.0.0", state.GetDataList().Upgrade.Version);
+
+                Click(tool, EditorContents.notificationIcon.tooltip);
+                var window = (UpdateCheckWindow)EditorWindow.focusedWindow;
+                window.SendEvent(new Event { type = EventType.Repaint });
+                GUIHost.FindControl("Nostalgia 3.0.0 is available. You are using 2.1.0.");
+                GUIHost.FindControl("Nostalgia 3: a new major version.");
+                Click(window, EditorContents.assetStore.text);
+                Assert.Equal("content/nostalgia-3", AssetStore.openedURLs.Last());
+                Click(window, EditorContents.releaseNotes.text);
+                Assert.EndsWith("/releasenotes/3.0", Help.openedURLs.Last());
+
+                // The release tab shows the newer 2.x release, whose notes follow the editor's language.
+                Click(window, EditorContents.release.text);
+                GUIHost.FindControl("Nostalgia 2.2.0 has been released. You are using 2.1.0.");
+                NostalgiaSettings.language = SystemLanguage.Japanese;
+                Assert.Equal("Nostalgia 2.2.0: 新しいツール。", state.GetDataList().Release.Message.GetText());
+                window.Close();
+                tool.Close();
+            }
+        }
+
+        [Fact]
+        public void Job1_PatchOfCurrentVersionIsANotificationWithItsDownloadPage()
+        {
+            var path = VersionsFile("2.0.0", "2.1.0");
+            using (var server = new VersionServer(path))
+            {
+                var state = Check(server.url);
+                Assert.False(state.HasUpdate());
+                Assert.True(state.HasNotification());
+
+                var window = OpenWindow();
+                GUIHost.FindControl("Nostalgia 2.1.0.1 (Patch) has been released. You are using 2.1.0.");
+                Click(window, EditorContents.downloadPage.text);
+                Assert.Equal("https://download/2.1.0.1", Help.openedURLs.Last());
+                window.Close();
+            }
+            File.Delete(path);
+        }
+
+        [Fact]
+        public void Job2_CurrentVersionIsNewestGivesNoUpdateAndNoNotification()
+        {
+            var path = VersionsFile("1.0.0", "2.1.0");
+            File.WriteAllText(path, File.ReadAllText(path).Replace("\"Patch\"", "\"Beta\""));
+            using (var server = new VersionServer(path))
+            {
+                var state = Check(server.url);
+                Assert.NotNull(state.GetUpdateResultText());
+                Assert.False(state.HasUpdate() || state.HasNotification());
+                var window = OpenWindow();
+                GUIHost.FindControl("Nostalgia 2.1.0 is the latest version.");
+                window.Close();
+                var tool = OpenMapEditTool();
+                Assert.Throws<ArgumentException>(() => GUIHost.FindControl(EditorContents.notificationIcon.tooltip));
+                tool.Close();
+            }
+            File.Delete(path);
+        }
+
+        // Server down, an error answer, an answer that isn't the version list, then no address: no result, no update, nothing thrown.
+        [Fact]
+        public void ErrorPaths_LeaveNoUpdate()
+        {
+            var badFile = Path.GetTempFileName();
+            File.WriteAllText(badFile, "not a versions file");
+            var down = new VersionServer();
+            down.Dispose();
+            var other = new VersionServer();
+            other.Dispose();
+            var listener = new HttpListener();
+            listener.Prefixes.Add(new Uri(other.url).GetLeftPart(UriPartial.Authority) + "/");
+            listener.Start();
+            listener.BeginGetContext(r =>
+            {
+                var context = listener.EndGetContext(r);
+                var bytes = Encoding.UTF8.GetBytes("<html>not json</html>");
+                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                context.Response.Close();
+            }, null);
+            using (var badServer = new VersionServer(badFile))
+            {
+                foreach (var url in new[] { down.url, badServer.url, other.url, "" })
+                {
+                    var state = Check(url);
+                    Assert.Null(state.GetUpdateResultText());
+                    Assert.False(state.HasUpdate() || state.HasNotification() || state.HasPatch());
+                }
+            }
+            listener.Close();
+            File.Delete(badFile);
+        }
+    }
+}
