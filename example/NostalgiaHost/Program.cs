@@ -1,28 +1,140 @@
 // NostalgiaHost: a short console program that plays Unity's part for Nostalgia, and no more.
-// It plays a built game: it loads the PNG given on its command line, makes a TileSet and a Map with the
-// project's own classes, paints, runs one frame and prints the map's cells and chunk mesh figures.
+// By default it plays the editor: it starts the editor, imports the PNG given on its command line as an asset,
+// creates a TileSet from it through the project's menu item, opens the Map Edit Tool through its menu, presses
+// Create Map, picks tiles in the palette and paints and fills with scene-view mouse events.
+// With --player it plays a built game: it makes a TileSet and a Map with the project's own classes and paints.
+// Either way it then runs a frame and prints the map's cells and chunk mesh figures.
 using System;
 using System.IO;
 using Nostalgia;
+using NostalgiaEditor;
+using UnityEditor;
 using UnityEngine;
 
 static class Program
 {
     static int Main(string[] args)
     {
-        if (args.Length < 1)
+        bool player = args.Length == 2 && args[0] == "--player";
+        if (args.Length != (player ? 2 : 1))
         {
-            Console.Error.WriteLine("usage: NostalgiaHost <tiles.png>");
+            Console.Error.WriteLine("usage: NostalgiaHost [--player] <tiles.png>");
             return 2;
         }
-        var texture = new Texture2D(2, 2);
-        if (!texture.LoadImage(File.ReadAllBytes(args[0])))
+        var png = Path.GetFullPath(args[args.Length - 1]);
+        // Unity loads the package's shaders; here they are shipped beside the host.
+        Shader.AddSearchFolder(Path.Combine(AppContext.BaseDirectory, "Shaders"));
+        if (player)
         {
-            Console.Error.WriteLine("not a PNG: " + args[0]);
-            return 1;
+            var texture = new Texture2D(2, 2);
+            if (!texture.LoadImage(File.ReadAllBytes(png)))
+            {
+                Console.Error.WriteLine("not a PNG: " + png);
+                return 1;
+            }
+            PlayGame(texture);
         }
-        PlayGame(texture);
+        else
+        {
+            EditProject(png);
+        }
         return 0;
+    }
+
+    // The editor: a fresh project folder holds the PNG under Assets/ and the editor's Library/.
+    static void EditProject(string png)
+    {
+        var project = Path.Combine(Path.GetTempPath(), "NostalgiaHost-" + Environment.ProcessId);
+        Directory.CreateDirectory(Path.Combine(project, "Assets"));
+        Directory.SetCurrentDirectory(project);
+        var asset = "Assets/" + Path.GetFileName(png);
+        File.Copy(png, asset, true);
+
+        EditorHost.StartEditor();
+        NostalgiaSettings.languageMode = LanguageMode.Custom;
+        NostalgiaSettings.language = SystemLanguage.English;
+        AssetDatabase.ImportAsset(asset);
+        Selection.activeObject = AssetDatabase.LoadAssetAtPath<Texture2D>(asset);
+        EditorApplication.ExecuteMenuItem("Assets/Create/Nostalgia/TileSet from selected Texture or Material");
+        var tileSet = (TileSet)Selection.activeObject;
+
+        // The TileSet inspector's Add button, twice.
+        var inspector = UnityEditor.Editor.CreateEditor(tileSet);
+        for (int i = 0; i < 2; i++)
+        {
+            InspectorPass(inspector, new Event { type = EventType.Repaint });
+            InspectorPass(inspector, Mouse(EventType.MouseDown, GUIHost.FindControl("Add").center));
+        }
+        tileSet.GetTile(0).name = "Plain";
+        tileSet.GetTile(1).name = "Auto";
+        tileSet.GetTile(1).type = Tile.Type.DOUBLE;
+
+        EditorApplication.ExecuteMenuItem("Window/Nostalgia/MapEditTool");
+        var window = EditorWindow.focusedWindow;
+        StandInHost.RunFrame();
+        Click(window, "Create Map");
+        var map = ((MapEditToolWindow)window).activeMap;
+        map.tileSet = tileSet;   // the Map inspector's TileSet field
+
+        Click(window, "Rectangle (U)");
+        PickTile(window, 0);
+        Scene(EventType.MouseDown, 1, 1);
+        Scene(EventType.MouseDrag, 10, 6);
+        Scene(EventType.MouseUp, 10, 6);
+        Click(window, "Pencil (B)");
+        PickTile(window, 1);
+        Scene(EventType.MouseDown, 5, 1);
+        for (int y = 2; y <= 6; y++)
+            Scene(EventType.MouseDrag, 5, y);
+        Scene(EventType.MouseUp, 5, 6);
+        Click(window, "Bucket (G)");
+        Scene(EventType.MouseDown, 2, 2);
+        Scene(EventType.MouseUp, 2, 2);
+        StandInHost.RunFrame();
+        Print(map);
+        window.Close();
+        Directory.SetCurrentDirectory(Path.GetTempPath());
+        Directory.Delete(project, true);
+    }
+
+    static Event Mouse(EventType type, Vector2 position)
+    {
+        return new Event { type = type, mousePosition = position, button = 0 };
+    }
+
+    static void InspectorPass(UnityEditor.Editor editor, Event e)
+    {
+        GUIHost.BeginPass(new Rect(0, 0, 400, 2000));
+        Event.current = e;
+        try
+        {
+            editor.OnInspectorGUI();
+        }
+        catch (ExitGUIException)
+        {
+        }
+        Event.current = null;
+    }
+
+    // Draws the window, then clicks the control with that text or tooltip.
+    static void Click(EditorWindow window, string control)
+    {
+        window.SendEvent(new Event { type = EventType.Repaint });
+        window.SendEvent(Mouse(EventType.MouseDown, GUIHost.FindControl(control).center));
+    }
+
+    // The index-th 32 px cell of the tile palette, under its title bar.
+    static void PickTile(EditorWindow window, int index)
+    {
+        window.SendEvent(new Event { type = EventType.Repaint });
+        var title = GUIHost.FindControl("Tiles");
+        window.SendEvent(Mouse(EventType.MouseDown, new Vector2(title.x + 16 + 32 * index, title.yMax + 16)));
+    }
+
+    // A scene-view mouse event over the centre of map cell (x, y).
+    static void Scene(EventType type, int x, int y)
+    {
+        EditorHost.SendSceneEvent(Mouse(type, new Vector2(x * 32 + 16, -(y * 32 + 16))));
     }
 
     // The tile grid of the PNG is 16 px: a 2×3 autotile on the left, plain tiles on the right.

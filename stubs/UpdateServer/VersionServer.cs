@@ -126,6 +126,7 @@ namespace UpdateServer
                 return null;
             return new
             {
+                // The editor reads VersionInfo.buildType as the enum's number.
                 Info = new { buildType = (int)e.buildType, e.version, e.baseVersion, e.storeURL, e.documentVersion },
                 Message = e.message,
             };

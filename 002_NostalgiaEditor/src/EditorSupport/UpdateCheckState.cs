@@ -40,7 +40,7 @@ namespace EditorSupport {
 						_updateInfo = UpdateInfo.FromJson(request.downloadHandler.text);
 						_resultText = request.downloadHandler.text;
 					} catch (SerializationException) {
-						_updateInfo = null;
+						// 形の合わない答えは、結果なし (アップデートなし) のまま
 					}
 				}
 				request.Dispose();

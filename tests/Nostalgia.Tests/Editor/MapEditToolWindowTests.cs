@@ -167,11 +167,21 @@ namespace Nostalgia.Tests.Editor
 
             // A fill that runs past 0.1 s shows the progress bar; its Cancel stops the fill.
             map.Resize(128, 128, Map.HorizontalPivot.Left, Map.VerticalPivot.Bottom);
+            f.plain.AddComponent<SlowFirstCell>();
+            SlowFirstCell.pending = true;
             EditorUtility.progressBarCancelled = true;
             Drag(0, 0, 127, 127);
             EditorUtility.progressBarCancelled = false;
             Assert.InRange(map.cellCount, 10, 128 * 128 - 1);
             Assert.Null(EditorUtility.progressBarInfo);
+        }
+
+        // Makes a fill's first cell take 0.15 s, so that the window's progress check comes on any machine.
+        public class SlowFirstCell : TileComponent, ITileCallbackReceiver
+        {
+            public static bool pending;
+            public void OnAddCell(Map map, Cell cell) { if (pending) { pending = false; System.Threading.Thread.Sleep(150); } }
+            public void OnRemoveCell(Map map, Cell cell) { }
         }
 
         [Fact]

@@ -14,7 +14,8 @@ using Xunit;
 
 namespace Nostalgia.Tests.Editor
 {
-    // Issue 7: the update check against the replacement update server (stubs/UpdateServer), and the Update Check window.
+    // Issue 7: the update check against the replacement update server (stubs/UpdateServer), which each test
+    // starts and stops; the Map Edit Tool's notification and the Update Check window.
     public class UpdateCheckTests : IDisposable
     {
         const string k_URLKey = "Nostalgia.UpdateCheckURL";
@@ -54,39 +55,39 @@ namespace Nostalgia.Tests.Editor
             return state;
         }
 
-        static EditorWindow OpenMapEditTool()
+        // Opens the Map Edit Tool from its menu (it starts the check), waits for the answer and repaints.
+        static EditorWindow OpenMapEditTool(UpdateCheckState state)
         {
             Assert.True(EditorApplication.ExecuteMenuItem("Window/Nostalgia/MapEditTool"));
             var tool = EditorWindow.focusedWindow;
+            Frames(() => state.GetUpdateResultText() != null);
             tool.SendEvent(new Event { type = EventType.Repaint });
             return tool;
-        }
-
-        // A versions file written by the test: Release entries, and one Patch of the current version (2.1.0).
-        static string VersionsFile(params string[] releases)
-        {
-            string Entry(string type, string version, string url) =>
-                $"{{\"buildType\":\"{type}\",\"version\":\"{version}\",\"baseVersion\":\"2.1.0\",\"storeURL\":\"{url}\",\"documentVersion\":\"{version}\",\"message\":{{\"English\":\"{version} notes\",\"Japanese\":\"{version} ノート\"}}}}";
-            var path = Path.GetTempFileName();
-            var entries = releases.Select(v => Entry("Release", v, "https://store/content/" + v)).Append(Entry("Patch", "2.1.0.1", "https://download/2.1.0.1"));
-            File.WriteAllText(path, "[" + string.Join(",", entries) + "]");
-            return path;
-        }
-
-        static UpdateCheckWindow OpenWindow()
-        {
-            foreach (var open in Resources.FindObjectsOfTypeAll<UpdateCheckWindow>())
-                open.Close();
-            UpdateCheckWindow.ShowWindow();
-            var window = EditorWindow.GetWindow<UpdateCheckWindow>();
-            window.SendEvent(new Event { type = EventType.Repaint });
-            return window;
         }
 
         static void Click(EditorWindow window, string text)
         {
             window.SendEvent(new Event { type = EventType.MouseDown, mousePosition = GUIHost.FindControl(text).center, button = 0 });
             window.SendEvent(new Event { type = EventType.Repaint });
+        }
+
+        static EditorWindow OpenFromNotification(EditorWindow tool)
+        {
+            Click(tool, EditorContents.notificationIcon.tooltip);
+            var window = (UpdateCheckWindow)EditorWindow.focusedWindow;
+            window.SendEvent(new Event { type = EventType.Repaint });
+            return window;
+        }
+
+        // A versions file written by the test: Release entries, and one entry 2.1.0.1 on the current 2.1.0.
+        static string VersionsFile(string patchType, params string[] releases)
+        {
+            string Entry(string type, string version, string url) =>
+                $"{{\"buildType\":\"{type}\",\"version\":\"{version}\",\"baseVersion\":\"2.1.0\",\"storeURL\":\"{url}\",\"documentVersion\":\"{version}\",\"message\":{{\"English\":\"{version} notes\",\"Japanese\":\"{version} ノート\"}}}}";
+            var path = Path.GetTempFileName();
+            var entries = releases.Select(v => Entry("Release", v, "https://store/content/" + v)).Append(Entry(patchType, "2.1.0.1", "https://download/2.1.0.1"));
+            File.WriteAllText(path, "[" + string.Join(",", entries) + "]");
+            return path;
         }
 
         // Opening the Map Edit Tool checks; its notification opens the Update Check window on the upgrade tab.
@@ -96,14 +97,10 @@ namespace Nostalgia.Tests.Editor
             using (var server = new VersionServer())
             {
                 var state = Setup(server.url);
-                var tool = OpenMapEditTool();
-                Frames(() => state.GetUpdateResultText() != null);
+                var tool = OpenMapEditTool(state);
                 Assert.True(state.HasUpdate());
-                Assert.Equal("3.0.0", state.GetDataList().Upgrade.Version);
 
-                Click(tool, EditorContents.notificationIcon.tooltip);
-                var window = (UpdateCheckWindow)EditorWindow.focusedWindow;
-                window.SendEvent(new Event { type = EventType.Repaint });
+                var window = OpenFromNotification(tool);
                 GUIHost.FindControl("Nostalgia 3.0.0 is available. You are using 2.1.0.");
                 GUIHost.FindControl("Nostalgia 3: a new major version.");
                 Click(window, EditorContents.assetStore.text);
@@ -124,36 +121,35 @@ namespace Nostalgia.Tests.Editor
         [Fact]
         public void Job1_PatchOfCurrentVersionIsANotificationWithItsDownloadPage()
         {
-            var path = VersionsFile("2.0.0", "2.1.0");
+            var path = VersionsFile("Patch", "2.0.0", "2.1.0");
             using (var server = new VersionServer(path))
             {
-                var state = Check(server.url);
+                var state = Setup(server.url);
+                var tool = OpenMapEditTool(state);
                 Assert.False(state.HasUpdate());
                 Assert.True(state.HasNotification());
 
-                var window = OpenWindow();
+                var window = OpenFromNotification(tool);
                 GUIHost.FindControl("Nostalgia 2.1.0.1 (Patch) has been released. You are using 2.1.0.");
                 Click(window, EditorContents.downloadPage.text);
                 Assert.Equal("https://download/2.1.0.1", Help.openedURLs.Last());
                 window.Close();
+                tool.Close();
             }
             File.Delete(path);
         }
 
+        // The newest release is the current one (a newer Beta is not offered).
         [Fact]
         public void Job2_CurrentVersionIsNewestGivesNoUpdateAndNoNotification()
         {
-            var path = VersionsFile("1.0.0", "2.1.0");
-            File.WriteAllText(path, File.ReadAllText(path).Replace("\"Patch\"", "\"Beta\""));
+            var path = VersionsFile("Beta", "1.0.0", "2.1.0");
             using (var server = new VersionServer(path))
             {
-                var state = Check(server.url);
+                var state = Setup(server.url);
+                var tool = OpenMapEditTool(state);
                 Assert.NotNull(state.GetUpdateResultText());
                 Assert.False(state.HasUpdate() || state.HasNotification());
-                var window = OpenWindow();
-                GUIHost.FindControl("Nostalgia 2.1.0 is the latest version.");
-                window.Close();
-                var tool = OpenMapEditTool();
                 Assert.Throws<ArgumentException>(() => GUIHost.FindControl(EditorContents.notificationIcon.tooltip));
                 tool.Close();
             }

@@ -6,7 +6,7 @@ namespace NostalgiaEditor.UpdateCheck {
 	/// </summary>
 	internal static class NostalgiaVersion {
 		// アップデート確認の問い合わせ先 (EditorPrefs)。未設定なら確認しません
-		internal const string k_UpdateCheckURLKey = "Nostalgia.UpdateCheckURL";
+		const string k_UpdateCheckURLKey = "Nostalgia.UpdateCheckURL";
 		const string k_StoreURL = "https://assetstore.unity.com/packages/content/nostalgia";
 
 		public static string version {
