@@ -12,12 +12,12 @@ namespace NostalgiaEditor
 
 		public static bool IsCopiedComponent()
 		{
-			return UnityEditorInternal.ComponentUtility.copiedComponent is TileComponent;
+			return UnityEditorBridge.ComponentUtilityBridge.copiedComponent is TileComponent;
 		}
 
 		public static void PasteComponentAsNew(Tile tile)
 		{
-			var copied = UnityEditorInternal.ComponentUtility.copiedComponent as TileComponent;
+			var copied = UnityEditorBridge.ComponentUtilityBridge.copiedComponent as TileComponent;
 			if (copied == null || tile == null)
 			{
 				return;

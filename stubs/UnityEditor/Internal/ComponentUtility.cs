@@ -9,7 +9,7 @@ namespace UnityEditorInternal
     public static class ComponentUtility
     {
         // The copy the buffer holds; null before anything is copied.
-        public static Object copiedComponent { get; private set; }
+        internal static Object copiedComponent { get; private set; }
 
         // Keeps a copy of the component's serialized values.
         public static bool CopyComponent(ScriptableObject component)

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace NostalgiaEditor.UnityEditorBridge {
+    public static class ComponentUtilityBridge {
+        public static Object copiedComponent {
+            get { return UnityEditorInternal.ComponentUtility.copiedComponent; }
+        }
+    }
+}
