@@ -18,12 +18,9 @@ namespace UnityEditor
             get { return Time.realtimeSinceStartup; }
         }
 
-        // Stand-in-only: true from QueuePlayerLoopUpdate until the host has run a frame.
-        public static bool playerLoopUpdateQueued { get; private set; }
-
+        // The host steps the player loop itself (StandInHost.RunFrame), so there is nothing to queue.
         public static void QueuePlayerLoopUpdate()
         {
-            playerLoopUpdateQueued = true;
         }
 
         // Drawing is not rebuilt: the stand-in has no hierarchy window to paint again.
@@ -33,7 +30,6 @@ namespace UnityEditor
 
         internal static void OnFrameEnded()
         {
-            playerLoopUpdateQueued = false;
             EditorWindow.SendToOpenWindows("Update");
             var calls = delayCall;
             delayCall = null;

@@ -13,11 +13,6 @@ namespace UnityEditor
             return s_Values.TryGetValue(key, out var value) && value is float f ? f : defaultValue;
         }
 
-        public static void SetFloat(string key, float value)
-        {
-            s_Values[key] = value;
-        }
-
         public static string GetString(string key, string defaultValue)
         {
             return s_Values.TryGetValue(key, out var value) && value is string s ? s : defaultValue;

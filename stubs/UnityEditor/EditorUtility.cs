@@ -11,14 +11,10 @@ namespace UnityEditor
     {
         Hidden = 0,
         Wireframe = 1,
-        Highlight = 2,
     }
 
     public static class EditorUtility
     {
-        static readonly HashSet<Object> s_Dirty = new HashSet<Object>(ReferenceEqualityComparer.Instance);
-        static readonly Dictionary<Renderer, EditorSelectedRenderState> s_RenderStates = new Dictionary<Renderer, EditorSelectedRenderState>(ReferenceEqualityComparer.Instance);
-
         // Stand-in-only: what DisplayDialog answers (the host presets it); true picks "ok".
         public static bool dialogResult = true;
 
@@ -31,16 +27,9 @@ namespace UnityEditor
         // Stand-in-only: the progress bar on screen, null when none.
         public static string progressBarInfo { get; private set; }
 
-        public static float progressBarValue { get; private set; }
-
+        // Nothing to save later: the stand-in keeps assets in memory.
         public static void SetDirty(Object target)
         {
-            s_Dirty.Add(target);
-        }
-
-        public static bool IsDirty(Object target)
-        {
-            return s_Dirty.Contains(target);
         }
 
         // An object is persistent when it is (part of) an asset.
@@ -74,7 +63,6 @@ namespace UnityEditor
         public static void DisplayProgressBar(string title, string info, float progress)
         {
             progressBarInfo = info;
-            progressBarValue = progress;
         }
 
         public static bool DisplayCancelableProgressBar(string title, string info, float progress)
@@ -86,18 +74,11 @@ namespace UnityEditor
         public static void ClearProgressBar()
         {
             progressBarInfo = null;
-            progressBarValue = 0f;
         }
 
+        // Drawing is not rebuilt: how the scene view draws a selected renderer does not matter here.
         public static void SetSelectedRenderState(Renderer renderer, EditorSelectedRenderState renderState)
         {
-            s_RenderStates[renderer] = renderState;
-        }
-
-        // Stand-in-only: how the scene view shows the renderer when selected (Highlight until set).
-        public static EditorSelectedRenderState GetSelectedRenderState(Renderer renderer)
-        {
-            return s_RenderStates.TryGetValue(renderer, out var state) ? state : EditorSelectedRenderState.Highlight;
         }
     }
 
@@ -173,11 +154,7 @@ namespace UnityEditor
 
     public enum DragAndDropVisualMode
     {
-        None = 0,
         Copy = 1,
-        Link = 2,
-        Move = 16,
-        Rejected = 32,
     }
 
     // What is being dragged. The host sets objectReferences, then sends DragUpdated/DragPerform events.
@@ -187,13 +164,9 @@ namespace UnityEditor
 
         public static DragAndDropVisualMode visualMode { get; set; }
 
-        // Stand-in-only: whether a drop target accepted the drag.
-        public static bool accepted { get; private set; }
-
         // Ends the drag: the objects were dropped.
         public static void AcceptDrag()
         {
-            accepted = true;
             objectReferences = new Object[0];
         }
     }

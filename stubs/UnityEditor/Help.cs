@@ -44,7 +44,7 @@ namespace UnityEditor
     // The language the editor's own UI is shown in.
     internal static class LocalizationDatabase
     {
-        internal static SystemLanguage currentEditorLanguage { get; set; } = SystemLanguage.English;
+        internal static SystemLanguage currentEditorLanguage { get; } = SystemLanguage.English;
     }
 
     // The Tags and Layers settings; the stand-in records which list it was opened on.
@@ -53,8 +53,6 @@ namespace UnityEditor
         internal enum InitialExpansionState
         {
             None = 0,
-            Tags = 1,
-            Layers = 2,
             SortingLayers = 3,
         }
 

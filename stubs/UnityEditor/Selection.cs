@@ -55,7 +55,6 @@ namespace UnityEditor
 
     public enum HierarchyType
     {
-        Assets = 1,
         GameObjects = 2,
     }
 

@@ -18,7 +18,6 @@ namespace UnityEditor
         struct Operation
         {
             public int group;
-            public string name;
             public Object target;
         }
 
@@ -75,7 +74,7 @@ namespace UnityEditor
         {
             if (string.IsNullOrEmpty(GroupName(s_CurrentGroup)))
                 s_GroupNames[s_CurrentGroup] = name;
-            s_Operations.Add(new Operation { group = s_CurrentGroup, name = name, target = target });
+            s_Operations.Add(new Operation { group = s_CurrentGroup, target = target });
         }
 
         public static void RecordObject(Object objectToUndo, string name)
@@ -110,11 +109,6 @@ namespace UnityEditor
             var component = gameObject.AddComponent(type);
             RegisterCreatedObjectUndo(component, "Add Component");
             return component;
-        }
-
-        public static T AddComponent<T>(GameObject gameObject) where T : Component
-        {
-            return (T)AddComponent(gameObject, typeof(T));
         }
 
         public static void DestroyObjectImmediate(Object objectToUndo)

@@ -40,7 +40,7 @@ namespace Nostalgia
 
 		public float progress
 		{
-			get { return cellCount == 0 ? 1.0f : (float)_ProcessedCount / cellCount; }
+			get { return (float)_ProcessedCount / cellCount; }
 		}
 
 		protected abstract int cellCount { get; }
@@ -56,8 +56,6 @@ namespace Nostalgia
 
 		public IEnumerator Process()
 		{
-			ComponentUtility.IncrementCurrentGroup();
-			int group = ComponentUtility.GetCurrentGroup();
 			ComponentUtility.SetCurrentGroupName(_UndoName);
 
 			_Discontinuable = true;
@@ -71,9 +69,6 @@ namespace Nostalgia
 			_Discontinuable = false;
 
 			OnCompleted();
-
-			ComponentUtility.CollapseUndoOperations(group);
-			ComponentUtility.SetDirty(map);
 		}
 
 		public void Discontinue()

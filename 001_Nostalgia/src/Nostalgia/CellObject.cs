@@ -16,11 +16,6 @@ namespace Nostalgia
 		[SerializeField]
 		private Vector2Int _Position;
 
-		public Map map
-		{
-			get { return _Map; }
-		}
-
 		/// <summary>
 		/// セルの位置。変更するとセルの中心に移動する。
 		/// </summary>
@@ -43,8 +38,6 @@ namespace Nostalgia
 
 			var transform = go.transform;
 			transform.SetParent(map.transform, false);
-			transform.localRotation = Quaternion.identity;
-			transform.localScale = Vector3.one;
 
 			var cellObject = go.GetComponent<CellObject>();
 			cellObject._Map = map;

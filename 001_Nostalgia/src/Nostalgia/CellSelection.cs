@@ -11,11 +11,6 @@ namespace Nostalgia
 		private readonly List<Segment> _Segments = new List<Segment>();
 		private readonly HashSet<Vector2Int> _Points = new HashSet<Vector2Int>();
 
-		public int cellCount
-		{
-			get { return _Points.Count; }
-		}
-
 		public bool Contains(Vector2Int pos)
 		{
 			return _Points.Contains(pos);

@@ -18,9 +18,6 @@ namespace Nostalgia
 		/// </summary>
 		public void FillToSearch(Vector2Int start, CellSelection selection)
 		{
-			if (!map.IsInside(start))
-				return;
-
 			var target = map.GetTile(start);
 
 			_Stack.Push(start);

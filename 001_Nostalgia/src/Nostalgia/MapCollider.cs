@@ -94,9 +94,6 @@ namespace Nostalgia
 
 		internal void AddCell(Cell cell)
 		{
-			if (Contains(cell))
-				return;
-
 			_Cells.Add(cell.position);
 			dirty = true;
 			ComponentUtility.SetDirty(this);

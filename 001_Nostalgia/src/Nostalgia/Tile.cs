@@ -125,7 +125,6 @@ namespace Nostalgia
 		public Color color
 		{
 			get { return _Color; }
-			set { Change(ref _Color, value); }
 		}
 
 		/// <summary>
@@ -134,13 +133,11 @@ namespace Nostalgia
 		public int animation
 		{
 			get { return _Animation; }
-			set { Change(ref _Animation, value); }
 		}
 
 		public float animationFrameRate
 		{
 			get { return _AnimationFrameRate; }
-			set { Change(ref _AnimationFrameRate, value); }
 		}
 
 		/// <summary>
@@ -149,7 +146,6 @@ namespace Nostalgia
 		public float uvShiftInside
 		{
 			get { return _UVShiftInside; }
-			set { Change(ref _UVShiftInside, value); }
 		}
 
 		public CombinationSideFlags combinationSideFlags

@@ -24,22 +24,17 @@ namespace EditorSupport
             }
         }
 
-        private static string GetFilePath()
+        private static string filePath
         {
-            var location = typeof(T).GetCustomAttribute<CacheLocationAttribute>();
-            return location != null ? location.ResolvedPath : null;
+            get { return typeof(T).GetCustomAttribute<CacheLocationAttribute>().ResolvedPath; }
         }
 
         private static void Load()
         {
-            var path = GetFilePath();
-            if (!string.IsNullOrEmpty(path))
+            var objects = InternalEditorUtility.LoadSerializedFileAndForget(filePath);
+            if (objects.Length > 0)
             {
-                var objects = InternalEditorUtility.LoadSerializedFileAndForget(path);
-                if (objects.Length > 0)
-                {
-                    s_Instance = objects[0] as T;
-                }
+                s_Instance = objects[0] as T;
             }
 
             if (s_Instance == null)
@@ -51,18 +46,8 @@ namespace EditorSupport
 
         public static void Save()
         {
-            var path = GetFilePath();
-            if (string.IsNullOrEmpty(path))
-            {
-                return;
-            }
-
-            var directory = Path.GetDirectoryName(path);
-            if (!string.IsNullOrEmpty(directory))
-            {
-                Directory.CreateDirectory(directory);
-            }
-
+            var path = filePath;
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
             InternalEditorUtility.SaveToSerializedFileAndForget(new Object[] { instance }, path, true);
         }
     }

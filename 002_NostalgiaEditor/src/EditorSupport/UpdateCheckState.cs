@@ -15,25 +15,20 @@ namespace EditorSupport {
 		private UpdateInfo _updateInfo;
 
 		/// <summary>
-		/// サーバーに今のバージョンを問い合わせます。問い合わせ先が未設定なら何もしません
+		/// サーバーに今のバージョンを問い合わせます
 		/// </summary>
 		/// <param name="onDone">結果が届いたとき (失敗したときも) に呼ばれます</param>
 		/// <param name="skipIfChecked">true なら、結果がすでにあるときは問い合わせません</param>
 		public void ExecAssetStoreVersionCheckRequest(Action onDone, bool skipIfChecked) {
 			if (skipIfChecked && _resultText != null) {
-				onDone?.Invoke();
-				return;
-			}
-
-			string url = NostalgiaVersion.updateCheckURL;
-			if (string.IsNullOrEmpty(url)) {
+				onDone();
 				return;
 			}
 
 			_resultText = null;
 			_updateInfo = null;
 
-			var request = UnityWebRequest.Get(url + "?version=" + NostalgiaVersion.version);
+			var request = UnityWebRequest.Get(NostalgiaVersion.updateCheckURL + "?version=" + NostalgiaVersion.version);
 			request.SendWebRequest().completed += operation => {
 				if (request.result == UnityWebRequest.Result.Success) {
 					try {
@@ -44,7 +39,7 @@ namespace EditorSupport {
 					}
 				}
 				request.Dispose();
-				onDone?.Invoke();
+				onDone();
 			};
 		}
 

@@ -20,7 +20,7 @@ namespace NostalgiaEditor
 
 		public static bool IsOpen(TileColliderBase collider)
 		{
-			return _instance != null && collider != null && _instance._collider == collider;
+			return _instance != null && _instance._collider == collider;
 		}
 
 		public static void Open(Rect rect, TileColliderBase collider)
@@ -61,28 +61,6 @@ namespace NostalgiaEditor
 			}
 		}
 
-		/// <summary>
-		/// タイルの1セル分を背景に描く
-		/// </summary>
-		private void DrawTile(Rect area)
-		{
-			var tile = _collider.tile;
-			var material = tile != null && tile.tileSet != null ? tile.tileSet.material : null;
-			var texture = material != null ? material.mainTexture : null;
-			if (texture == null)
-			{
-				return;
-			}
-
-			float size = tile.size;
-			var texCoords = new Rect(
-				tile.position.x / texture.width,
-				1f - (tile.position.y + size) / texture.height,
-				size / texture.width,
-				size / texture.height);
-			GUI.DrawTextureWithTexCoords(area, texture, texCoords);
-		}
-
 		private void OnGUI()
 		{
 			if (_collider == null || _editor == null)
@@ -95,7 +73,7 @@ namespace NostalgiaEditor
 			{
 				// セルの中心を原点、1セルを1単位(上向き)として編集
 				var area = new Rect(MARGIN, MARGIN, position.width - MARGIN * 2, position.height - MARGIN * 2);
-				DrawTile(area);
+				EditorTools.DrawTile(area, _collider.tile);
 
 				var matrix = Handles.matrix;
 				Handles.matrix = Matrix4x4.TRS(area.center, Quaternion.identity, new Vector3(area.width, -area.height, 1f));
@@ -103,7 +81,7 @@ namespace NostalgiaEditor
 				Handles.matrix = matrix;
 
 				// タイルを使っているマップのコライダーを作り直す
-				if (dirty && _collider.tile != null)
+				if (dirty)
 				{
 					_collider.tile.ChangedCollider();
 				}

@@ -18,12 +18,11 @@ namespace NostalgiaEditor
 
     public static class ScriptInfoUtility
     {
-        private static readonly ScriptInfo s_Empty = new ScriptInfo();
         private static readonly Dictionary<Type, ScriptInfo> s_ScriptInfos = new Dictionary<Type, ScriptInfo>();
 
         public static ScriptInfo GetScriptInfo(Object obj)
         {
-            return obj != null ? GetScriptInfo(obj.GetType()) : s_Empty;
+            return GetScriptInfo(obj.GetType());
         }
 
         public static ScriptInfo GetScriptInfo(Type type)

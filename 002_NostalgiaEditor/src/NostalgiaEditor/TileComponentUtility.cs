@@ -17,11 +17,7 @@ namespace NostalgiaEditor
 
 		public static void PasteComponentAsNew(Tile tile)
 		{
-			var copied = UnityEditorBridge.ComponentUtilityBridge.copiedComponent as TileComponent;
-			if (copied == null || tile == null)
-			{
-				return;
-			}
+			var copied = UnityEditorBridge.ComponentUtilityBridge.copiedComponent;
 
 			using (new ComponentUtility.InEditorScope())
 			{

@@ -50,12 +50,6 @@ namespace NostalgiaEditor
 
 		private void OnGUI()
 		{
-			if (_tile == null)
-			{
-				Close();
-				return;
-			}
-
 			NostalgiaEditorCache.tileComponentSearch = EditorTools.DropdownSearchField(NostalgiaEditorCache.tileComponentSearch);
 			var search = NostalgiaEditorCache.tileComponentSearch;
 

@@ -19,14 +19,12 @@ namespace UnityEditor
     [Flags]
     public enum RemoveAssetOptions
     {
-        MoveAssetToTrash = 0,
         DeleteAssets = 2,
     }
 
     public enum AssetDeleteResult
     {
         DidNotDelete = 0,
-        FailedDelete = 1,
         DidDelete = 2,
     }
 
@@ -196,11 +194,6 @@ namespace UnityEditor
         public static AssetImporter GetAtPath(string path)
         {
             return AssetDatabase.GetImporter(path);
-        }
-
-        public void SaveAndReimport()
-        {
-            AssetDatabase.ImportAsset(assetPath);
         }
     }
 }

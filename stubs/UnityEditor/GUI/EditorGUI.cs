@@ -9,7 +9,7 @@ namespace UnityEditor
 {
     public sealed class EditorGUI
     {
-        const float kIndentPerLevel = 15;
+        const float kIndent = 15;
 
         static readonly Stack<bool> s_ChangedStack = new Stack<bool>();
         static readonly Stack<bool> s_EnabledStack = new Stack<bool>();
@@ -87,7 +87,7 @@ namespace UnityEditor
 
         internal static Rect IndentedRect(Rect source)
         {
-            float indent = indentLevel * kIndentPerLevel;
+            float indent = indentLevel * kIndent;
             return new Rect(source.x + indent, source.y, source.width - indent, source.height);
         }
 
@@ -112,7 +112,7 @@ namespace UnityEditor
             if (label == null || (label.text == "" && label.image == null))
                 return totalPosition;
             Rect indented = IndentedRect(totalPosition);
-            float width = EditorGUIUtility.labelWidth - indentLevel * kIndentPerLevel;
+            float width = EditorGUIUtility.labelWidth - indentLevel * kIndent;
             GUIHost.Record(new Rect(indented.x, indented.y, width, indented.height), label);
             return new Rect(indented.x + width, totalPosition.y, totalPosition.xMax - indented.x - width, totalPosition.height);
         }

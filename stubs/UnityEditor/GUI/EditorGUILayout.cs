@@ -139,7 +139,7 @@ namespace UnityEditor
                 return false;
             }
             Rect line = FieldLine(label ?? Content(property.displayName), options);
-            if (property.propertyType == SerializedPropertyType.Boolean)
+            if (property.valueType == typeof(bool))
             {
                 if (GUI.Clicked(line))
                     property.boolValue = !property.boolValue;

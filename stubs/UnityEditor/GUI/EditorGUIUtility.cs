@@ -6,7 +6,7 @@ using Object = UnityEngine.Object;
 
 namespace UnityEditor
 {
-    public enum MouseCursor { Arrow, ResizeHorizontal }
+    public enum MouseCursor { ResizeHorizontal }
 
     public sealed class EditorGUIUtility
     {
@@ -15,10 +15,10 @@ namespace UnityEditor
         static Texture2D s_WhiteTexture;
         static readonly Dictionary<string, Texture2D> s_Icons = new Dictionary<string, Texture2D>();
 
-        // 0 means the default: a share of the view's width.
+        // 0 means the default: a third of the view's width, at least 120.
         public static float labelWidth
         {
-            get { return s_LabelWidth > 0 ? s_LabelWidth : Mathf.Max(GUIHost.position.width * 0.45f - 40, 120); }
+            get { return s_LabelWidth > 0 ? s_LabelWidth : Mathf.Max(GUIHost.position.width / 3, 120); }
             set { s_LabelWidth = value; }
         }
 

@@ -3,7 +3,7 @@ using UnityEngine;
 
 namespace UnityEditor
 {
-    public enum MessageType { None, Info, Warning, Error }
+    public enum MessageType { Info, Warning, Error }
 
     // The editor's styles are styles of the one skin (GUI.skin), by name.
     public sealed class EditorStyles

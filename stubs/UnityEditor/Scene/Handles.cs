@@ -14,7 +14,7 @@ namespace UnityEditor
 
         public static Matrix4x4 inverseMatrix { get { return matrix.inverse; } }
 
-        public static CompareFunction zTest { get; set; } = CompareFunction.Always;
+        public static CompareFunction zTest { get; } = CompareFunction.Always;
 
         // The colour of a handle being dragged.
         public static Color selectedColor { get { return Color.yellow; } }
@@ -53,11 +53,6 @@ namespace UnityEditor
             return new Ray(new Vector3(position.x / k_PixelsPerUnit, -position.y / k_PixelsPerUnit, k_CameraZ), Vector3.forward);
         }
 
-        public static Vector2 WorldToGUIPoint(Vector3 world)
-        {
-            return new Vector2(world.x * k_PixelsPerUnit, -world.y * k_PixelsPerUnit);
-        }
-
         // Drawing is not rebuilt: there is no line material to set up.
         internal static void ApplyWireMaterial()
         {
@@ -72,12 +67,7 @@ namespace UnityEditor
     public enum Tool
     {
         None = -1,
-        View = 0,
         Move = 1,
-        Rotate = 2,
-        Scale = 3,
-        Rect = 5,
-        Transform = 6,
     }
 
     // The scene view's transform tool; the editor starts with Move.

@@ -6,31 +6,20 @@ using UnityEngine;
 
 namespace UnityEditor.ShortcutManagement
 {
-    [Flags]
-    public enum ShortcutModifiers
-    {
-        None = 0,
-        Alt = 1,
-        Action = 2,
-        Shift = 4,
-    }
-
     // A [Shortcut] static method runs on its key while its context type is registered and active
-    // (a method without a context runs on its key at any time).
+    // (a method without a context runs on its key at any time). The project binds no modifier keys.
     [AttributeUsage(AttributeTargets.Method)]
     public class ShortcutAttribute : Attribute
     {
         internal readonly string m_Id;
         internal readonly Type m_Context;
         internal readonly KeyCode m_KeyCode;
-        internal readonly ShortcutModifiers m_Modifiers;
 
-        public ShortcutAttribute(string id, Type context = null, KeyCode defaultKeyCode = KeyCode.None, ShortcutModifiers defaultShortcutModifiers = ShortcutModifiers.None)
+        public ShortcutAttribute(string id, Type context = null, KeyCode defaultKeyCode = KeyCode.None)
         {
             m_Id = id;
             m_Context = context;
             m_KeyCode = defaultKeyCode;
-            m_Modifiers = defaultShortcutModifiers;
         }
     }
 
@@ -89,40 +78,23 @@ namespace UnityEditor.ShortcutManagement
                         yield return new KeyValuePair<ShortcutAttribute, MethodInfo>(attribute, method);
         }
 
-        // The key of the shortcut as a menu shows it ("Shift+B"); empty when it has no key.
+        // The key of the shortcut as a menu shows it ("B"); empty when it has no key.
         internal string GetKeyCombinationFor(string shortcutId)
         {
             foreach (var shortcut in Shortcuts())
-            {
-                var attribute = shortcut.Key;
-                if (attribute.m_Id != shortcutId || attribute.m_KeyCode == KeyCode.None)
-                    continue;
-                var text = "";
-                if ((attribute.m_Modifiers & ShortcutModifiers.Action) != 0)
-                    text += "Ctrl+";
-                if ((attribute.m_Modifiers & ShortcutModifiers.Alt) != 0)
-                    text += "Alt+";
-                if ((attribute.m_Modifiers & ShortcutModifiers.Shift) != 0)
-                    text += "Shift+";
-                return text + attribute.m_KeyCode;
-            }
+                if (shortcut.Key.m_Id == shortcutId && shortcut.Key.m_KeyCode != KeyCode.None)
+                    return shortcut.Key.m_KeyCode.ToString();
             return "";
         }
 
+        // A key pressed with a modifier held matches none of the shortcuts, which bind the plain key.
         internal bool Trigger(KeyCode keyCode, EventModifiers modifiers)
         {
-            var pressed = ShortcutModifiers.None;
-            if ((modifiers & (EventModifiers.Control | EventModifiers.Command)) != 0)
-                pressed |= ShortcutModifiers.Action;
-            if ((modifiers & EventModifiers.Alt) != 0)
-                pressed |= ShortcutModifiers.Alt;
-            if ((modifiers & EventModifiers.Shift) != 0)
-                pressed |= ShortcutModifiers.Shift;
             bool ran = false;
             foreach (var shortcut in Shortcuts())
             {
                 var attribute = shortcut.Key;
-                if (attribute.m_KeyCode != keyCode || attribute.m_KeyCode == KeyCode.None || attribute.m_Modifiers != pressed)
+                if (attribute.m_KeyCode != keyCode || attribute.m_KeyCode == KeyCode.None || modifiers != EventModifiers.None)
                     continue;
                 if (attribute.m_Context != null && !contextManager.HasActiveContext(attribute.m_Context))
                     continue;

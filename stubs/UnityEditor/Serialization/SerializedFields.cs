@@ -19,7 +19,7 @@ namespace UnityEditor
 
         static readonly Dictionary<Type, List<FieldInfo>> s_Cache = new Dictionary<Type, List<FieldInfo>>();
 
-        static bool IsEngineType(Type type)
+        internal static bool IsEngineType(Type type)
         {
             return type.Assembly == typeof(Object).Assembly || type.Assembly == typeof(SerializedFields).Assembly;
         }

@@ -30,10 +30,6 @@ namespace UnityEditor
 
         public Object targetObject { get { return m_Targets.Length > 0 ? m_Targets[0] : null; } }
 
-        public Object[] targetObjects { get { return m_Targets; } }
-
-        public bool hasModifiedProperties { get { return m_Modified; } }
-
         public void Update()
         {
             m_Values.Clear();

@@ -117,13 +117,10 @@ namespace UnityEditor
             OnPreviewGUI(r, background);
         }
 
-        // Drawing is not rebuilt: the request is noted for the inspector's next pass.
+        // Drawing is not rebuilt: the host's next event makes the inspector's next pass.
         public void Repaint()
         {
-            m_RepaintRequested = true;
         }
-
-        internal bool m_RepaintRequested;
     }
 
     public abstract class PropertyDrawer

@@ -7,7 +7,7 @@ using Object = UnityEngine.Object;
 
 namespace UnityEditor
 {
-    // A window is open from Show (or ShowUtility, ShowPopup, ShowAsDropDown) until Close.
+    // A window is open from Show (or ShowPopup, ShowAsDropDown) until Close.
     // CreateInstance calls OnEnable; Close calls OnDisable and OnDestroy.
     // The host drives it with SendEvent, which runs one GUI pass of OnGUI with that event.
     public class EditorWindow : ScriptableObject
@@ -19,7 +19,6 @@ namespace UnityEditor
         GUIContent m_TitleContent;
         VisualElement m_RootVisualElement;
         Rect m_Position = new Rect(0f, 0f, 400f, 600f);
-        internal bool m_RepaintRequested;
 
         public GUIContent titleContent
         {
@@ -55,10 +54,6 @@ namespace UnityEditor
         {
             get { return s_Focused != null ? s_Focused : null; }
         }
-
-        public bool hasFocus { get { return focusedWindow == this; } }
-
-        internal bool isOpen { get { return s_Open.Contains(this); } }
 
         internal static EditorWindow[] openWindows
         {
@@ -102,11 +97,6 @@ namespace UnityEditor
         }
 
         public void Show()
-        {
-            Open();
-        }
-
-        public void ShowUtility()
         {
             Open();
         }
@@ -160,10 +150,9 @@ namespace UnityEditor
             s_Focused = this;
         }
 
-        // Drawing is not rebuilt: the request is noted, and the next event the host sends makes the pass.
+        // Drawing is not rebuilt: the next event the host sends makes the pass.
         public void Repaint()
         {
-            m_RepaintRequested = true;
         }
 
         // Runs one GUI pass of OnGUI with the event as Event.current, inside this window's view.
@@ -181,8 +170,6 @@ namespace UnityEditor
             try
             {
                 GUIHost.BeginPass(position);
-                if (e.type == EventType.Repaint)
-                    m_RepaintRequested = false;
                 SendMessageMethod(this, "OnGUI");
             }
             catch (ExitGUIException)

@@ -14,7 +14,6 @@ namespace UnityEditor
         struct Item
         {
             public GUIContent content;
-            public bool on;
             public bool enabled;
             public MenuFunction func;
             public MenuFunction2 func2;
@@ -28,12 +27,12 @@ namespace UnityEditor
 
         public void AddItem(GUIContent content, bool on, MenuFunction func)
         {
-            m_Items.Add(new Item { content = content, on = on, enabled = true, func = func });
+            m_Items.Add(new Item { content = content, enabled = true, func = func });
         }
 
         public void AddItem(GUIContent content, bool on, MenuFunction2 func, object userData)
         {
-            m_Items.Add(new Item { content = content, on = on, enabled = true, func2 = func, userData = userData });
+            m_Items.Add(new Item { content = content, enabled = true, func2 = func, userData = userData });
         }
 
         public void AddSeparator(string path)

@@ -251,14 +251,14 @@ namespace UnityEditor
             return FindProperty(propertyName, properties, true);
         }
 
-        // A mandatory property that is missing throws, as Unity's does.
+        // A mandatory property that is missing throws.
         protected static MaterialProperty FindProperty(string propertyName, MaterialProperty[] properties, bool propertyIsMandatory)
         {
             foreach (var property in properties)
                 if (property != null && property.name == propertyName)
                     return property;
             if (propertyIsMandatory)
-                throw new ArgumentException("Could not find MaterialProperty: '" + propertyName + "', Num properties: " + properties.Length);
+                throw new ArgumentException("The shader has no property " + propertyName);
             return null;
         }
     }

@@ -34,19 +34,6 @@ namespace UnityEngine
                 shader.SetDefaults(this);
         }
 
-        public Material(Material source)
-        {
-            shader = source.shader;
-            name = source.name;
-            m_Floats = new Dictionary<int, float>(source.m_Floats);
-            m_Colors = new Dictionary<int, Color>(source.m_Colors);
-            m_Textures = new Dictionary<int, Texture>(source.m_Textures);
-            m_Tags = new Dictionary<string, string>(source.m_Tags);
-            m_Keywords = new HashSet<string>(source.m_Keywords);
-            m_RenderQueue = source.m_RenderQueue;
-            globalIlluminationFlags = source.globalIlluminationFlags;
-        }
-
         public Shader shader { get; set; }
 
         public Texture mainTexture

@@ -12,11 +12,8 @@ namespace UnityEngine
         private readonly List<Color> m_Colors = new List<Color>();
         private readonly List<Vector4>[] m_UVs = { new List<Vector4>(), new List<Vector4>(), new List<Vector4>(), new List<Vector4>() };
         private readonly List<int> m_Triangles = new List<int>();
-        private Bounds m_Bounds;
-        private bool m_Dynamic;
 
         public int vertexCount { get { return m_Vertices.Count; } }
-        public Bounds bounds { get { return m_Bounds; } }
 
         public Vector3[] vertices { get { return m_Vertices.ToArray(); } }
         public int[] triangles { get { return m_Triangles.ToArray(); } }
@@ -32,7 +29,8 @@ namespace UnityEngine
             }
         }
 
-        public void MarkDynamic() { m_Dynamic = true; }
+        // An upload hint for the GPU, which the stand-in does not have.
+        public void MarkDynamic() { }
 
         public void Clear()
         {
@@ -42,7 +40,6 @@ namespace UnityEngine
             m_Colors.Clear();
             foreach (var uvs in m_UVs) uvs.Clear();
             m_Triangles.Clear();
-            m_Bounds = default(Bounds);
         }
 
         private static void Copy<T>(List<T> from, List<T> to)
@@ -93,16 +90,7 @@ namespace UnityEngine
             foreach (var n in sums) m_Normals.Add(n.normalized);
         }
 
-        public void RecalculateBounds()
-        {
-            if (m_Vertices.Count == 0)
-            {
-                m_Bounds = default(Bounds);
-                return;
-            }
-            var b = new Bounds(m_Vertices[0], Vector3.zero);
-            foreach (var v in m_Vertices) b.Encapsulate(v);
-            m_Bounds = b;
-        }
+        // Bounds serve culling when drawing, which the stand-in does not do.
+        public void RecalculateBounds() { }
     }
 }

@@ -5,7 +5,6 @@ namespace UnityEngine
     {
         Point = 0,
         Bilinear = 1,
-        Trilinear = 2,
     }
 
     public abstract class Texture : Object

@@ -29,7 +29,7 @@ namespace UnityEngine
         public override int width { get { return m_Width; } }
         public override int height { get { return m_Height; } }
 
-        public bool alphaIsTransparency { get; set; }
+        public bool alphaIsTransparency { get; }
 
         private void Resize(int width, int height)
         {

@@ -15,9 +15,10 @@ namespace UnityEngine
 
     public static class Application
     {
-        // Only the editor start (UnityEditor) turns these on; a built game runs with both false.
+        // Only the editor start (UnityEditor) turns it on; a built game runs with it false.
         public static bool isEditor { get; internal set; }
 
+        // The editor stand-in never enters play mode; a built game plays (StandInHost.PlayBuiltGame).
         public static bool isPlaying { get; internal set; }
 
         // The language of the process's UI culture.

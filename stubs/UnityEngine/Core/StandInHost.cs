@@ -43,10 +43,12 @@ namespace UnityEngine
             return results;
         }
 
-        // Leaves the editor, if it was started, and plays as a built game: Application.isEditor is false from here on.
+        // Leaves the editor, if it was started, and plays as a built game: from here on Application.isEditor
+        // is false and Application.isPlaying true.
         public static void PlayBuiltGame()
         {
             Application.isEditor = false;
+            Application.isPlaying = true;
         }
 
         // Destroys every GameObject of the scene.

@@ -3,20 +3,20 @@ using System;
 
 namespace UnityEngine
 {
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+    public enum TextAnchor { UpperCenter, MiddleCenter, MiddleRight, LowerRight }
 
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+    public enum FontStyle { Normal, Bold }
 
-    public enum ScaleMode { StretchToFill, ScaleAndCrop, ScaleToFit }
+    public enum ScaleMode { ScaleToFit }
 
     public enum FocusType { Passive }
 
     [Flags]
-    public enum EventModifiers { None = 0, Shift = 1, Control = 2, Alt = 4, Command = 8 }
+    public enum EventModifiers { None = 0, Shift = 1, Control = 2, Command = 8 }
 
     public enum EventType
     {
-        MouseDown, MouseUp, MouseMove, MouseDrag, KeyDown, Repaint, Layout,
+        MouseDown, MouseUp, MouseMove, MouseDrag, KeyDown, Repaint,
         DragUpdated, DragPerform, Ignore, Used, ValidateCommand, ExecuteCommand
     }
 

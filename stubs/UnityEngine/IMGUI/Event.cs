@@ -17,9 +17,7 @@ namespace UnityEngine
         public EventType type;
         public int button;
         public int clickCount;
-        public Vector2 delta;
         public KeyCode keyCode;
-        public char character;
         public string commandName = "";
         public EventModifiers modifiers;
 
@@ -31,9 +29,7 @@ namespace UnityEngine
             m_MousePosition = other.m_MousePosition;
             button = other.button;
             clickCount = other.clickCount;
-            delta = other.delta;
             keyCode = other.keyCode;
-            character = other.character;
             commandName = other.commandName;
             modifiers = other.modifiers;
         }
@@ -47,8 +43,7 @@ namespace UnityEngine
 
         public bool shift { get { return Has(EventModifiers.Shift); } set { Set(EventModifiers.Shift, value); } }
         public bool control { get { return Has(EventModifiers.Control); } set { Set(EventModifiers.Control, value); } }
-        public bool alt { get { return Has(EventModifiers.Alt); } set { Set(EventModifiers.Alt, value); } }
-        public bool command { get { return Has(EventModifiers.Command); } set { Set(EventModifiers.Command, value); } }
+        public bool command { get { return Has(EventModifiers.Command); } }
 
         bool Has(EventModifiers m) { return (modifiers & m) != 0; }
         void Set(EventModifiers m, bool on) { modifiers = on ? modifiers | m : modifiers & ~m; }
@@ -74,7 +69,5 @@ namespace UnityEngine
             }
             return type;
         }
-
-        public override string ToString() { return "Event:" + type + " " + m_MousePosition; }
     }
 }

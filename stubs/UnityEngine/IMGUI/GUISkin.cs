@@ -29,7 +29,7 @@ namespace UnityEngine
             GUIStyle style = FindStyle(styleName);
             if (style != null)
                 return style;
-            Debug.LogError("Unable to find style '" + styleName + "' in skin '" + name + "'");
+            Debug.LogError("The skin '" + name + "' has no style '" + styleName + "'");
             return new GUIStyle();
         }
 

@@ -61,7 +61,7 @@ namespace UnityEngine
 
         int size { get { return fontSize > 0 ? fontSize : 12; } }
         float lineHeight { get { return Mathf.Round(size * 1.3f); } }
-        float charWidth { get { return size * (fontStyle == FontStyle.Bold || fontStyle == FontStyle.BoldAndItalic ? 0.65f : 0.6f); } }
+        float charWidth { get { return size * (fontStyle == FontStyle.Bold ? 0.65f : 0.6f); } }
 
         public Vector2 CalcSize(GUIContent content)
         {
@@ -100,6 +100,5 @@ namespace UnityEngine
         public void Draw(Rect position, GUIContent content, int controlID) { GUIHost.Record(position, content); }
         public void Draw(Rect position, GUIContent content, int controlID, bool on) { GUIHost.Record(position, content); }
 
-        public override string ToString() { return "GUIStyle '" + name + "'"; }
     }
 }

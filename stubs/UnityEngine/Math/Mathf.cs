@@ -33,9 +33,11 @@ namespace UnityEngine
 
         public static float Clamp01(float value) { return Clamp(value, 0f, 1f); }
 
+        // Equal up to float rounding: a millionth of the larger size apart, or a few of the smallest floats near zero.
         public static bool Approximately(float a, float b)
         {
-            return Math.Abs(b - a) < Math.Max(1E-06f * Math.Max(Math.Abs(a), Math.Abs(b)), Epsilon * 8f);
+            float size = Math.Max(Math.Abs(a), Math.Abs(b));
+            return Math.Abs(a - b) <= Math.Max(size / 1000000f, 8f * Epsilon);
         }
     }
 }

@@ -15,18 +15,14 @@ namespace UnityEngine
 
         public static Vector2Int operator +(Vector2Int a, Vector2Int b) { return new Vector2Int(a.x + b.x, a.y + b.y); }
         public static Vector2Int operator -(Vector2Int a, Vector2Int b) { return new Vector2Int(a.x - b.x, a.y - b.y); }
-        public static Vector2Int operator -(Vector2Int a) { return new Vector2Int(-a.x, -a.y); }
-        public static Vector2Int operator *(Vector2Int a, int d) { return new Vector2Int(a.x * d, a.y * d); }
         public static Vector2Int operator /(Vector2Int a, int d) { return new Vector2Int(a.x / d, a.y / d); }
 
         public static bool operator ==(Vector2Int a, Vector2Int b) { return a.x == b.x && a.y == b.y; }
         public static bool operator !=(Vector2Int a, Vector2Int b) { return !(a == b); }
 
-        public static implicit operator Vector2(Vector2Int v) { return new Vector2(v.x, v.y); }
-
         public bool Equals(Vector2Int other) { return x == other.x && y == other.y; }
         public override bool Equals(object other) { return other is Vector2Int v && Equals(v); }
-        public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2); }
+        public override int GetHashCode() { return unchecked(x * 31 + y); }
         public override string ToString() { return string.Format("({0}, {1})", x, y); }
     }
 }

@@ -23,12 +23,9 @@ namespace UnityEngine
             set { m_GameObject.name = value; }
         }
 
-        public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
         public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
         public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
         public void GetComponents<T>(List<T> results) { m_GameObject.GetComponents(results); }
-        public Component[] GetComponents(Type type) { return m_GameObject.GetComponents(type); }
-        public void GetComponents(Type type, List<Component> results) { m_GameObject.GetComponents(type, results); }
 
         internal override void OnDestroyObject()
         {

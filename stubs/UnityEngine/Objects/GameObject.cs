@@ -32,8 +32,6 @@ namespace UnityEngine
 
         public Transform transform { get { return m_Transform; } }
 
-        public GameObject gameObject { get { return this; } }
-
         public int layer
         {
             get { return m_Layer; }
@@ -108,14 +106,6 @@ namespace UnityEngine
             return rectTransform;
         }
 
-        public Component GetComponent(Type type)
-        {
-            foreach (var component in m_Components)
-                if (type.IsInstanceOfType(component) && !component.isDestroyed)
-                    return component;
-            return null;
-        }
-
         public T GetComponent<T>()
         {
             foreach (var component in m_Components)
@@ -136,21 +126,6 @@ namespace UnityEngine
         {
             var results = new List<T>();
             GetComponents(results);
-            return results.ToArray();
-        }
-
-        public void GetComponents(Type type, List<Component> results)
-        {
-            results.Clear();
-            foreach (var component in m_Components)
-                if (type.IsInstanceOfType(component) && !component.isDestroyed)
-                    results.Add(component);
-        }
-
-        public Component[] GetComponents(Type type)
-        {
-            var results = new List<Component>();
-            GetComponents(type, results);
             return results.ToArray();
         }
 

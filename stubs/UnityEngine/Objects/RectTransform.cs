@@ -20,7 +20,6 @@ namespace UnityEngine
         }
 
         public Vector2 anchorMin { get { return m_AnchorMin; } set { var a = anchoredPosition; m_AnchorMin = value; anchoredPosition = a; } }
-        public Vector2 anchorMax { get { return m_AnchorMax; } set { var a = anchoredPosition; m_AnchorMax = value; anchoredPosition = a; } }
         public Vector2 sizeDelta { get { return m_SizeDelta; } set { var a = anchoredPosition; m_SizeDelta = value; anchoredPosition = a; } }
         public Vector2 pivot { get { return m_Pivot; } set { var a = anchoredPosition; m_Pivot = value; anchoredPosition = a; } }
 
@@ -60,14 +59,11 @@ namespace UnityEngine
             }
         }
 
+        // The rect gets the size along the axis; sizeDelta is the part the anchors' share of the parent leaves.
         public void SetSizeWithCurrentAnchors(Axis axis, float size)
         {
-            int i = (int)axis;
-            var delta = m_SizeDelta;
-            float parentSize = i == 0 ? parentRect.width : parentRect.height;
-            float anchorSpan = i == 0 ? m_AnchorMax.x - m_AnchorMin.x : m_AnchorMax.y - m_AnchorMin.y;
-            delta[i] = size - parentSize * anchorSpan;
-            sizeDelta = delta;
+            var share = Vector2.Scale(m_AnchorMax - m_AnchorMin, parentRect.size);
+            sizeDelta = axis == Axis.Horizontal ? new Vector2(size - share.x, m_SizeDelta.y) : new Vector2(m_SizeDelta.x, size - share.y);
         }
     }
 }

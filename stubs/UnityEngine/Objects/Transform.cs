@@ -1,10 +1,9 @@
 // Stand-in for Unity (UnityEngine), written from this project's calls. Not Unity's code.
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         private Vector3 m_LocalPosition = Vector3.zero;
         private Quaternion m_LocalRotation = Quaternion.identity;
@@ -54,20 +53,11 @@ namespace UnityEngine
         public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
         public Vector3 InverseTransformPoint(Vector3 position) { return worldToLocalMatrix.MultiplyPoint3x4(position); }
 
-        public Transform parent
-        {
-            get { return m_Parent; }
-            set { SetParent(value, true); }
-        }
+        public Transform parent { get { return m_Parent; } }
 
         public int childCount { get { return m_Children.Count; } }
 
         public Transform GetChild(int index) { return m_Children[index]; }
-
-        public void SetParent(Transform parent)
-        {
-            SetParent(parent, true);
-        }
 
         public void SetParent(Transform parent, bool worldPositionStays)
         {
@@ -118,11 +108,6 @@ namespace UnityEngine
             }
             old.m_Parent = null;
             old.m_Children.Clear();
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return new List<Transform>(m_Children).GetEnumerator();
         }
     }
 }

@@ -66,11 +66,11 @@ namespace UnityEngine
 
     public class BoxCollider2D : Collider2D
     {
-        public Vector2 size { get; set; } = Vector2.one;
+        public Vector2 size { get; } = Vector2.one;
     }
 
     public class CircleCollider2D : Collider2D
     {
-        public float radius { get; set; } = 0.5f;
+        public float radius { get; } = 0.5f;
     }
 }

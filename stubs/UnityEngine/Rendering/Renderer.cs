@@ -4,7 +4,6 @@ namespace UnityEngine
     public class Renderer : Component
     {
         private bool m_Enabled = true;
-        private MaterialPropertyBlock m_PropertyBlock;
 
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
 
@@ -14,10 +13,9 @@ namespace UnityEngine
 
         public Material sharedMaterial { get; set; }
 
-        // Keeps a copy of the block, as the engine copies its values.
+        // Drawing is not rebuilt: only drawing reads the block's values.
         public void SetPropertyBlock(MaterialPropertyBlock properties)
         {
-            m_PropertyBlock = properties == null ? null : new MaterialPropertyBlock(properties);
         }
     }
 

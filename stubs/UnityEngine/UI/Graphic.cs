@@ -14,7 +14,6 @@ namespace UnityEngine.UI
 
         [SerializeField] private Material m_Material;
         [SerializeField] private Color m_Color = Color.white;
-        [SerializeField] private bool m_RaycastTarget = true;
 
         public virtual Material material
         {
@@ -62,11 +61,7 @@ namespace UnityEngine.UI
             }
         }
 
-        public virtual bool raycastTarget
-        {
-            get { return m_RaycastTarget; }
-            set { m_RaycastTarget = value; }
-        }
+        public virtual bool raycastTarget { get; set; } = true;
 
         public CanvasRenderer canvasRenderer { get { return GetComponent<CanvasRenderer>(); } }
 

@@ -9,7 +9,7 @@ namespace UnityEngine.UIElements
         internal readonly List<VisualElement> children = new List<VisualElement>();
         internal readonly List<string> classes = new List<string>();
 
-        public string name { get; set; }
+        public string name { get; }
 
         public Rect layout { get; internal set; }
 
@@ -24,12 +24,6 @@ namespace UnityEngine.UIElements
 
     public class ScrollView : VisualElement
     {
-        public ScrollView()
-        {
-            contentViewport = new VisualElement();
-            children.Add(contentViewport);
-        }
-
         public VisualElement contentViewport { get; }
     }
 

@@ -32,7 +32,7 @@ namespace Nostalgia.Tests.Editor
             var window = EditorWindow.focusedWindow;
             GUIHost.FindControl("Grid Size");
 
-            // The page's language popup sets NostalgiaSettings.language in Custom mode.
+            // What the page's language popup sets in Custom mode (the stand-in's popup returns the index it is given).
             int rebuilt = 0;
             Action onRebuild = () => rebuilt++;
             Localization.onRebuild += onRebuild;

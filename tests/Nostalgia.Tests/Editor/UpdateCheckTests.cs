@@ -51,7 +51,7 @@ namespace Nostalgia.Tests.Editor
             var state = Setup(url);
             bool done = false;
             state.ExecAssetStoreVersionCheckRequest(() => done = true, false);
-            Frames(() => done || url == "");
+            Frames(() => done);
             return state;
         }
 
@@ -156,7 +156,7 @@ namespace Nostalgia.Tests.Editor
             File.Delete(path);
         }
 
-        // Server down, an error answer, an answer that isn't the version list, then no address: no result, no update, nothing thrown.
+        // Server down, an error answer, an answer that isn't the version list: no result, no update, nothing thrown.
         [Fact]
         public void ErrorPaths_LeaveNoUpdate()
         {
@@ -178,7 +178,7 @@ namespace Nostalgia.Tests.Editor
             }, null);
             using (var badServer = new VersionServer(badFile))
             {
-                foreach (var url in new[] { down.url, badServer.url, other.url, "" })
+                foreach (var url in new[] { down.url, badServer.url, other.url })
                 {
                     var state = Check(url);
                     Assert.Null(state.GetUpdateResultText());

@@ -128,6 +128,7 @@ namespace Nostalgia.Tests.Runtime
 
             Run(map.BucketTileAsync(new Vector2Int(12, 3), f.strip, 0, true, false));
             Assert.Equal(7 * 16, Count(map, f.strip));
+            Assert.Equal(2, map.GetCell(new Vector2Int(9, 3)).GetPartsIndex(0, 0));
             Assert.Equal(16, Count(map, f.plain));
 
             Assert.True(map.BucketTile(new Vector2Int(0, 0), f.plain, 0, false, false));

@@ -18,6 +18,13 @@ namespace Nostalgia.Tests.Runtime
             return id;
         }
 
+        static List<Vector2Int> Points(CellSelection selection)
+        {
+            var points = new List<Vector2Int>();
+            selection.GetPoints(points);
+            return points;
+        }
+
         [Fact]
         public void PartsPackFourQuartersIndependentlyAndIndexToPosFindsThemInEachLayout()
         {
@@ -103,16 +110,16 @@ namespace Nostalgia.Tests.Runtime
 
             var empty = new CellSelection();
             filler.FillToSearch(Vector2Int.zero, empty);
-            Assert.Equal(13, empty.cellCount);
+            Assert.Equal(13, Points(empty).Count);
             Assert.All(empty.EnumerateSegments(), s => Assert.True(s.xMin >= 0 && s.xMax < 4 && s.y >= 0 && s.y < 4));
             Assert.False(empty.Contains(new Vector2Int(2, 0)));
 
             var wall = new CellSelection();
             filler.FillToSearch(new Vector2Int(2, 1), wall);
-            Assert.Equal(3, wall.cellCount);
+            Assert.Equal(3, Points(wall).Count);
             var outside = new CellSelection();
             filler.FillToSearch(new Vector2Int(4, 0), outside);
-            Assert.Equal(0, outside.cellCount);
+            Assert.Empty(Points(outside));
 
             var one = new CellSelection();
             one.AddSegment(0, 0, 0);
