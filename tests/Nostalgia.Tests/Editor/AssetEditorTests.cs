@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Runtime.CompilerServices;
 using Nostalgia.Tests.Runtime;
 using NostalgiaEditor;
 using UnityEditor;
@@ -23,15 +22,9 @@ namespace Nostalgia.Tests.Editor
     {
         static readonly Event k_Repaint = new Event { type = EventType.Repaint };
 
-        static string Repo([CallerFilePath] string file = "")
-        {
-            return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(file), "..", "..", ".."));
-        }
-
         static RuntimeFixture Start()
         {
             EditorHost.StartEditor();
-            Shader.AddSearchFolder(Path.Combine(Repo(), "001_Nostalgia", "Shaders"));
             GUIUtility.hotControl = 0;
             return new RuntimeFixture();
         }

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 using BigGustave;
 using NostalgiaEditor;
 using NostalgiaEditor.UnityEditorBridge;
@@ -21,13 +20,11 @@ namespace Nostalgia.Tests.Editor
             [SortingLayerField] public int layer;
         }
 
-        static string Here([CallerFilePath] string path = "") => path;
-
         public SortingAndMaterialTests()
         {
             StandInHost.ClearScene();
             EditorHost.StartEditor();
-            Shader.AddSearchFolder(Path.Combine(Path.GetDirectoryName(Here()), "..", "..", "..", "001_Nostalgia", "Shaders"));
+            Shader.AddSearchFolder(Path.Combine(Runtime.RuntimeFixture.Repo(), "001_Nostalgia", "Shaders"));
             Selection.activeObject = null;
         }
 

@@ -1,3 +1,5 @@
+using System.IO;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 
 namespace Nostalgia.Tests.Runtime
@@ -9,11 +11,18 @@ namespace Nostalgia.Tests.Runtime
         public readonly TileSet tileSet;
         public readonly Tile plain, auto, strip;
 
+        // The repository's root folder, from this file's place in it.
+        public static string Repo([CallerFilePath] string file = "")
+        {
+            return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(file), "..", "..", ".."));
+        }
+
         public RuntimeFixture()
         {
             StandInHost.PlayBuiltGame();
             StandInHost.ClearScene();
-            var material = new Material(Shader.Find("Nostalgia/Sprites-Default"));
+            Shader.AddSearchFolder(Path.Combine(Repo(), "001_Nostalgia", "Shaders"));
+            var material = new Material(Shader.Find("Nostalgia/Tiles"));
             material.mainTexture = new Texture2D(128, 192);
             material.color = Color.white;
             tileSet = ScriptableObject.CreateInstance<TileSet>();
