@@ -140,6 +140,7 @@ static class Program
     // The tile grid of the PNG is 16 px: a 2×3 autotile on the left, plain tiles on the right.
     static void PlayGame(Texture2D texture)
     {
+        StandInHost.PlayBuiltGame();
         var material = new Material(Shader.Find("Nostalgia/Tiles"));
         material.mainTexture = texture;
         var tileSet = ScriptableObject.CreateInstance<TileSet>();

@@ -2063,6 +2063,7 @@ namespace Nostalgia {
         public void AllClear() {
             using(var profile = new ProfilerScope(StringTable.GetString59())) {
                 RegisterRecord(StringTable.GetString60());
+                NotifyAllCellsRemoved();
                 ClearMapCache();
                 ClearFastColliders();
 

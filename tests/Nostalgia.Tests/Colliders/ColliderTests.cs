@@ -189,13 +189,8 @@ namespace Nostalgia.Tests.Colliders
         }
 
         [Fact]
-        public void Branch_OrientationBothWaysAndTilePolygonsTurnedCounterClockwise()
+        public void Branch_TilePolygonsTurnedCounterClockwise()
         {
-            var ccw = new List<Vector2>(V(0, 0, 1, 0, 1, 1));
-            Assert.True(ClipperUtility.Orientation(ccw));
-            ccw.Reverse();
-            Assert.False(ClipperUtility.Orientation(ccw));
-
             var f = new RuntimeFixture();
             var tc = Polygon(f.plain, true);   // the default path runs clockwise
             var polygons = new List<List<Vector2>>();

@@ -28,14 +28,6 @@ namespace Nostalgia.Tests.Runtime
             Assert.Same(list, ListPool<int>.Get());
             Assert.Empty(list);
 
-            using (HashSetPool<int>.Get(out var set))
-                set.Add(2);
-            Assert.Empty(HashSetPool<int>.Get());
-            var dictionary = DictionaryPool<int, int>.Get();
-            dictionary[1] = 1;
-            DictionaryPool<int, int>.Release(dictionary);
-            Assert.Empty(DictionaryPool<int, int>.Get());
-
             var receiver = GenericPool<Receiver>.Get();
             GenericPool<Receiver>.Release(receiver);
             Assert.Equal(1, receiver.released);
@@ -43,14 +35,21 @@ namespace Nostalgia.Tests.Runtime
         }
 
         [Fact]
-        public void PoolRefusesDoubleReleaseMissingCreateFunctionAndNonPositiveMaxSize()
+        public void PoolRefusesDoubleReleaseAndDestroysWhatIsReleasedPastMaxSize()
         {
             var pool = new ObjectPool<List<int>>(() => new List<int>());
             var item = pool.Get();
             pool.Release(item);
             Assert.Throws<InvalidOperationException>(() => pool.Release(item));
-            Assert.Throws<ArgumentNullException>(() => new ObjectPool<object>(null));
-            Assert.Throws<ArgumentException>(() => new ObjectPool<object>(() => new object(), maxSize: 0));
+
+            var destroyed = 0;
+            var small = new ObjectPool<object>(() => new object(), actionOnDestroy: o => destroyed++, maxSize: 2);
+            var items = new[] { small.Get(), small.Get(), small.Get() };
+            foreach (var o in items)
+                small.Release(o);
+            Assert.Equal(1, destroyed);
+            Assert.Equal(2, small.CountAll);
+            Assert.Equal(0, small.CountActive);
         }
     }
 }

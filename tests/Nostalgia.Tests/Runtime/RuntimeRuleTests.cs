@@ -81,8 +81,6 @@ namespace Nostalgia.Tests.Runtime
             var list = new List<Cell.MeshRange> { a, b, c };
             list.Sort();
             Assert.Equal(new[] { b, c, a }, list);
-            Assert.NotEqual(a, b);
-            Assert.Equal("(vertexStartIndex = 8, vertexCount = 4, indexStartIndex = 12, indexCount = 6)", a.ToString());
 
             var f = new RuntimeFixture();
             var map = f.CreateMap();

@@ -82,8 +82,10 @@ namespace Nostalgia.Tests.Runtime
             Put(map, 5, 5, f.plain);
             map.RemoveTile(new Vector2Int(5, 5), true);
             Put(map, 6, 6, f.plain);
+            map.AllClear();
+            Put(map, 7, 7, f.plain);
             Object.DestroyImmediate(map.gameObject);
-            Assert.Equal(new[] { "add (3, 4)", "remove (3, 4)", "add (5, 5)", "remove (5, 5)", "add (6, 6)", "remove (6, 6)" }, receiver.calls);
+            Assert.Equal(new[] { "add (3, 4)", "remove (3, 4)", "add (5, 5)", "remove (5, 5)", "add (6, 6)", "remove (6, 6)", "add (7, 7)", "remove (7, 7)" }, receiver.calls);
         }
 
         [Fact]

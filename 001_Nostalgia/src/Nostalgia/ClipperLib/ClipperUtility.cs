@@ -16,17 +16,17 @@ namespace Nostalgia.ClipperLib
 			return Clipper.IsPositive(ToPath64(polygon));
 		}
 
-		public static Point64 ToPoint64(Vector2 point)
+		private static Point64 ToPoint64(Vector2 point)
 		{
 			return new Point64(point.x * k_Scale, point.y * k_Scale);
 		}
 
-		public static Vector2 ToVector2(Point64 point)
+		private static Vector2 ToVector2(Point64 point)
 		{
 			return new Vector2((float)(point.X / k_Scale), (float)(point.Y / k_Scale));
 		}
 
-		public static Path64 ToPath64(List<Vector2> polygon)
+		private static Path64 ToPath64(List<Vector2> polygon)
 		{
 			var path = new Path64(polygon.Count);
 			for (int i = 0; i < polygon.Count; i++)

@@ -83,6 +83,7 @@ namespace Nostalgia.Pool
                 return;
             }
 
+            CountAll--;
             m_ActionOnDestroy?.Invoke(element);
         }
 
