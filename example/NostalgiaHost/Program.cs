@@ -1,7 +1,9 @@
 // NostalgiaHost: a short console program that plays Unity's part for Nostalgia, and no more.
 // By default it plays the editor: it starts the editor, imports the PNG given on its command line as an asset,
-// creates a TileSet from it through the project's menu item, opens the Map Edit Tool through its menu, presses
-// Create Map, picks tiles in the palette and paints and fills with scene-view mouse events.
+// creates a TileSet from it through the project's menu item, adds two tiles in the TileSet inspector and makes
+// the second an autotile in its Type field, opens the Map Edit Tool through its menu, presses Create Map, sets
+// the map's Tile Set in the Map inspector, picks tiles in the palette and paints and fills with scene-view
+// mouse events.
 // With --player it plays a built game: it makes a TileSet and a Map with the project's own classes and paints.
 // Either way it then runs a frame and prints the map's cells and chunk mesh figures.
 using System;
@@ -67,14 +69,17 @@ static class Program
         }
         tileSet.GetTile(0).name = "Plain";
         tileSet.GetTile(1).name = "Auto";
-        tileSet.GetTile(1).type = Tile.Type.DOUBLE;
+        // The added tile's details, under the list: its Type field.
+        GUIHost.Enter("Type", Tile.Type.DOUBLE);
+        InspectorPass(inspector, new Event { type = EventType.Repaint });
 
         EditorApplication.ExecuteMenuItem("Window/Nostalgia/MapEditTool");
         var window = EditorWindow.focusedWindow;
         StandInHost.RunFrame();
         Click(window, "Create Map");
         var map = ((MapEditToolWindow)window).activeMap;
-        map.tileSet = tileSet;   // the Map inspector's TileSet field
+        GUIHost.Enter("Tile Set", tileSet);
+        InspectorPass(UnityEditor.Editor.CreateEditor(map), new Event { type = EventType.Repaint });
 
         Click(window, "Rectangle (U)");
         PickTile(window, 0);

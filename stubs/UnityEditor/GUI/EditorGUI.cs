@@ -1,5 +1,6 @@
 // Stand-in for Unity (UnityEditor), written from this project's calls. Not Unity's code.
-// Toggles flip on a click; fields return the value they were given (no typing is simulated).
+// Toggles flip on a click; fields return the value they were given, or the one the host entered
+// for them (GUIHost.Enter).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -101,9 +102,11 @@ namespace UnityEditor
             return GUI.Clicked(position) ? !value : value;
         }
 
+        // Shows the object's name and type, "None (Map)" when it is empty, and goes by that text.
         public static Object ObjectField(Rect position, Object obj, Type objType, bool allowSceneObjects)
         {
-            return obj;
+            GUIHost.Record(position, (obj != null ? obj.name : "None") + " (" + objType.Name + ")");
+            return GUIHost.TakeEntered(position, out object input) ? (Object)input : obj;
         }
 
         // The label takes labelWidth at the left; the rest of the rect is returned for the control.

@@ -1,6 +1,7 @@
 // Stand-in for Unity (UnityEditor), written from this project's calls. Not Unity's code.
 // Each field takes one line across the group: label at the left, then the field.
-// Toggles flip on a click; fields return the value they were given (no typing is simulated).
+// Toggles flip on a click; fields return the value they were given, or the one the host entered
+// for them (GUIHost.Enter).
 using System;
 using UnityEngine;
 using Object = UnityEngine.Object;
@@ -19,6 +20,22 @@ namespace UnityEditor
             Rect line = GUILayoutUtility.Place(new Vector2(labelWidth + kFieldWidth, EditorGUIUtility.singleLineHeight), true, options);
             GUIHost.Record(EditorGUI.IndentedRect(line), label);
             return line;
+        }
+
+        // A field's line; a value the host entered for it, converted, replaces the value it was given.
+        static T Field<T>(GUIContent label, T value, GUILayoutOption[] options, Func<object, T> entered)
+        {
+            Rect line = FieldLine(label, options);
+            return GUIHost.TakeEntered(line, out object input) ? entered(input) : value;
+        }
+
+        // The index of the item whose text the host entered.
+        static int Item(string[] items, object text)
+        {
+            int index = Array.IndexOf(items, (string)text);
+            if (index < 0)
+                throw new ArgumentException("No item '" + text + "' in: " + string.Join(" | ", items));
+            return index;
         }
 
         static GUIContent Content(string text)
@@ -112,7 +129,8 @@ namespace UnityEditor
             GUILayoutUtility.Place(label, style, options);
         }
 
-        // A Boolean property is a toggle; a property with children is a foldout; other kinds keep their value.
+        // A value the host entered lands in the property; otherwise a Boolean property is a toggle, a property
+        // with children is a foldout, and other kinds keep their value.
         // Returns whether the property is expanded with children that it did not draw.
         public static bool PropertyField(SerializedProperty property, params GUILayoutOption[] options)
         {
@@ -139,7 +157,11 @@ namespace UnityEditor
                 return false;
             }
             Rect line = FieldLine(label ?? Content(property.displayName), options);
-            if (property.valueType == typeof(bool))
+            if (GUIHost.TakeEntered(line, out object input))
+            {
+                property.SetValue(property.Convert(input));
+            }
+            else if (property.valueType == typeof(bool))
             {
                 if (GUI.Clicked(line))
                     property.boolValue = !property.boolValue;
@@ -168,8 +190,7 @@ namespace UnityEditor
 
         public static int IntField(int value, params GUILayoutOption[] options)
         {
-            FieldLine(null, options);
-            return value;
+            return Field(null, value, options, Convert.ToInt32);
         }
 
         public static int IntField(string label, int value, params GUILayoutOption[] options)
@@ -179,20 +200,17 @@ namespace UnityEditor
 
         public static int IntField(GUIContent label, int value, params GUILayoutOption[] options)
         {
-            FieldLine(label, options);
-            return value;
+            return Field(label, value, options, Convert.ToInt32);
         }
 
         public static float FloatField(string label, float value, params GUILayoutOption[] options)
         {
-            FieldLine(Content(label), options);
-            return value;
+            return Field(Content(label), value, options, Convert.ToSingle);
         }
 
         public static Color ColorField(GUIContent label, Color value, params GUILayoutOption[] options)
         {
-            FieldLine(label, options);
-            return value;
+            return Field(label, value, options, v => (Color)v);
         }
 
         public static float Slider(string label, float value, float leftValue, float rightValue, params GUILayoutOption[] options)
@@ -200,40 +218,36 @@ namespace UnityEditor
             return Slider(Content(label), value, leftValue, rightValue, options);
         }
 
+        // A slider keeps an entered value inside its range.
         public static float Slider(GUIContent label, float value, float leftValue, float rightValue, params GUILayoutOption[] options)
         {
-            FieldLine(label, options);
-            return value;
+            return Field(label, value, options, v => Mathf.Clamp(Convert.ToSingle(v), leftValue, rightValue));
         }
 
         public static int IntSlider(GUIContent label, int value, int leftValue, int rightValue, params GUILayoutOption[] options)
         {
-            FieldLine(label, options);
-            return value;
+            return Field(label, value, options, v => Mathf.Clamp(Convert.ToInt32(v), leftValue, rightValue));
         }
 
         public static int Popup(string label, int selectedIndex, string[] displayedOptions, params GUILayoutOption[] options)
         {
-            FieldLine(Content(label), options);
-            return selectedIndex;
+            return Field(Content(label), selectedIndex, options, v => Item(displayedOptions, v));
         }
 
         public static int Popup(GUIContent label, int selectedIndex, GUIContent[] displayedOptions, GUIStyle style, params GUILayoutOption[] options)
         {
-            FieldLine(label, options);
-            return selectedIndex;
+            return Field(label, selectedIndex, options, v => Item(Array.ConvertAll(displayedOptions, c => c.text), v));
         }
 
+        // Picking an item flips its bit.
         public static int MaskField(string label, int mask, string[] displayedOptions, params GUILayoutOption[] options)
         {
-            FieldLine(Content(label), options);
-            return mask;
+            return Field(Content(label), mask, options, v => mask ^ 1 << Item(displayedOptions, v));
         }
 
         public static Object ObjectField(string label, Object obj, Type objType, bool allowSceneObjects, params GUILayoutOption[] options)
         {
-            FieldLine(Content(label), options);
-            return obj;
+            return Field(Content(label), obj, options, v => (Object)v);
         }
 
         // The title bar of an inspector, under the object's type name; a click folds or unfolds it.

@@ -124,7 +124,7 @@ namespace UnityEditor
             return node;
         }
 
-        object Convert(object value)
+        internal object Convert(object value)
         {
             var type = valueType;
             if (type.IsEnum)

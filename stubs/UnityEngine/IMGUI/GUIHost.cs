@@ -15,6 +15,7 @@ namespace UnityEngine
         }
 
         static readonly List<Control> s_Controls = new List<Control>();
+        static readonly Dictionary<string, object> s_Entered = new Dictionary<string, object>();
         static Rect s_Position;
 
         internal static event Action passBegun;
@@ -47,6 +48,32 @@ namespace UnityEngine
             foreach (Control c in s_Controls)
                 names.Add(string.IsNullOrEmpty(c.text) ? c.tooltip : c.text);
             throw new ArgumentException("No control '" + textOrTooltip + "' in the last GUI pass; it drew: " + string.Join(" | ", names));
+        }
+
+        // Enters a value in the control whose label text or tooltip equals textOrTooltip, as a user's edit
+        // does: the next time that control is drawn it returns the value instead of the one it was given,
+        // and sets GUI.changed; the value is then spent. A popup takes the item's text, an enum field the
+        // enum value, an object field the object. A field without a label goes by the label drawn before
+        // it on its line; an object field without one goes by what it shows, as "None (Map)".
+        public static void Enter(string textOrTooltip, object value)
+        {
+            s_Entered[textOrTooltip] = value;
+        }
+
+        // Takes the value entered for the field at rect: the one under the last control recorded, when
+        // that control (the field's label) stands on the field's line.
+        internal static bool TakeEntered(Rect rect, out object value)
+        {
+            value = null;
+            if (s_Controls.Count == 0)
+                return false;
+            Control c = s_Controls[s_Controls.Count - 1];
+            if (c.rect.y != rect.y + GUIClip.offset.y)
+                return false;
+            if (!(c.text != null && s_Entered.Remove(c.text, out value)) && !(c.tooltip != null && s_Entered.Remove(c.tooltip, out value)))
+                return false;
+            GUI.changed = true;
+            return true;
         }
 
         internal static void Record(Rect rect, GUIContent content)

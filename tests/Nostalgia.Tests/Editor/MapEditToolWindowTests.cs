@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
 using Nostalgia.Tests.Runtime;
 using NostalgiaEditor;
 using UnityEditor;
@@ -98,6 +97,10 @@ namespace Nostalgia.Tests.Editor
             Assert.True(other.disableGizmos);
             Assert.False(map.disableGizmos);
             Assert.Equal(0, other.cellCount);
+
+            GUIHost.Enter(other.name + " (Map)", map);   // the toolbar's map field
+            Repaint();
+            Assert.Same(map, window.activeMap);
         }
 
         [Fact]
@@ -251,8 +254,9 @@ namespace Nostalgia.Tests.Editor
         public void Job10_ColorBrushRadiusKeysAndRectangleColorBrush()
         {
             Fill(0, 0, 6, 6, f.plain);
-            NostalgiaSettings.brushColor = Color.red;
             Tool("Color Brush Tool");
+            GUIHost.Enter("Color", Color.red);
+            Repaint();
             foreach (var key in new[] { KeyCode.RightBracket, KeyCode.RightBracket, KeyCode.RightBracket, KeyCode.RightBracket, KeyCode.LeftBracket })
                 EditorHost.SendSceneEvent(new Event { type = EventType.KeyDown, keyCode = key });
             Assert.Equal(0.8f, NostalgiaSettings.brushRadius, 3);
@@ -260,8 +264,9 @@ namespace Nostalgia.Tests.Editor
             Assert.Equal(Color.red, map.GetCell(new Vector2Int(1, 1)).GetVertexColor(0, 0, 0));
             Assert.Equal(Color.white, map.GetCell(new Vector2Int(3, 3)).GetVertexColor(0, 0, 0));
 
-            NostalgiaSettings.brushColor = Color.blue;
             Tool("Rectangle Color Brush");
+            GUIHost.Enter("Color", Color.blue);
+            Repaint();
             Drag(3, 3, 5, 5, true);
             Assert.Equal(Color.blue, map.GetCell(new Vector2Int(4, 4)).GetVertexColor(0, 0, 0));
             Assert.Equal(Color.white, map.GetCell(new Vector2Int(0, 5)).GetVertexColor(0, 0, 0));
@@ -292,8 +297,8 @@ namespace Nostalgia.Tests.Editor
             Click("Resize Map");
             var resize = (MapResizeWindow)EditorWindow.focusedWindow;
             resize.SendEvent(new Event { type = EventType.Repaint });
-            typeof(MapResizeWindow).GetField("_width", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(resize, 8);
-            typeof(MapResizeWindow).GetField("_height", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(resize, 20);
+            GUIHost.Enter("Width", 8);
+            GUIHost.Enter("Height", 20);
             EditorUtility.dialogResult = false;
             var button = GUIHost.FindControl("Resize").center;
             resize.SendEvent(new Event { type = EventType.MouseDown, mousePosition = button, button = 0 });

@@ -14,6 +14,11 @@ namespace Nostalgia.Tests.Editor
     {
         const string k_SettingsPath = "Library/NostalgiaSettings.asset";
 
+        static void Repaint(EditorWindow window)
+        {
+            window.SendEvent(new Event { type = EventType.Repaint });
+        }
+
         static void Click(EditorWindow window, string text)
         {
             var position = GUIHost.FindControl(text).center;
@@ -32,22 +37,25 @@ namespace Nostalgia.Tests.Editor
             var window = EditorWindow.focusedWindow;
             GUIHost.FindControl("Grid Size");
 
-            // What the page's language popup sets in Custom mode (the stand-in's popup returns the index it is given).
+            // The page's language popup, then its grid fields, now in Japanese.
             int rebuilt = 0;
             Action onRebuild = () => rebuilt++;
             Localization.onRebuild += onRebuild;
-            NostalgiaSettings.language = SystemLanguage.Japanese;
+            GUIHost.Enter("List Language", "日本語");
+            Repaint(window);
             Localization.onRebuild -= onRebuild;
             Assert.Equal(1, rebuilt);
             Assert.Equal("グリッドサイズ", Localization.GetWord("Grid Size"));
             Assert.Equal("Unknown Key", Localization.GetWord("Unknown Key"));
 
-            NostalgiaSettings.OpenPreferences();
-            NostalgiaSettings.gridSize = 48;
+            GUIHost.Enter("グリッドサイズ", 48);
+            Repaint(window);
+            Assert.Equal(48, NostalgiaSettings.gridSize);
             Click(window, "初期値に戻す");
             Assert.Equal(16, NostalgiaSettings.gridSize);
 
-            NostalgiaSettings.gridSplitNum = 8;
+            GUIHost.Enter("グリッド分割数", 8);
+            Repaint(window);
             Assert.True(File.Exists(k_SettingsPath));
             UnityEngine.Object.DestroyImmediate(NostalgiaSettings.instance);
             Assert.Equal(8, NostalgiaSettings.gridSplitNum);

@@ -163,10 +163,13 @@ namespace Nostalgia.Tests.Editor
         {
             var material = new Material(Shader.Find("Nostalgia/Tiles"));
             Assert.Equal(Color.white, material.color);
-            material.SetFloat("_ColorMask", 3);
-            material.SetFloat("_StencilComp", (float)CompareFunction.Equal);
-            material.SetFloat("_StencilOp", (float)StencilOp.Replace);
             var editor = UnityEditor.Editor.CreateEditor(material);
+            // The stencil popups; the colour mask they bring up, whose items flip R, G, B and A.
+            GUIHost.Enter("Stencil Comparison", nameof(CompareFunction.Equal));
+            GUIHost.Enter("Stencil Pass", nameof(StencilOp.Replace));
+            GUIHost.Enter("Color Mask", "B");
+            Inspect(editor, EventType.Repaint, Vector2.zero);
+            GUIHost.Enter("Color Mask", "A");
             Inspect(editor, EventType.Repaint, Vector2.zero);
             Assert.True(material.IsKeywordEnabled("_ALPHATEST_ON"));
             Assert.Equal(3f, material.GetFloat("_ColorMask"));
@@ -205,7 +208,7 @@ namespace Nostalgia.Tests.Editor
         public void RenderingModeSetsBlendZWriteKeywordAndQueue(TilesStandardShaderGUI.BlendMode mode, BlendMode src, BlendMode dst, int zWrite, string keyword, int queue)
         {
             var material = new Material(Shader.Find("Nostalgia/Tiles-Standard"));
-            material.SetFloat("_Mode", (float)mode);
+            GUIHost.Enter("Rendering Mode", mode.ToString());
             Inspect(UnityEditor.Editor.CreateEditor(material), EventType.Repaint, Vector2.zero);
             Assert.Equal((float)src, material.GetFloat("_SrcBlend"));
             Assert.Equal((float)dst, material.GetFloat("_DstBlend"));
