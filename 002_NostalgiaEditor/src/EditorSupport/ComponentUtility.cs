@@ -149,13 +149,15 @@ namespace EditorSupport
 
         private void Callback()
         {
-            if (_delayCall != null)
-            {
-                _delayCall();
-            }
+            var delayCall = _delayCall;
             _delayCall = null;
 
             _isDelayCall = false;
+
+            if (delayCall != null)
+            {
+                delayCall();
+            }
         }
 
         #endregion

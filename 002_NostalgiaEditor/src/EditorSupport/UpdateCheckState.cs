@@ -11,7 +11,8 @@ namespace EditorSupport {
 	internal sealed class UpdateCheckState : ScriptableObject {
 		[SerializeField]
 		private string _resultText;
-		[SerializeField]
+		// 空のクラスで戻らないよう、スクリプトの再読み込みでは残さず _resultText から作り直します
+		[NonSerialized]
 		private UpdateInfo _updateInfo;
 
 		/// <summary>
@@ -20,7 +21,8 @@ namespace EditorSupport {
 		/// <param name="onDone">結果が届いたとき (失敗したときも) に呼ばれます</param>
 		/// <param name="skipIfChecked">true なら、結果がすでにあるときは問い合わせません</param>
 		public void ExecAssetStoreVersionCheckRequest(Action onDone, bool skipIfChecked) {
-			if (skipIfChecked && _resultText != null) {
+			if (skipIfChecked && !string.IsNullOrEmpty(_resultText)) {
+				_updateInfo = UpdateInfo.FromJson(_resultText);
 				onDone();
 				return;
 			}

@@ -14,7 +14,7 @@ namespace NostalgiaEditor
 		{
 			if (Path.DirectorySeparatorChar != UnityDirectorySeparatorChar)
 			{
-				path = path.Replace(Path.DirectorySeparatorChar, UnityDirectorySeparatorChar);
+				path = path?.Replace(Path.DirectorySeparatorChar, UnityDirectorySeparatorChar);
 			}
 			return path;
 		}

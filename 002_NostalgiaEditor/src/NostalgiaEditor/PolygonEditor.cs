@@ -233,7 +233,7 @@ namespace NostalgiaEditor
 				Handles.color = Color.white;
 				if (EditorGUI.EndChangeCheck() && !_temporaryDrag)
 				{
-					SelectNearestSegments(_selectedPathIndex, _selection, pos, out _prevTemporaryDrag, out _prevPasteTemporaryDrag, _loop);
+					SelectNearestSegments(_selectedPathIndex, _selection, pos - offset, out _prevTemporaryDrag, out _prevPasteTemporaryDrag, _loop);
 					SetPoint(_selectedPathIndex, _selection, pos - offset);
 					drawingCut = true;
 				}
@@ -380,17 +380,17 @@ namespace NostalgiaEditor
 			{
 				trivialSegmentCount++;
 			}
-			for (var i = 0; i < trivialSegmentCount && !(select1 || select2); ++i)
+			for (var i = 0; i < trivialSegmentCount && !(select1 && select2); ++i)
 			{
 				var line1 = i % count;
 				var line2 = (i + 1) % count;
 				if (s1 && !select1 && line1 != index && line2 != index) // no shared points
 				{
-					select1 = Intersect(points[index], points[index1], points[line1], points[line2]);
+					select1 = Intersect(mousePos, points[index1], points[line1], points[line2]);
 				}
 				if (s2 && !select2 && line1 != index && line2 != index) // no shared points
 				{
-					select2 = Intersect(points[index], points[index2], points[line1], points[line2]);
+					select2 = Intersect(mousePos, points[index2], points[line1], points[line2]);
 				}
 			}
 		}

@@ -73,7 +73,7 @@ namespace NostalgiaEditor
         {
             if (x.IsDestroyed() || y.IsDestroyed())
             {
-                return 0;
+                return x.IsDestroyed().CompareTo(y.IsDestroyed());
             }
 
             var xindex = GetSortingLayerIndex(x.GetSortingLayerID());

@@ -58,7 +58,7 @@ namespace NostalgiaEditor
 			Rect iconRect = new Rect(toggleRect.xMax, toggleRect.y, ICON_SIZE, ICON_SIZE);
 			Rect settingRect = new Rect(rect.xMax - TileInspectorStyles.ToggleStyle.padding.right - 2f - ICON_SIZE, toggleRect.y, ICON_SIZE, ICON_SIZE);//open setting
 
-			Rect labelRect = new Rect(iconRect.xMax + 4f, toggleRect.y, settingRect.x - toggleRect.xMax - 4f, toggleRect.height);
+			Rect labelRect = new Rect(iconRect.xMax + 4f, toggleRect.y, settingRect.x - iconRect.xMax - 4f, toggleRect.height);
 
 			EventType typeForControl = ec.GetTypeForControl(id);
 			switch(typeForControl)

@@ -436,7 +436,7 @@ namespace NostalgiaEditor
 						GUILayout.Space(-2f);
 
 						bool show = HasShowDetails(tile);
-						bool showAfter = EditorGUILayout.InspectorTitlebar(show, target);
+						bool showAfter = EditorGUILayout.InspectorTitlebar(show, tile);
 						if (showAfter != show)
 						{
 							SetShowDetails(tile, showAfter);

@@ -69,7 +69,7 @@ namespace NostalgiaEditor
                 return;
             }
 
-            if (tileSet.material != null && tileSet.material.mainTexture != null)
+            if (tileSet.material != null && tileSet.material.mainTexture is Texture2D)
             {
                 Texture2D tex = tileSet.material.mainTexture as Texture2D;
                 SetHeightTexture(tex);
@@ -101,6 +101,10 @@ namespace NostalgiaEditor
             }
 
             var path = AssetDatabase.GetAssetPath(normalMapTexture);
+            if (string.IsNullOrEmpty(path))
+            {
+                return;
+            }
             heightTexture = new Texture2D(0, 0);
             heightTexture.LoadImage(File.ReadAllBytes(path));
         }
@@ -462,7 +466,7 @@ namespace NostalgiaEditor
                                                     Vector3 normal = new Vector3(-0.5f * (heightRight - heightLeft), 0.5f * (heightTop - heightDown), 1f);
                                                     normal.Normalize();
                                                     normal = (normal + Vector3.one) * 0.5f;
-                                                    normalMap.SetPixel((int)(drawPosition.x + x), heightTexture.height - 1 - (int)(drawPosition.y + y), new Color(normal.x, normal.y, normal.z, 1f));
+                                                    normalMap.SetPixel((int)(drawPosition.x + x), normalMap.height - 1 - (int)(drawPosition.y + y), new Color(normal.x, normal.y, normal.z, 1f));
                                                 }
                                             }
                                         }

@@ -34,7 +34,7 @@ namespace NostalgiaEditor
             public static string StencilHeader = Constants.STENCIL_AREA;
             public static readonly string[] CompareFunctionNames = System.Enum.GetNames(typeof(CompareFunction));
             public static readonly string[] StencilOpNames = System.Enum.GetNames(typeof(StencilOp));
-            public static readonly string[] ColorMaskNames = new string[] { Constants.COLOR_MASK_R, Constants.COLOR_MASK_G, Constants.COLOR_MASK_B, Constants.COLOR_MASK_A };
+            public static readonly string[] ColorMaskNames = new string[] { Constants.COLOR_MASK_A, Constants.COLOR_MASK_B, Constants.COLOR_MASK_G, Constants.COLOR_MASK_R };
         }
 
         protected virtual void FindProperties(MaterialProperty[] properties)

@@ -148,7 +148,7 @@ namespace Nostalgia.Tests.Editor
             Pass(editor, k_Repaint);
             GUIHost.FindControl("Add Component");
             GUIHost.FindControl("Animation Frame Rate");
-            Click(editor, "TileSet");
+            Click(editor, "Tile");
             Assert.False(InternalEditorUtility.GetIsInspectorExpanded(added));
             Object.DestroyImmediate(editor);
             File.Delete(png);

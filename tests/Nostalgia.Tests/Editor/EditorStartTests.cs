@@ -31,6 +31,14 @@ namespace Nostalgia.Tests.Editor
                 Assert.NotNull(collider);
                 Assert.Contains(collider, Undo.GetRecordedObjects(Undo.GetCurrentGroup()));
             }
+
+            // A delayed call that asks for another delayed call gets it on a later frame.
+            var second = false;
+            using (new ComponentUtility.InEditorScope())
+                ComponentUtility.DelayCall(() => ComponentUtility.editorProcessor.DelayCall(() => second = true));
+            StandInHost.RunFrame();
+            StandInHost.RunFrame();
+            Assert.True(second);
         }
     }
 }

@@ -164,7 +164,7 @@ namespace Nostalgia.Tests.Editor
             var material = new Material(Shader.Find("Nostalgia/Tiles"));
             Assert.Equal(Color.white, material.color);
             var editor = UnityEditor.Editor.CreateEditor(material);
-            // The stencil popups; the colour mask they bring up, whose items flip R, G, B and A.
+            // The stencil popups; the colour mask they bring up, whose items flip Unity's ColorWriteMask bits (A 1, B 2, G 4, R 8).
             GUIHost.Enter("Stencil Comparison", nameof(CompareFunction.Equal));
             GUIHost.Enter("Stencil Pass", nameof(StencilOp.Replace));
             GUIHost.Enter("Color Mask", "B");
@@ -172,7 +172,7 @@ namespace Nostalgia.Tests.Editor
             GUIHost.Enter("Color Mask", "A");
             Inspect(editor, EventType.Repaint, Vector2.zero);
             Assert.True(material.IsKeywordEnabled("_ALPHATEST_ON"));
-            Assert.Equal(3f, material.GetFloat("_ColorMask"));
+            Assert.Equal(12f, material.GetFloat("_ColorMask"));
             Array.ForEach(new[] { "Stencil ID", "Color Mask", "Alpha Cutoff", "Pixel Snap" }, label => GUIHost.FindControl(label));
 
             // To Standard and back: the Default inspector redoes its settings for a tile material.

@@ -65,6 +65,16 @@ namespace Nostalgia.Tests.Editor
             return tool;
         }
 
+        // An editor script reload: the state's serialized fields are written out and read back into a new state.
+        static UpdateCheckState Reload(UpdateCheckState state)
+        {
+            var path = Path.GetTempFileName();
+            InternalEditorUtility.SaveToSerializedFileAndForget(new UnityEngine.Object[] { state }, path, true);
+            var reloaded = (UpdateCheckState)InternalEditorUtility.LoadSerializedFileAndForget(path)[0];
+            File.Delete(path);
+            return reloaded;
+        }
+
         static void Click(EditorWindow window, string text)
         {
             window.SendEvent(new Event { type = EventType.MouseDown, mousePosition = GUIHost.FindControl(text).center, button = 0 });
@@ -99,6 +109,10 @@ namespace Nostalgia.Tests.Editor
                 var state = Setup(server.url);
                 var tool = OpenMapEditTool(state);
                 Assert.True(state.HasUpdate());
+                var reloaded = Reload(state);
+                reloaded.ExecAssetStoreVersionCheckRequest(() => { }, true);
+                Assert.True(reloaded.HasUpdate());
+                UnityEngine.Object.DestroyImmediate(reloaded);
 
                 var window = OpenFromNotification(tool);
                 GUIHost.FindControl("Nostalgia 3.0.0 is available. You are using 2.1.0.");
@@ -150,6 +164,9 @@ namespace Nostalgia.Tests.Editor
                 var tool = OpenMapEditTool(state);
                 Assert.NotNull(state.GetUpdateResultText());
                 Assert.False(state.HasUpdate() || state.HasNotification());
+                var reloaded = Reload(state);
+                Assert.False(reloaded.HasUpdate() || reloaded.HasNotification());
+                UnityEngine.Object.DestroyImmediate(reloaded);
                 Assert.Throws<ArgumentException>(() => GUIHost.FindControl(EditorContents.notificationIcon.tooltip));
                 tool.Close();
             }
