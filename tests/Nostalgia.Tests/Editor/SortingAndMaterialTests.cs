@@ -24,7 +24,7 @@ namespace Nostalgia.Tests.Editor
         {
             StandInHost.ClearScene();
             EditorHost.StartEditor();
-            Shader.AddSearchFolder(Path.Combine(Runtime.RuntimeFixture.Repo(), "001_Nostalgia", "Shaders"));
+            Shader.AddSearchFolder(Path.Combine(Runtime.RuntimeFixture.Repo(), "Nostalgia", "Shaders"));
             Selection.activeObject = null;
         }
 

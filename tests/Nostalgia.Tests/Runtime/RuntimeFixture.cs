@@ -21,7 +21,7 @@ namespace Nostalgia.Tests.Runtime
         {
             StandInHost.PlayBuiltGame();
             StandInHost.ClearScene();
-            Shader.AddSearchFolder(Path.Combine(Repo(), "001_Nostalgia", "Shaders"));
+            Shader.AddSearchFolder(Path.Combine(Repo(), "Nostalgia", "Shaders"));
             var material = new Material(Shader.Find("Nostalgia/Tiles"));
             material.mainTexture = new Texture2D(128, 192);
             material.color = Color.white;
