@@ -107,9 +107,9 @@ namespace Nostalgia {
         private bool m_DestroyedSubComponents;
         private MaterialPropertyBlock m_MaterialPropertyBlock;
         private RectTransform m_RectTransform;
-        private Dictionary<Tile, List<Vector2Int>> m_FreeTiling = new Dictionary<Tile, List<Vector2Int>>();
-        private bool m_ResetCameFrom;
-        private Dictionary<Collider2D, Vector2Int> m_CameFromCollider;
+        private Dictionary<Tile, List<Vector2Int>> m_TileCellPositions = new Dictionary<Tile, List<Vector2Int>>();
+        private bool m_ResetCellLookup;
+        private Dictionary<Collider2D, Vector2Int> m_ColliderLookup;
         [NonSerialized]
         private Dictionary<Vector2Int, Chunk> m_ChunkDictionary;
         private Dictionary<PolygonCollider2D, MapCollider> m_PolygonColliderToMapCollider;
@@ -130,7 +130,7 @@ namespace Nostalgia {
         #endregion internal instance field
 
 
-        private Dictionary<Vector2Int, Cell> m_CameFrom;
+        private Dictionary<Vector2Int, Cell> m_CellLookup;
 
         [NonSerialized]
         [Internal.HideInDocument]
@@ -436,20 +436,20 @@ namespace Nostalgia {
 
         #region cell from pos
 
-        private Dictionary<Vector2Int, Cell> cameFrom {
+        private Dictionary<Vector2Int, Cell> cellLookup {
             get {
-                if(m_CameFrom == null || m_ResetCameFrom) {
-                    m_CameFrom = new Dictionary<Vector2Int, Cell>();
+                if(m_CellLookup == null || m_ResetCellLookup) {
+                    m_CellLookup = new Dictionary<Vector2Int, Cell>();
                     for(int chunkIndex = 0, chunkNum = _Chunks.Count; chunkIndex < chunkNum; ++chunkIndex) {
                         Chunk chunk = _Chunks[chunkIndex];
                         for(int cellIndex = 0, cellNum = chunk.cellCount; cellIndex < cellNum; ++cellIndex) {
                             Cell cell = chunk.GetCell(cellIndex);
-                            m_CameFrom.Add(cell.position, cell);
+                            m_CellLookup.Add(cell.position, cell);
                         }
                     }
-                    m_ResetCameFrom = false;
+                    m_ResetCellLookup = false;
                 }
-                return m_CameFrom;
+                return m_CellLookup;
             }
         }
 
@@ -459,23 +459,23 @@ namespace Nostalgia {
 
         #region== find cell from collider ==
 
-        private Dictionary<Collider2D, Vector2Int> cameFromCollider {
+        private Dictionary<Collider2D, Vector2Int> colliderLookup {
             get {
-                if(m_CameFromCollider == null) {
-                    m_CameFromCollider = new Dictionary<Collider2D, Vector2Int>();
+                if(m_ColliderLookup == null) {
+                    m_ColliderLookup = new Dictionary<Collider2D, Vector2Int>();
                     for(int chunkIndex = 0, chunkNum = _Chunks.Count; chunkIndex < chunkNum; ++chunkIndex) {
                         Chunk chunk = _Chunks[chunkIndex];
                         if(chunk != null) {
                             for(int cellIndex = 0, cellNum = chunk.cellCount; cellIndex < cellNum; ++cellIndex) {
                                 Cell cell = chunk.GetCell(cellIndex);
                                 if(cell.collider != null) {
-                                    m_CameFromCollider.Add(cell.collider, cell.position);
+                                    m_ColliderLookup.Add(cell.collider, cell.position);
                                 }
                             }
                         }
                     }
                 }
-                return m_CameFromCollider;
+                return m_ColliderLookup;
             }
         }
 
@@ -527,8 +527,7 @@ namespace Nostalgia {
         private void OnUpdate() {
             // シリアライズバージョン毎の移行処理
             while(_SerializeVersion != k_SerializeVersion) {
-                int version = _SerializeVersion;
-                switch(version) {
+                switch(_SerializeVersion) {
                 case 0: {
                     #region Cellの参照を付け直す
 
@@ -678,9 +677,9 @@ namespace Nostalgia {
             }
 
             List<Vector2Int> cells;
-            if(!m_FreeTiling.TryGetValue(tile, out cells)) {
+            if(!m_TileCellPositions.TryGetValue(tile, out cells)) {
                 cells = CollectionPool<List<Vector2Int>, Vector2Int>.Get();
-                m_FreeTiling.Add(tile, cells);
+                m_TileCellPositions.Add(tile, cells);
             }
             cells.Add(cell.position);
 
@@ -701,7 +700,7 @@ namespace Nostalgia {
             }
 
             List<Vector2Int> positions;
-            if(!m_FreeTiling.TryGetValue(tile, out positions)) {
+            if(!m_TileCellPositions.TryGetValue(tile, out positions)) {
                 return false;
             }
 
@@ -721,7 +720,7 @@ namespace Nostalgia {
             }
 
             List<Vector2Int> cells;
-            if(!m_FreeTiling.TryGetValue(tile, out cells)) {
+            if(!m_TileCellPositions.TryGetValue(tile, out cells)) {
                 return;
             }
 
@@ -731,7 +730,7 @@ namespace Nostalgia {
 
             if(cells.Count == 0) {
                 CollectionPool<List<Vector2Int>, Vector2Int>.Release(cells);
-                m_FreeTiling.Remove(tile);
+                m_TileCellPositions.Remove(tile);
             }
 
             using(CollectionPool<List<ITileCallbackReceiver>, ITileCallbackReceiver>.Get(out var callbackReceivers)) {
@@ -746,7 +745,7 @@ namespace Nostalgia {
         /// 全てのセルの削除をタイルのコールバックに通知する。
         /// </summary>
         internal void NotifyAllCellsRemoved() {
-            foreach(var pair in m_FreeTiling) {
+            foreach(var pair in m_TileCellPositions) {
                 var tile = pair.Key;
                 var cells = pair.Value;
 
@@ -762,7 +761,7 @@ namespace Nostalgia {
                 }
                 CollectionPool<List<Vector2Int>, Vector2Int>.Release(cells);
             }
-            m_FreeTiling.Clear();
+            m_TileCellPositions.Clear();
         }
 
         /// <summary>
@@ -832,7 +831,7 @@ namespace Nostalgia {
         /// </summary>
         public Cell GetCell(Vector2Int pos) {
             Cell cell = null;
-            if(cameFrom.TryGetValue(pos, out cell)) {
+            if(cellLookup.TryGetValue(pos, out cell)) {
                 return cell;
             }
             return null;
@@ -850,7 +849,7 @@ namespace Nostalgia {
         /// </summary>
         public Cell GetCellFromCollider(Collider2D collider) {
             Vector2Int pos;
-            if(cameFromCollider.TryGetValue(collider, out pos)) {
+            if(colliderLookup.TryGetValue(collider, out pos)) {
                 return GetCell(pos);
             }
             return null;
@@ -969,7 +968,7 @@ namespace Nostalgia {
                     mapCollider.RemoveCell(cell);
                 }
                 if(cell.collider != null) {
-                    m_CameFromCollider?.Remove(cell.collider);
+                    m_ColliderLookup?.Remove(cell.collider);
                     s_FastColliders.Remove(cell.collider);
                 }
             }
@@ -1076,14 +1075,14 @@ namespace Nostalgia {
             List<CellMove> moves = new List<CellMove>();
 
             List<Cell> allCells = AllCells();
-            for(int i = allCells.Count, cell = 0; cell < i; ++cell) {
-                Cell c = allCells[cell];
-                if(rect.Contains(c.position + offset)) {
+            for(int i = 0, count = allCells.Count; i < count; ++i) {
+                Cell cell = allCells[i];
+                if(rect.Contains(cell.position + offset)) {
                     if(offset.x != 0 || offset.y != 0) {
-                        moves.Add(new CellMove(c, offset));
+                        moves.Add(new CellMove(cell, offset));
                     }
                 } else {
-                    RemoveTile(c, false);
+                    RemoveTile(cell, false);
                 }
             }
 
@@ -1093,7 +1092,7 @@ namespace Nostalgia {
 
             _Width = width;
             _Height = height;
-            m_ResetCameFrom = offset.x != 0 || offset.y != 0;
+            m_ResetCellLookup = offset.x != 0 || offset.y != 0;
 
             ComponentUtility.SetDirty(this);
 
@@ -1126,28 +1125,28 @@ namespace Nostalgia {
 
             {
                 List<Cell> allCells = AllCells();
-                for(int i = allCells.Count, cell = 0; cell < i; ++cell) {
-                    Cell c = allCells[cell];
+                for(int i = 0, count = allCells.Count; i < count; ++i) {
+                    Cell cell = allCells[i];
 
                     Vector2Int moveSize = Vector2Int.zero;
 
-                    if(pos.x < c.position.x) {
+                    if(pos.x < cell.position.x) {
                         moveSize.x = size.x;
                     }
 
-                    if(pos.y < c.position.y) {
+                    if(pos.y < cell.position.y) {
                         moveSize.y = size.y;
                     }
 
                     if(moveSize.x != 0 || moveSize.y != 0) {
-                        moves.Add(new CellMove(c, moveSize));
+                        moves.Add(new CellMove(cell, moveSize));
                     }
                 }
             }
 
             MoveCells(moves);
 
-            m_ResetCameFrom = size.x != 0 || size.y != 0;
+            m_ResetCellLookup = size.x != 0 || size.y != 0;
 
             ComponentUtility.SetDirty(this);
 
@@ -1195,8 +1194,7 @@ namespace Nostalgia {
 
             // 削除する列と行にあるマップタイルは削除する
             ComponentUtility.RecordObject(this, StringTable.GetString8());
-            int chipNum = cellCount;
-            for(int i = chipNum - 1; i >= 0; i--) {
+            for(int i = cellCount - 1; i >= 0; i--) {
                 var cell = GetCell(i);
                 bool inColumns = start.x <= cell.position.x && cell.position.x < start.x + size.x;
                 bool inRows = start.y <= cell.position.y && cell.position.y < start.y + size.y;
@@ -1213,21 +1211,21 @@ namespace Nostalgia {
                 List<CellMove> moves = new List<CellMove>();
 
                 List<Cell> allCells = AllCells();
-                for(int i = allCells.Count, cell = 0; cell < i; ++cell) {
-                    Cell c = allCells[cell];
+                for(int i = 0, count = allCells.Count; i < count; ++i) {
+                    Cell cell = allCells[i];
 
                     Vector2Int moveSize = Vector2Int.zero;
 
-                    if(pos.x < c.position.x) {
+                    if(pos.x < cell.position.x) {
                         moveSize.x = size.x;
                     }
 
-                    if(pos.y < c.position.y) {
+                    if(pos.y < cell.position.y) {
                         moveSize.y = size.y;
                     }
 
                     if(moveSize.x != 0 || moveSize.y != 0) {
-                        moves.Add(new CellMove(c, moveSize.Negative()));
+                        moves.Add(new CellMove(cell, moveSize.Negative()));
                     }
                 }
 
@@ -1237,7 +1235,7 @@ namespace Nostalgia {
             ComponentUtility.RecordObject(this, StringTable.GetString8());
             _Width -= size.x;
             _Height -= size.y;
-            m_ResetCameFrom = size.x != 0 || size.y != 0;
+            m_ResetCellLookup = size.x != 0 || size.y != 0;
 
             ComponentUtility.SetDirty(this);
 
@@ -1449,18 +1447,18 @@ namespace Nostalgia {
             for(int i = 0; i < stamp.width; i++) {
                 for(int j = 0; j < stamp.height; j++) {
                     // スタンプ内の座標
-                    Vector2Int p = new Vector2Int(i, j);
+                    Vector2Int stampPos = new Vector2Int(i, j);
 
                     // Map上の座標
-                    Vector2Int pos2 = pos + p;
+                    Vector2Int mapPos = pos + stampPos;
 
-                    var cell = GetCell(pos2);
+                    var cell = GetCell(mapPos);
                     if(cell == null) {
                         continue;
                     }
 
                     Stamp.Cell stampCell = new Stamp.Cell();
-                    stampCell.position = p;
+                    stampCell.position = stampPos;
                     stampCell.tile = cell.tile;
                     stampCell.tilePos = cell.tilePos;
                     stampCell.partsID = cell.partsID;
@@ -1521,7 +1519,7 @@ namespace Nostalgia {
         /// 既に配置しているセルのパーツを再計算する
         /// </summary>
         public bool UpdateAutoTiles(HashSet<Vector2Int> points, bool aroundOnly = false) {
-            using(CollectionPool<HashSet<Vector2Int>, Vector2Int>.Get(out var parts)) {
+            using(CollectionPool<HashSet<Vector2Int>, Vector2Int>.Get(out var aroundPoints)) {
                 bool dirty = false;
                 foreach(var p in points) {
                     var cell = GetCell(p);
@@ -1536,19 +1534,19 @@ namespace Nostalgia {
                                 continue;
                             }
 
-                            var pos2 = p + new Vector2Int(i, j);
-                            if(!IsInside(pos2)) {
+                            var neighbour = p + new Vector2Int(i, j);
+                            if(!IsInside(neighbour)) {
                                 continue;
                             }
-                            if(points.Contains(pos2)) {
+                            if(points.Contains(neighbour)) {
                                 continue;
                             }
-                            parts.Add(pos2);
+                            aroundPoints.Add(neighbour);
                         }
                     }
                 }
 
-                foreach(var p in parts) {
+                foreach(var p in aroundPoints) {
                     var cell = GetCell(p);
                     if(cell != null) {
                         if(OnUpdateCellParts(cell)) {
@@ -1599,13 +1597,13 @@ namespace Nostalgia {
                         foreach(var segment in selection.EnumerateSegments()) {
                             using(var e = segment.EnumeratePoints()) {
                                 while(e.MoveNext()) {
-                                    var pos2 = e.Current;
-                                    Vector2Int pos3 = pos2 - pos;
-                                    pos3.y = -pos3.y;
-                                    if(!PutTile(pos2, tile, partsID, pos3, false, !autoTiling, isCreateCellObject) && !autoTiling) {
+                                    var point = e.Current;
+                                    Vector2Int tilePos = point - pos;
+                                    tilePos.y = -tilePos.y;
+                                    if(!PutTile(point, tile, partsID, tilePos, false, !autoTiling, isCreateCellObject) && !autoTiling) {
                                         continue;
                                     }
-                                    autoTilingPoints.Add(pos2);
+                                    autoTilingPoints.Add(point);
                                     dirty = true;
                                 }
                             }
@@ -1677,14 +1675,14 @@ namespace Nostalgia {
                 using(new ProfilerScope(StringTable.GetString45())) {
                     if(cell.cellObject != null) {
                         if(cell.collider != null) {
-                            m_CameFromCollider?.Remove(cell.collider);
+                            m_ColliderLookup?.Remove(cell.collider);
                             s_FastColliders.Remove(cell.collider);
                         }
                         cell.cellObject.Discard();
                     } else if(cell.collider != null) {
                         using(new ProfilerScope(StringTable.GetString46())) {
-                            if(m_CameFromCollider != null && m_CameFromCollider.ContainsKey(cell.collider)) {
-                                m_CameFromCollider.Remove(cell.collider);
+                            if(m_ColliderLookup != null && m_ColliderLookup.ContainsKey(cell.collider)) {
+                                m_ColliderLookup.Remove(cell.collider);
                             }
                             s_FastColliders.Remove(cell.collider);
                             ComponentUtility.Destroy(cell.collider);
@@ -1804,11 +1802,11 @@ namespace Nostalgia {
                         foreach(var segment in selection.EnumerateSegments()) {
                             using(var e = segment.EnumeratePoints()) {
                                 while(e.MoveNext()) {
-                                    var pos2 = e.Current;
-                                    if(!RemoveTile(pos2, false) && !autoTiling) {
+                                    var point = e.Current;
+                                    if(!RemoveTile(point, false) && !autoTiling) {
                                         continue;
                                     }
-                                    autoTilingPoints.Add(pos2);
+                                    autoTilingPoints.Add(point);
                                     dirty = true;
                                 }
                             }
@@ -1881,20 +1879,20 @@ namespace Nostalgia {
                                 };
 
                                 bool onBrush = true;
-                                for(int sj = 0; sj < 4; ++sj) {
+                                for(int corner = 0; corner < 4; ++corner) {
                                     if(halftile) {
-                                        if((corners[sj] - center).magnitude > radius) {
+                                        if((corners[corner] - center).magnitude > radius) {
                                             onBrush = false;
                                         }
                                     } else {
                                         // 色を変更
-                                        var former = 1 - Mathf.Clamp01((corners[sj] - center).magnitude / radius);
-                                        var newColor = Color.Lerp(cell.GetVertexColor(j, i, sj), color, former);
+                                        var weight = 1 - Mathf.Clamp01((corners[corner] - center).magnitude / radius);
+                                        var newColor = Color.Lerp(cell.GetVertexColor(j, i, corner), color, weight);
 
                                         ComponentUtility.RecordObject(chunk, StringTable.GetString57());
-                                        cell.SetVertexColor(j, i, sj, newColor);
+                                        cell.SetVertexColor(j, i, corner, newColor);
                                         ComponentUtility.SetDirty(chunk);
-                                        if(former != 0) {
+                                        if(weight != 0) {
                                             isHit = true;
                                         }
                                     }
@@ -1902,9 +1900,9 @@ namespace Nostalgia {
 
                                 // 四隅一括カラー
                                 if(halftile && onBrush) {
-                                    for(int sj = 0; sj < 4; ++sj) {
+                                    for(int corner = 0; corner < 4; ++corner) {
                                         ComponentUtility.RecordObject(chunk, StringTable.GetString57());
-                                        cell.SetVertexColor(j, i, sj, color);
+                                        cell.SetVertexColor(j, i, corner, color);
 
                                         ComponentUtility.SetDirty(chunk);
                                     }
@@ -1963,16 +1961,16 @@ namespace Nostalgia {
                                 };
 
                                 bool onBrush = true;
-                                for(int sj = 0; sj < 4; ++sj) {
+                                for(int corner = 0; corner < 4; ++corner) {
                                     if(halftile) {
-                                        if(!rect.Contains(corners[sj])) {
+                                        if(!rect.Contains(corners[corner])) {
                                             onBrush = false;
                                         }
                                     } else {
                                         // 色を変更
-                                        if(rect.Contains(corners[sj])) {
+                                        if(rect.Contains(corners[corner])) {
                                             ComponentUtility.RecordObject(chunk, StringTable.GetString57());
-                                            cell.SetVertexColor(j, i, sj, color);
+                                            cell.SetVertexColor(j, i, corner, color);
                                             ComponentUtility.SetDirty(chunk);
                                             isHit = true;
                                         }
@@ -1981,9 +1979,9 @@ namespace Nostalgia {
 
                                 // 四隅一括カラー
                                 if(halftile && onBrush) {
-                                    for(int sj = 0; sj < 4; ++sj) {
+                                    for(int corner = 0; corner < 4; ++corner) {
                                         ComponentUtility.RecordObject(chunk, StringTable.GetString57());
-                                        cell.SetVertexColor(j, i, sj, color);
+                                        cell.SetVertexColor(j, i, corner, color);
 
                                         ComponentUtility.SetDirty(chunk);
                                     }
@@ -2016,17 +2014,17 @@ namespace Nostalgia {
         }
 
         private void ClearMapCache() {
-            if(m_CameFrom != null) {
-                m_CameFrom.Clear();
-                m_CameFrom = null;
+            if(m_CellLookup != null) {
+                m_CellLookup.Clear();
+                m_CellLookup = null;
             }
             if(m_ChunkDictionary != null) {
                 m_ChunkDictionary.Clear();
                 m_ChunkDictionary = null;
             }
-            if(m_CameFromCollider != null) {
-                m_CameFromCollider.Clear();
-                m_CameFromCollider = null;
+            if(m_ColliderLookup != null) {
+                m_ColliderLookup.Clear();
+                m_ColliderLookup = null;
             }
             if(m_PolygonColliderToMapCollider != null) {
                 m_PolygonColliderToMapCollider.Clear();
@@ -2035,14 +2033,14 @@ namespace Nostalgia {
         }
 
         internal void AddToCellLookup(Cell cell) {
-            if(m_CameFrom != null) {
-                m_CameFrom.Add(cell.position, cell);
+            if(m_CellLookup != null) {
+                m_CellLookup.Add(cell.position, cell);
             }
         }
 
         internal void RemoveFromCellLookup(Cell cell) {
-            if(m_CameFrom != null) {
-                m_CameFrom.Remove(cell.position);
+            if(m_CellLookup != null) {
+                m_CellLookup.Remove(cell.position);
             }
         }
 
@@ -2091,86 +2089,86 @@ namespace Nostalgia {
         /// Cellのパーツを再計算する
         /// </summary>
         private bool OnUpdateCellParts(Cell cell) {
-            ushort nowparts = cell.partsID;
+            ushort oldPartsID = cell.partsID;
 
             var chunk = GetChunk(cell);
             ComponentUtility.RecordObject(chunk, StringTable.GetString61());
 
             cell.partsID = 0;
 
-            Vector2Int pos2 = new Vector2Int();
+            Vector2Int neighbourPos = new Vector2Int();
             var tile = cell.tile;
             for(int i = 0; i < 2; ++i) {
                 for(int j = 0; j < 2; ++j) {
-                    int vix = (j % 2) == 0 ? -1 : 1;
-                    int viy = (i % 2) == 0 ? 1 : -1;
+                    int dx = (j % 2) == 0 ? -1 : 1;
+                    int dy = (i % 2) == 0 ? 1 : -1;
 
-                    Tile lt = tile;
-                    pos2.x = (cell.position.x);
-                    pos2.y = (cell.position.y + viy);
-                    if(IsInside(pos2)) {
-                        lt = GetTile(pos2);
+                    Tile verticalTile = tile;
+                    neighbourPos.x = (cell.position.x);
+                    neighbourPos.y = (cell.position.y + dy);
+                    if(IsInside(neighbourPos)) {
+                        verticalTile = GetTile(neighbourPos);
                     } else {
                         if(!_EdgeCombine) {
-                            lt = null;
+                            verticalTile = null;
                         }
                     }
 
-                    var lf = (viy == -1) ? CombinationSideFlags.BottomCenter : CombinationSideFlags.TopCenter;
-                    bool lBool = (tile.combinationSideFlags & lf) == lf;
-                    bool lBool2 = tile.IsCombinationTile(lt);
+                    var verticalFlag = (dy == -1) ? CombinationSideFlags.BottomCenter : CombinationSideFlags.TopCenter;
+                    bool verticalSideOpen = (tile.combinationSideFlags & verticalFlag) == verticalFlag;
+                    bool verticalConnected = tile.IsCombinationTile(verticalTile);
 
-                    Tile ct = tile;
-                    pos2.x = (cell.position.x + vix);
-                    pos2.y = (cell.position.y);
-                    if(IsInside(pos2)) {
-                        ct = GetTile(pos2);
+                    Tile horizontalTile = tile;
+                    neighbourPos.x = (cell.position.x + dx);
+                    neighbourPos.y = (cell.position.y);
+                    if(IsInside(neighbourPos)) {
+                        horizontalTile = GetTile(neighbourPos);
                     } else {
                         if(!_EdgeCombine) {
-                            ct = null;
+                            horizontalTile = null;
                         }
                     }
-                    var cf = (vix == -1) ? CombinationSideFlags.CenterLeft : CombinationSideFlags.CenterRight;
-                    bool cBool = (tile.combinationSideFlags & cf) == cf;
-                    bool cBool2 = tile.IsCombinationTile(ct);
+                    var horizontalFlag = (dx == -1) ? CombinationSideFlags.CenterLeft : CombinationSideFlags.CenterRight;
+                    bool horizontalSideOpen = (tile.combinationSideFlags & horizontalFlag) == horizontalFlag;
+                    bool horizontalConnected = tile.IsCombinationTile(horizontalTile);
 
-                    Tile rt = tile;
-                    pos2.x = (cell.position.x + vix);
-                    pos2.y = (cell.position.y + viy);
-                    if(IsInside(pos2)) {
-                        rt = GetTile(pos2);
+                    Tile diagonalTile = tile;
+                    neighbourPos.x = (cell.position.x + dx);
+                    neighbourPos.y = (cell.position.y + dy);
+                    if(IsInside(neighbourPos)) {
+                        diagonalTile = GetTile(neighbourPos);
                     } else {
                         if(!_EdgeCombine) {
-                            rt = null;
+                            diagonalTile = null;
                         }
                     }
 
-                    CombinationSideFlags rf;
-                    if(vix == -1) {
-                        rf = (viy == -1) ? CombinationSideFlags.BottomLeft : CombinationSideFlags.TopLeft;
+                    CombinationSideFlags diagonalFlag;
+                    if(dx == -1) {
+                        diagonalFlag = (dy == -1) ? CombinationSideFlags.BottomLeft : CombinationSideFlags.TopLeft;
                     } else {
-                        rf = (viy == -1) ? CombinationSideFlags.BottomRight : CombinationSideFlags.TopRight;
+                        diagonalFlag = (dy == -1) ? CombinationSideFlags.BottomRight : CombinationSideFlags.TopRight;
                     }
 
-                    bool rBool = (tile.combinationSideFlags & rf) == rf;
+                    bool diagonalSideOpen = (tile.combinationSideFlags & diagonalFlag) == diagonalFlag;
 
-                    bool rBool2 = tile.IsCombinationTile(rt);
-                    int partsID = 4;
-                    if(cBool2 && cBool && lBool2 && lBool && rBool2) {
-                        partsID = 0;
-                    } else if(cBool2 && lBool2 && rBool) {
-                        partsID = 3;
-                    } else if(lBool2 && lBool) {
-                        partsID = 2;
-                    } else if(cBool2 && cBool) {
-                        partsID = 1;
+                    bool diagonalConnected = tile.IsCombinationTile(diagonalTile);
+                    int partsIndex = 4;
+                    if(horizontalConnected && horizontalSideOpen && verticalConnected && verticalSideOpen && diagonalConnected) {
+                        partsIndex = 0;
+                    } else if(horizontalConnected && verticalConnected && diagonalSideOpen) {
+                        partsIndex = 3;
+                    } else if(verticalConnected && verticalSideOpen) {
+                        partsIndex = 2;
+                    } else if(horizontalConnected && horizontalSideOpen) {
+                        partsIndex = 1;
                     }
 
-                    cell.SetPartsIndex(j, i, partsID);
+                    cell.SetPartsIndex(j, i, partsIndex);
                 }
             }
 
-            if(cell.partsID != nowparts) {
+            if(cell.partsID != oldPartsID) {
                 if(chunk != null) {
                     chunk.MarkCellChanged(cell);
                 }
@@ -2207,11 +2205,11 @@ namespace Nostalgia {
                     _DummyRenderer.hideFlags |= HideFlags.HideInInspector;
                 }
 
-                ComponentUtility.DelayCall(OnValidate2);
+                ComponentUtility.DelayCall(OnValidateDelayed);
             }
         }
 
-        private void OnValidate2() {
+        private void OnValidateDelayed() {
             if(this == null) {
                 return;
             }
@@ -2248,9 +2246,9 @@ namespace Nostalgia {
         void OnDrawGizmos() {
             if(gameObject.activeInHierarchy && enabled && !disableGizmos) {
                 // 中心点
-                Vector3 center = new Vector3((_Width) * (0.5f), (_Height) * (0.5f), 0.0f);
+                Vector3 center = new Vector3(_Width * 0.5f, _Height * 0.5f, 0.0f);
                 // ボックスの大きさ
-                Vector3 size = new Vector3((float)_Width, (float)_Height, 0.01f);
+                Vector3 size = new Vector3(_Width, _Height, 0.01f);
                 // ボックス行列
                 Gizmos.matrix = this.transform.localToWorldMatrix;
                 // ボックスの色
@@ -2351,30 +2349,30 @@ namespace Nostalgia {
                         }
                         newCollider = tile.tileCollider.UpdateCollider(cell.collider, gameObject, offset, hasCellObject, out dirty);
                     } else {
-                        bool combine = ((tile.tileCollider as ITileColliderCombinable).isSplitMapCollider);
-                        Vector2Int pos = (combine) ? MapCollider.CellToColliderPos(cell) : Vector2Int.zero;
+                        bool isSplit = ((tile.tileCollider as ITileColliderCombinable).isSplitMapCollider);
+                        Vector2Int pos = (isSplit) ? MapCollider.CellToColliderPos(cell) : Vector2Int.zero;
 
-                        var searchMapCollider = SearchMapCollider(pos, tile);
-                        if(searchMapCollider == null) {
-                            searchMapCollider = MapCollider.CreateInstance(this, pos, tile);
+                        var targetMapCollider = SearchMapCollider(pos, tile);
+                        if(targetMapCollider == null) {
+                            targetMapCollider = MapCollider.CreateInstance(this, pos, tile);
 
                             ComponentUtility.RecordObject(this, StringTable.GetString63());
-                            _MapColliders.Add(searchMapCollider);
+                            _MapColliders.Add(targetMapCollider);
                             if(m_PolygonColliderToMapCollider != null) {
-                                m_PolygonColliderToMapCollider.Add(searchMapCollider.polygonCollider, searchMapCollider);
+                                m_PolygonColliderToMapCollider.Add(targetMapCollider.polygonCollider, targetMapCollider);
                             }
                             ComponentUtility.SetDirty(this);
                         }
 
                         // コライダーが同じでない場合
-                        if(mapCollider != null && (forceDiscard || searchMapCollider != mapCollider)) {
+                        if(mapCollider != null && (forceDiscard || targetMapCollider != mapCollider)) {
                             mapCollider.RemoveCell(cell);
                             mapCollider = null;
                         }
 
                         // コライダーにセルを登録
                         if(mapCollider == null) {
-                            searchMapCollider.AddCell(cell);
+                            targetMapCollider.AddCell(cell);
                         }
 
                         dirty = true;
@@ -2382,8 +2380,8 @@ namespace Nostalgia {
 
                     // 要素が別のコライダーに差し変わった時は古いコライダーを消す
                     if(cell.collider != null && cell.collider != newCollider) {
-                        if(m_CameFromCollider != null && m_CameFromCollider.ContainsKey(cell.collider)) {
-                            m_CameFromCollider.Remove(cell.collider);
+                        if(m_ColliderLookup != null && m_ColliderLookup.ContainsKey(cell.collider)) {
+                            m_ColliderLookup.Remove(cell.collider);
                         }
                         s_FastColliders.Remove(cell.collider);
                         ComponentUtility.Destroy(cell.collider);
@@ -2397,8 +2395,8 @@ namespace Nostalgia {
 
                     // 高速参照用にも登録
                     if(cell.collider != null) {
-                        if(m_CameFromCollider != null && !m_CameFromCollider.ContainsKey(cell.collider)) {
-                            m_CameFromCollider.Add(cell.collider, cell.position);
+                        if(m_ColliderLookup != null && !m_ColliderLookup.ContainsKey(cell.collider)) {
+                            m_ColliderLookup.Add(cell.collider, cell.position);
                         }
 
                         if(!s_FastColliders.ContainsKey(cell.collider)) {
@@ -2412,8 +2410,8 @@ namespace Nostalgia {
                 } else {
                     // コライダーを外す
                     if(cell.collider != null) {
-                        if(m_CameFromCollider != null && m_CameFromCollider.ContainsKey(cell.collider)) {
-                            m_CameFromCollider.Remove(cell.collider);
+                        if(m_ColliderLookup != null && m_ColliderLookup.ContainsKey(cell.collider)) {
+                            m_ColliderLookup.Remove(cell.collider);
                         }
                         s_FastColliders.Remove(cell.collider);
 
@@ -2513,7 +2511,7 @@ namespace Nostalgia {
             m_ChunkDictionary = null;
             m_IsMaterialDirty = true;
             m_IsMapColliderDirty = true;
-            m_ResetCameFrom = true;
+            m_ResetCellLookup = true;
 
             if(repaint) {
                 UpdateMapCollider();
@@ -2643,15 +2641,15 @@ namespace Nostalgia {
         }
 
         private void SetChunkAndColliderActive(bool value) {
-            var cid = _Chunks.Count;
-            for(int i = 0; i < cid; ++i) {
+            var chunkCount = _Chunks.Count;
+            for(int i = 0; i < chunkCount; ++i) {
                 var chunk = _Chunks[i];
                 if(chunk != null) {
                     chunk.SetChunkActive(value);
                 }
             }
-            var mcd = _MapColliders.Count;
-            for(int i = 0; i < mcd; ++i) {
+            var mapColliderCount = _MapColliders.Count;
+            for(int i = 0; i < mapColliderCount; ++i) {
                 var collider = _MapColliders[i];
                 if(collider != null) {
                     collider.SetActive(value);
@@ -2730,11 +2728,11 @@ namespace Nostalgia {
         [ContextMenu("Remove Component")]
         void OnMenu_Remove() {
             using(new ComponentUtility.InEditorScope()) {
-                ComponentUtility.DelayCall(OnMenu_Remove2);
+                ComponentUtility.DelayCall(OnMenu_RemoveDelayed);
             }
         }
 
-        void OnMenu_Remove2() {
+        void OnMenu_RemoveDelayed() {
             using(new ComponentUtility.InEditorScope()) {
                 DestroySubComponents();
                 ComponentUtility.Destroy(this);
@@ -2756,8 +2754,8 @@ namespace Nostalgia {
         }
 
         internal void RefreshTileCells(Tile tile) {
-            int chipNum = _Chunks.Count;
-            for(int i = 0; i < chipNum; ++i) {
+            int chunkCount = _Chunks.Count;
+            for(int i = 0; i < chunkCount; ++i) {
                 Chunk chunk = _Chunks[i];
 
                 if(chunk == null) {
@@ -2787,8 +2785,8 @@ namespace Nostalgia {
                 }
             }
 
-            int chipNum = _Chunks.Count;
-            for(int i = 0; i < chipNum; ++i) {
+            int chunkCount = _Chunks.Count;
+            for(int i = 0; i < chunkCount; ++i) {
                 Chunk chunk = _Chunks[i];
 
                 if(chunk == null) {
@@ -3036,9 +3034,9 @@ namespace Nostalgia {
             public Cell cell;
             public Vector2Int size;
 
-            public CellMove(Cell a, Vector2Int b) {
+            public CellMove(Cell a, Vector2Int offset) {
                 cell = a;
-                size = b;
+                size = offset;
             }
         }
 
