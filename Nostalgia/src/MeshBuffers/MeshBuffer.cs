@@ -210,7 +210,7 @@ namespace MeshBuffers
                     {
                         for (int x = 0; x < 2; x++)
                         {
-                            int pseudoTile = cell.GetPartsIndex(x, z);
+                            int partsIndex = cell.GetPartsIndex(x, z);
                             Vector3 posOff = position + new Vector3(x * _Size, (1 - z) * _Size, 0);
 
                             _Vertices.Add(posOff + _OEMD);
@@ -228,7 +228,7 @@ namespace MeshBuffers
                             _Tangents.Add(_Tangent);
                             _Tangents.Add(_Tangent);
 
-                            Vector2 uv = tile.IndexToPos(pseudoTile, x, z, cell.tilePos);
+                            Vector2 uv = tile.IndexToPos(partsIndex, x, z, cell.tilePos);
                             for (int i = 0; i < 4; i++)
                             {
                                 _UVs.Add(ShiftUV(uv, x, z, i, tile.size * 0.5f, width, height, tile.uvShiftInside));
@@ -265,30 +265,30 @@ namespace MeshBuffers
                     }
                 }
 
-                var helper = default(Cell.MeshRange);
-                helper.combinable = true;
-                helper.verticesStart = countVertices;
-                helper.verticesCount = off;
-                helper.trianglesStart = countTriangles;
-                helper.trianglesCount = offT;
+                var range = default(Cell.MeshRange);
+                range.combinable = true;
+                range.verticesStart = countVertices;
+                range.verticesCount = off;
+                range.trianglesStart = countTriangles;
+                range.trianglesCount = offT;
 
-                cell.combinableHelper = helper;
+                cell.combinableHelper = range;
             }
         }
 
-        public static void RemoveSegment(Cell.MeshRange helper)
+        public static void RemoveSegment(Cell.MeshRange range)
         {
-            _Vertices.RemoveRange(helper.verticesStart, helper.verticesCount);
-            _Normals.RemoveRange(helper.verticesStart, helper.verticesCount);
-            _Tangents.RemoveRange(helper.verticesStart, helper.verticesCount);
-            _UVs.RemoveRange(helper.verticesStart, helper.verticesCount);
-            _UV2s.RemoveRange(helper.verticesStart, helper.verticesCount);
-            _Colors.RemoveRange(helper.verticesStart, helper.verticesCount);
+            _Vertices.RemoveRange(range.verticesStart, range.verticesCount);
+            _Normals.RemoveRange(range.verticesStart, range.verticesCount);
+            _Tangents.RemoveRange(range.verticesStart, range.verticesCount);
+            _UVs.RemoveRange(range.verticesStart, range.verticesCount);
+            _UV2s.RemoveRange(range.verticesStart, range.verticesCount);
+            _Colors.RemoveRange(range.verticesStart, range.verticesCount);
 
-            _Triangles.RemoveRange(helper.trianglesStart, helper.trianglesCount);
-            for (int t = helper.trianglesStart; t < _Triangles.Count; t++)
+            _Triangles.RemoveRange(range.trianglesStart, range.trianglesCount);
+            for (int t = range.trianglesStart; t < _Triangles.Count; t++)
             {
-                _Triangles[t] -= helper.verticesCount;
+                _Triangles[t] -= range.verticesCount;
             }
         }
 

@@ -143,9 +143,9 @@ namespace Nostalgia
 		/// <summary>
 		/// 4つのパーツがテクスチャ上で隣り合っていて色が一様なら、1枚の四角形で描けるパーツを返す
 		/// </summary>
-		public bool CheckCombineMesh(Tile.Type type, out int pass, out Color insideColor)
+		public bool CheckCombineMesh(Tile.Type type, out int partsIndex, out Color insideColor)
 		{
-			pass = GetPartsIndex(0, 0);
+			partsIndex = GetPartsIndex(0, 0);
 			insideColor = Color.white;
 
 			int colorCount = _VertexColors.Count;
@@ -167,12 +167,12 @@ namespace Nostalgia
 
 			for (int i = 1; i < 4; i++)
 			{
-				if (GetPartsIndex(i % 2, i / 2) != pass)
+				if (GetPartsIndex(i % 2, i / 2) != partsIndex)
 					return false;
 			}
 
 			// 2×3では上下の辺と左右の辺が離れて置かれている
-			return type == Tile.Type.TRIPLE || (pass != 1 && pass != 2);
+			return type == Tile.Type.TRIPLE || (partsIndex != 1 && partsIndex != 2);
 		}
 
 		public void ResetDrawInfo()

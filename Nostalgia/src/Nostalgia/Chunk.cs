@@ -248,22 +248,22 @@ namespace Nostalgia
                     // Remove cell sorted in reverse so as to not cause data inconsistency
                     for (int i = _ModifiedCombinables.Count - 1; i >= 0 ; i--)
                     {
-                        var helper = _ModifiedCombinables[i];
+                        var removedRange = _ModifiedCombinables[i];
 
                         //Remove cell from mesh
-                        MeshBuffer.RemoveSegment(helper);
+                        MeshBuffer.RemoveSegment(removedRange);
 
                         for (int j = 0, count = _Cells.Count; j < count; j++)
                         {
                             var cell = _Cells[j];
                             
-                            var helper2 = cell.combinableHelper;
+                            var range = cell.combinableHelper;
 
-                            if (helper2.combinable && helper2.verticesStart > helper.verticesStart)
+                            if (range.combinable && range.verticesStart > removedRange.verticesStart)
                             {
-                                helper2.verticesStart -= helper.verticesCount;
-                                helper2.trianglesStart -= helper.trianglesCount;
-                                cell.combinableHelper = helper2;
+                                range.verticesStart -= removedRange.verticesCount;
+                                range.trianglesStart -= removedRange.trianglesCount;
+                                cell.combinableHelper = range;
                             }
                         }
                     }

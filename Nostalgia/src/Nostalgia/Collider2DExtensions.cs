@@ -10,7 +10,7 @@ namespace Nostalgia
 
         public static Cell GetCell(this Collider2D collider)
         {
-            using (ProfilerScope profilerScope = new ProfilerScope(StringTable.GetString10()))
+            using (new ProfilerScope(StringTable.GetString10()))
             {
                 return Map.FindCell(collider);
             }
@@ -18,7 +18,7 @@ namespace Nostalgia
 
         public static MapCollider GetMapCollider(this Collider2D collider)
         {
-            using (ProfilerScope profilerScope = new ProfilerScope(StringTable.GetString11()))
+            using (new ProfilerScope(StringTable.GetString11()))
             {
                 // Only PolygonCollider2D considered now
                 var polyCollider = collider as PolygonCollider2D;
@@ -27,7 +27,7 @@ namespace Nostalgia
 
                 _CachedMaps.Clear();
 
-                using (ProfilerScope profilerScope1 = new ProfilerScope(StringTable.GetString12()))
+                using (new ProfilerScope(StringTable.GetString12()))
                 {
                     polyCollider.GetComponents(_CachedMaps);
                 }
@@ -48,7 +48,7 @@ namespace Nostalgia
 
         public static Tile GetTile(this Collider2D collider)
         {
-            using (ProfilerScope profilerScope = new ProfilerScope(StringTable.GetString13()))
+            using (new ProfilerScope(StringTable.GetString13()))
             {
                 var cell = collider.GetCell();
                 

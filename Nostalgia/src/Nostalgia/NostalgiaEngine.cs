@@ -15,9 +15,9 @@ namespace Nostalgia
 			return gameObject.AddComponent(type);
 		}
 
-        public static Type AddComponent<Type>(GameObject gameObject) where Type : Component
+        public static T AddComponent<T>(GameObject gameObject) where T : Component
         {
-            return AddComponent(gameObject, typeof(Type)) as Type;
+            return AddComponent(gameObject, typeof(T)) as T;
         }
 
 
@@ -92,16 +92,16 @@ namespace Nostalgia
 			
 		public sealed class InEditorScope : GUI.Scope
 		{
-			bool dr;
+			bool previousInEditor;
 			public InEditorScope ()
 			{    
-				dr = inEditor;
+				previousInEditor = inEditor;
 				inEditor = true;
 			}
 
 			protected override void CloseScope ()
 			{
-				inEditor = dr;
+				inEditor = previousInEditor;
 			}
 		}
 

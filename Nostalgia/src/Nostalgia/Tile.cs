@@ -298,7 +298,7 @@ namespace Nostalgia
 		public void ChangedCollider()
 		{
 			if (_TileSet != null)
-				_TileSet.DetachTileFromMaps(this);
+				_TileSet.UpdateTileCollidersInMaps(this);
 		}
 
 		#endregion collider

@@ -15,23 +15,23 @@ namespace Nostalgia
 			new Vector2(-0.5f, -0.5f),
 		};
 
-		bool IsDifferentPoints(EdgeCollider2D c)
+		bool IsDifferentPoints(EdgeCollider2D edge)
 		{
-			var pointCount1 = points.Length;
-			var pointCount2 = pointCount1;
+			var pointCount = points.Length;
+			var expectedCount = pointCount;
 
 			if (loop && points.Length > 2)
-				pointCount2++;
+				expectedCount++;
 
-			var collider_pointCount = c.pointCount;
-			var collider_points = c.points;
+			var collider_pointCount = edge.pointCount;
+			var collider_points = edge.points;
 
-			if (pointCount2 != collider_pointCount)
+			if (expectedCount != collider_pointCount)
 				return true;
 
-			for (int i = 0 ; i < pointCount2 ; i++)
+			for (int i = 0 ; i < expectedCount ; i++)
 			{
-				var index = i % pointCount1;
+				var index = i % pointCount;
 
 				if (points[index] != collider_points[i])
 					return true;

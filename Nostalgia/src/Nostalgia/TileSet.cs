@@ -82,15 +82,15 @@ namespace Nostalgia
             map.SetDirty(false);
         }
 
-        internal void AttachMap(Map v)
+        internal void AttachMap(Map map)
         {
-            if (!ownedMap.Contains(v))
-                ownedMap.Add(v);
+            if (!ownedMap.Contains(map))
+                ownedMap.Add(map);
         }
 
-        internal void DetachMap(Map v)
+        internal void DetachMap(Map map)
         {
-            ownedMap.Remove(v);
+            ownedMap.Remove(map);
         }
 
         public void ReattachCell(Cell cell)
@@ -184,8 +184,7 @@ namespace Nostalgia
         {
             ComponentUtility.RegisterCompleteObjectUndo(this, StringTable.GetString44());
 
-            var result = _Tiles.Remove(tile);
-			if (result)
+			if (_Tiles.Remove(tile))
 			{
                 foreach (var m in ownedMap)
                     m.RemoveAllTileCells(tile);
@@ -225,7 +224,7 @@ namespace Nostalgia
             }
 		}
 
-		internal void DetachTileFromMaps(Tile tile)
+		internal void UpdateTileCollidersInMaps(Tile tile)
 		{
             var maps = this.ownedMap;
             if (maps != null)
