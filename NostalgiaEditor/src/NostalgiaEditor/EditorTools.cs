@@ -18,17 +18,17 @@ namespace NostalgiaEditor
 	{
 		#region Stamp
 
-		public static Material blendMaterial {
+		public static Material blitMaterial {
 			get {
-				if (_blendMaterial == null) {
-					_blendMaterial = (Material)typeof (GUI).GetProperty ("blitMaterial", BindingFlags.NonPublic | BindingFlags.Static).GetValue (null);
+				if (_blitMaterial == null) {
+					_blitMaterial = (Material)typeof (GUI).GetProperty ("blitMaterial", BindingFlags.NonPublic | BindingFlags.Static).GetValue (null);
 				}
 
-				return _blendMaterial;
+				return _blitMaterial;
 			}
 		}
 
-		private static Material _blendMaterial;
+		private static Material _blitMaterial;
 
 		public static Texture2D helpWarnIcon {
 			get {
@@ -113,33 +113,33 @@ namespace NostalgiaEditor
 			
 			StartDraw(tileSet);
 			
-			var temp = new Rect(
+			var uvRect = new Rect(
 				tile.position.x / texScaleX,
 				1.0f - (tile.position.y + tile.size) / texScaleY,
 				tile.size / texScaleX,
 				tile.size / texScaleY
 			);
 
-			DrawUv(position, temp, tile.color);
+			DrawUv(position, uvRect, tile.color);
 
 			EndDraw();
 		}
 
-		static void DrawUv(Rect a, Rect u, Color color)
+		static void DrawUv(Rect position, Rect uv, Color color)
 		{
 			GL.Color(color);
 
-			GL.TexCoord2(u.xMin, u.yMax);
-			GL.Vertex3(a.xMin, a.yMin, 0);
+			GL.TexCoord2(uv.xMin, uv.yMax);
+			GL.Vertex3(position.xMin, position.yMin, 0);
 			
-			GL.TexCoord2(u.xMin, u.yMin);
-			GL.Vertex3(a.xMin, a.yMax, 0);
+			GL.TexCoord2(uv.xMin, uv.yMin);
+			GL.Vertex3(position.xMin, position.yMax, 0);
 			
-			GL.TexCoord2(u.xMax, u.yMin);
-			GL.Vertex3(a.xMax, a.yMax, 0);
+			GL.TexCoord2(uv.xMax, uv.yMin);
+			GL.Vertex3(position.xMax, position.yMax, 0);
 			
-			GL.TexCoord2(u.xMax, u.yMax);
-			GL.Vertex3(a.xMax, a.yMin, 0);
+			GL.TexCoord2(uv.xMax, uv.yMax);
+			GL.Vertex3(position.xMax, position.yMin, 0);
 		}
 
 		static void DrawCell(Rect rect, Tile tile, ushort partsID, Vector2Int tilePos)
@@ -157,24 +157,24 @@ namespace NostalgiaEditor
 			float texScaleX = texture.width;
 			float texScaleY = texture.height;
 			
-			var tileSize = tile.size * 0.5f;
+			var halfSize = tile.size * 0.5f;
 			var shiftInside = tile.uvShiftInside;
 			
-			var u = (tileSize - shiftInside) / texScaleX;
-			var v = (tileSize - shiftInside) / texScaleY;
+			var uvWidth = (halfSize - shiftInside) / texScaleX;
+			var uvHeight = (halfSize - shiftInside) / texScaleY;
 			var partRect = new Rect (rect.x, rect.y, rect.width * 0.5f, rect.height * 0.5f);
 			for (int y = 0; y < 2; y++) {
 				for (int x = 0; x < 2; x++) {
-					var defaultID = Cell.GetPartsIndex(partsID, x, y);
+					var partsIndex = Cell.GetPartsIndex(partsID, x, y);
 					
-					var uv = tile.IndexToPos (defaultID, x, y, tilePos);
+					var texelPos = tile.IndexToPos (partsIndex, x, y, tilePos);
 					
-					uv.x += shiftInside;
-					uv.y += shiftInside;
+					texelPos.x += shiftInside;
+					texelPos.y += shiftInside;
 					
-					var u2 = new Rect (uv.x / texScaleX, 1.0f - (uv.y + tileSize) / texScaleY, u, v);
+					var uvRect = new Rect (texelPos.x / texScaleX, 1.0f - (texelPos.y + halfSize) / texScaleY, uvWidth, uvHeight);
 					
-					DrawUv(partRect, u2, tile.color);
+					DrawUv(partRect, uvRect, tile.color);
 
 					partRect.x += partRect.width;
 				}
@@ -192,7 +192,7 @@ namespace NostalgiaEditor
 				mainTexture = EditorGUIUtility.whiteTexture;
 			}
 
-			var mat = blendMaterial;
+			var mat = blitMaterial;
 			
 			mat.SetTexture("guiTex", mainTexture);
 			mat.SetPass(0);
@@ -224,9 +224,9 @@ namespace NostalgiaEditor
 
 		public static ushort SelectPartsField(Tile tile, ushort value)
 		{
-			float s = 24;
+			float margin = 24;
 			
-			float size = s * 2 + 32;
+			float size = margin * 2 + 32;
 
 			var position = GUILayoutUtility.GetRect(
 				size,
@@ -237,43 +237,43 @@ namespace NostalgiaEditor
 
 			
 			
-			float delta = Mathf.Min(position.width, position.height) - s * 2;
+			float previewSize = Mathf.Min(position.width, position.height) - margin * 2;
 
 			var on = new bool[9];
 			for (int y = 0; y < 2; y++)
 			{
 				for (int x = 0; x < 2; x++)
 				{
-					int shape = Cell.GetPartsIndex(value, x, y);
+					int partsIndex = Cell.GetPartsIndex(value, x, y);
 
-					int up = (x == 0 ? 0 : 2);
-					int side = (y == 0 ? 0 : 2);
+					int col = (x == 0 ? 0 : 2);
+					int row = (y == 0 ? 0 : 2);
 
-					int center = side * 3 + 1;
-					int left = 3 + up;
-					int down = side * 3 + up;
+					int verticalEdge = row * 3 + 1;
+					int horizontalEdge = 3 + col;
+					int corner = row * 3 + col;
 
-					switch (shape) {
+					switch (partsIndex) {
 						case 4:
 							break;
 						
 						case 3:
-							on[center] = true;
-							on[left] = true;
+							on[verticalEdge] = true;
+							on[horizontalEdge] = true;
 							break;
 						
 						case 1:
-							on[left] = true;
+							on[horizontalEdge] = true;
 							break;
 								
 						case 2:
-							on[center] = true;
+							on[verticalEdge] = true;
 							break;
 						
 						case 0:
-							on[center] = true;
-							on[left] = true;
-							on[down] = true;
+							on[verticalEdge] = true;
+							on[horizontalEdge] = true;
+							on[corner] = true;
 							break;
 								
 						default:
@@ -282,7 +282,7 @@ namespace NostalgiaEditor
 				}
 			}
 
-			if (tile != null && tile.type != 0) {
+			if (tile != null && tile.type != Tile.Type.Plane) {
 				EditorGUI.BeginChangeCheck ();
 				for (int x = 0; x < 3; x++) {
 					for (int y = 0; y < 3; y++) {
@@ -294,25 +294,25 @@ namespace NostalgiaEditor
 
 						switch (x) {
 							case 0:
-								rect.x += (s - 16) * 0.5f;
+								rect.x += (margin - 16) * 0.5f;
 								break;
 							case 1:
-								rect.x += s + (delta - 16) * 0.5f;
+								rect.x += margin + (previewSize - 16) * 0.5f;
 								break;
 							case 2:
-								rect.x += s + delta + (s - 16) * 0.5f;
+								rect.x += margin + previewSize + (margin - 16) * 0.5f;
 								break;
 						}
 						
 						switch (y) {
 							case 0:
-								rect.y += (s - 16) * 0.5f;
+								rect.y += (margin - 16) * 0.5f;
 								break;
 							case 1:
-								rect.y += s + (delta - 16) * 0.5f;
+								rect.y += margin + (previewSize - 16) * 0.5f;
 								break;
 							case 2:
-								rect.y += s + delta + (s - 16) * 0.5f;
+								rect.y += margin + previewSize + (margin - 16) * 0.5f;
 								break;
 						}
 						
@@ -339,24 +339,24 @@ namespace NostalgiaEditor
 					value = 0;
 					for (int y = 0; y < 2; y++) {
 						for (int x = 0; x < 2; x++) {
-							int up = (y == 0 ? 0 : 2);
-							int down = (x == 0 ? 0 : 2);
+							int col = (y == 0 ? 0 : 2);
+							int row = (x == 0 ? 0 : 2);
 
-							int center = down * 3 + 1;
+							int verticalEdge = row * 3 + 1;
 
-							int left = 3 + up;
+							int horizontalEdge = 3 + col;
 
-							int bottom = down * 3 + up;
+							int corner = row * 3 + col;
 
 							int partsIndex = 4;
 
-							if (on[center] && on[left] && on[bottom]) {
+							if (on[verticalEdge] && on[horizontalEdge] && on[corner]) {
 								partsIndex = 0;
-							} else if (on[center] && on[left]) {
+							} else if (on[verticalEdge] && on[horizontalEdge]) {
 								partsIndex = 3;
-							} else if (on[center]) {
+							} else if (on[verticalEdge]) {
 								partsIndex = 2;
-							} else if (on[left]) {
+							} else if (on[horizontalEdge]) {
 								partsIndex = 1;
 							}
 
@@ -368,7 +368,7 @@ namespace NostalgiaEditor
 
 			if (tile != null) {
 				
-				var previewRect = new Rect (position.x + s, position.y + s, delta, delta);
+				var previewRect = new Rect (position.x + margin, position.y + margin, previewSize, previewSize);
 				if (Event.current.type == EventType.Repaint) {
 					var style = Styles.border;
 					var borderRect = style.border.Add(previewRect);
@@ -452,9 +452,9 @@ namespace NostalgiaEditor
 					var flag = (CombinationSideFlags)(1 << i);
 					
 					EditorGUI.BeginChangeCheck ();
-					var compareValue = EditorGUI.Toggle (r, (value & flag) == flag);
+					var isOn = EditorGUI.Toggle (r, (value & flag) == flag);
 					if (EditorGUI.EndChangeCheck ()) {
-						if (compareValue) {
+						if (isOn) {
 							value |= flag;
 						} else {
 							value &= ~flag;
@@ -466,7 +466,7 @@ namespace NostalgiaEditor
 			return value;
 		}
 		
-		static void DrawRect(Vector2 a, Vector2 b)
+		static void DrawLine(Vector2 a, Vector2 b)
 		{
 			GL.Vertex(a);
 			GL.Vertex(b);
@@ -487,7 +487,7 @@ namespace NostalgiaEditor
 			
 			float x;
 			for (x = rect.xMin - rect.xMin % gridSize; x < rect.xMax || Mathf.Approximately (x, rect.xMax);) {
-				DrawRect (new Vector2 (x, rect.yMin), new Vector2 (x, rect.yMax));
+				DrawLine (new Vector2 (x, rect.yMin), new Vector2 (x, rect.yMax));
 				var p = x;
 				x += gridSize;
 				if (p == x) {
@@ -497,7 +497,7 @@ namespace NostalgiaEditor
 			GL.Color (gridColor);
 			float y;
 			for (y = rect.yMin - rect.yMin % gridSize; y < rect.yMax || Mathf.Approximately (y, rect.yMax);) {
-				DrawRect (new Vector2 (rect.xMin, y), new Vector2 (rect.xMax, y));
+				DrawLine (new Vector2 (rect.xMin, y), new Vector2 (rect.xMax, y));
 				var p = y;
 				y += gridSize;
 				if (p == y) {
@@ -597,11 +597,12 @@ namespace NostalgiaEditor
 			GUIStyle background
 		) {
 			GUI.BeginGroup(r, background);
-			r.x = (r.y = 0f);
+			r.x = 0f;
+			r.y = 0f;
 			if (Event.current.type == EventType.Repaint)
 			{
-				float num = Mathf.Min(Mathf.Min(r.width / (float)texture.width, r.height / (float)texture.height), 1f);
-				Rect position = new Rect(r.x + (r.width - (float)texture.width * num) * 0.5f, r.y + (r.height - (float)texture.height * num) * 0.5f, (float)texture.width * num, (float)texture.height * num);
+				float scale = Mathf.Min(Mathf.Min(r.width / texture.width, r.height / texture.height), 1f);
+				Rect position = new Rect(r.x + (r.width - texture.width * scale) * 0.5f, r.y + (r.height - texture.height * scale) * 0.5f, texture.width * scale, texture.height * scale);
 				if (texture != null && texture.alphaIsTransparency)
 				{
 					EditorGUI.DrawTextureTransparent(position, texture);
@@ -632,18 +633,18 @@ namespace NostalgiaEditor
 				tex = EditorGUIUtility.whiteTexture;
 			}
 
-			var num = Mathf.Min(Mathf.Min(r.width / (float)tex.width, r.height / (float)tex.height), 1f);
-			var num2 = (float)tex.width * num;
-			var num3 = (float)tex.height * num;
-			var rect = new Rect(r.x + (r.width - num2) * 0.5f, r.y + (r.height - num3) * 0.5f, num2, num3);
+			var scale = Mathf.Min(Mathf.Min(r.width / tex.width, r.height / tex.height), 1f);
+			var previewWidth = tex.width * scale;
+			var previewHeight = tex.height * scale;
+			var previewRect = new Rect(r.x + (r.width - previewWidth) * 0.5f, r.y + (r.height - previewHeight) * 0.5f, previewWidth, previewHeight);
 			
 			if (tex != null && tex.alphaIsTransparency)
 			{
-				EditorGUI.DrawTextureTransparent(rect, tex);
+				EditorGUI.DrawTextureTransparent(previewRect, tex);
 			}
 			else
 			{
-				EditorGUI.DrawPreviewTexture(rect, tex);
+				EditorGUI.DrawPreviewTexture(previewRect, tex);
 			}
 
 			if (tileSet.tileCount > 0) {
@@ -660,11 +661,11 @@ namespace NostalgiaEditor
 
 					GL.Color (select && i == selectedIndex ? Color.cyan : new Color(1,1,1,0.5f));
 
-					Rect rect2 = default(Rect);
+					Rect tileRect = default(Rect);
 					switch (tile.type) {
 						
 						case Tile.Type.Plane:
-							rect2 = new Rect (
+							tileRect = new Rect (
 								tile.position.x,
 								tile.position.y,
 								tile.size * tile.width,
@@ -673,7 +674,7 @@ namespace NostalgiaEditor
 							break;
 						
 						case Tile.Type.DOUBLE:
-							rect2 = new Rect (
+							tileRect = new Rect (
 								tile.position.x,
 								tile.position.y,
 								tile.size * 2,
@@ -682,7 +683,7 @@ namespace NostalgiaEditor
 							break;
 							
 						case Tile.Type.TRIPLE:
-							rect2 = new Rect (
+							tileRect = new Rect (
 								tile.position.x,
 								tile.position.y,
 								tile.size,
@@ -696,11 +697,11 @@ namespace NostalgiaEditor
 					
 					DrawRect(
 						new Rect() {
-							xMin = rect.xMin + (rect2.xMin / tex.width) * rect.width,
-							xMax = rect.xMin + (rect2.xMax / tex.width) * rect.width,
+							xMin = previewRect.xMin + (tileRect.xMin / tex.width) * previewRect.width,
+							xMax = previewRect.xMin + (tileRect.xMax / tex.width) * previewRect.width,
 							
-							yMin = rect.yMin + (rect2.yMin / tex.height) * rect.height,
-							yMax = rect.yMin + (rect2.yMax / tex.height) * rect.height
+							yMin = previewRect.yMin + (tileRect.yMin / tex.height) * previewRect.height,
+							yMax = previewRect.yMin + (tileRect.yMax / tex.height) * previewRect.height
 						}
 					);
 				}
@@ -891,9 +892,9 @@ namespace NostalgiaEditor
 		static readonly int hash2D = "kb_slide_2d".GetHashCode(); 
 		public static Vector2 Slider2D(Vector2 handlePos, Rect rect)
 		{
-			var hashCode = GUIUtility.GetControlID(hash2D, FocusType.Passive);
+			var controlId = GUIUtility.GetControlID(hash2D, FocusType.Passive);
 
-			return Slider2D (handlePos, rect, hashCode);
+			return Slider2D (handlePos, rect, controlId);
 		}
 
 		public static bool ShouldRethrowException(Exception exception)

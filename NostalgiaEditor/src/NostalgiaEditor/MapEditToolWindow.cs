@@ -38,10 +38,10 @@ namespace NostalgiaEditor
         //! 重なりを自動調整する
         bool       _OverlapAutomatic;
         Vector2Int _CursorPos;
-        Vector2    _ncp;
+        Vector2    _LocalCursorPos;
         bool       _Hit;
         Vector2Int _StartPos;
-        Vector2    _pp;
+        Vector2    _LocalStartPos;
         bool       _CheckToolCursor;
 
         //==================================================
@@ -181,9 +181,9 @@ namespace NostalgiaEditor
                 if (_ActiveMap == null && _ActiveMapInstanceID != 0)
                 {
                     // 背後のマップのインスタンスを保持してればそいつから補修する
-                    var obj = EditorUtility.InstanceIDToObject(_ActiveMapInstanceID) as Map;
+                    var map = EditorUtility.InstanceIDToObject(_ActiveMapInstanceID) as Map;
 
-                    __ChangeMap(obj);
+                    __ChangeMap(map);
                 }
                 return _ActiveMap;
             }
@@ -233,7 +233,7 @@ namespace NostalgiaEditor
             __RegisterActiveMap();
         }
 
-        static readonly Color        s_collidercolor = new Color(1f, 1f, 1f, 0.2f);
+        static readonly Color        s_rangeColor    = new Color(1f, 1f, 1f, 0.2f);
         static readonly Vector2[]    s_points        = new Vector2[60];
 
         //--------------------------------------------------
@@ -296,14 +296,14 @@ namespace NostalgiaEditor
         //--------------------------------------------------
         void OnSelectionChange()
         {
-            var obj = Selection.activeGameObject;
+            var selected = Selection.activeGameObject;
 
-            if (obj == null)
+            if (selected == null)
             {
                 return;
             }
 
-            var map = obj.GetComponent<Map>();
+            var map = selected.GetComponent<Map>();
 
             if (map == null)
             {
@@ -328,12 +328,12 @@ namespace NostalgiaEditor
             using (var pr = new ProfilerScope(StringResources.StringResource68()))
             {
                 var  enumerator = async.Process();
-                bool setBar     = false;
-                var  ts         = new System.Text.StringBuilder();
+                bool progressBarShown = false;
+                var  message    = new System.Text.StringBuilder();
                 int  eta        = 0;
-                var  basetime   = EditorApplication.timeSinceStartup;
-                var  lastTime   = basetime;
-                var  lastEtaTime = basetime;
+                var  startTime  = EditorApplication.timeSinceStartup;
+                var  lastTime   = startTime;
+                var  lastEtaTime = startTime;
                 while (enumerator.MoveNext())
                 {
                     var time = EditorApplication.timeSinceStartup;
@@ -345,45 +345,45 @@ namespace NostalgiaEditor
 
                     float progress = async.progress;
                     {
-                        ts.AppendFormat(StringResources.StringResource69(), async.GetInfo(), (int)(progress * 100f));
+                        message.AppendFormat(StringResources.StringResource69(), async.GetInfo(), (int)(progress * 100f));
                     }
 
                     {
                         // 残り時間（推定）を計算する
-                        double ela = time - basetime;
+                        double elapsed = time - startTime;
                         if (progress > 0)
                         {
                             if (time - lastEtaTime >= 1.0)
                             {
-                                eta = Mathf.CeilToInt((float)((ela / progress) - ela));
+                                eta = Mathf.CeilToInt((float)((elapsed / progress) - elapsed));
                                 lastEtaTime = time;
                             }
 
                             int minute = eta / 60;
                             int second = eta % 60;
-                            ts.AppendFormat(StringResources.StringResource70(), minute, second);
+                            message.AppendFormat(StringResources.StringResource70(), minute, second);
                         }
                     }
 
 
-                    setBar = true;
+                    progressBarShown = true;
                     if (async.discontinuable == true)
                     {
-                        if (EditorUtility.DisplayCancelableProgressBar(async.title, ts.ToString(), progress) == true)
+                        if (EditorUtility.DisplayCancelableProgressBar(async.title, message.ToString(), progress) == true)
                         {
                             async.Discontinue();
                         }
                     }
                     else
                     {
-                        EditorUtility.DisplayProgressBar(async.title, ts.ToString(), progress);
+                        EditorUtility.DisplayProgressBar(async.title, message.ToString(), progress);
                     }
 
-                    ts.Length = 0;
+                    message.Length = 0;
                     lastTime = EditorApplication.timeSinceStartup;
                 }
 
-                if (setBar == true)
+                if (progressBarShown == true)
                 {
                     EditorUtility.ClearProgressBar();
                 }
@@ -420,7 +420,7 @@ namespace NostalgiaEditor
 
                 var ds = 20f * scale;
 
-                __ApplyDefaultMatrial(1);
+                __ApplyDefaultMatrial(GL.LINES);
 
 
                 // X軸方向
@@ -442,7 +442,7 @@ namespace NostalgiaEditor
 
                         if (NostalgiaSettings.gridSplitNum >= 1)
                         {
-                            int gdv = Mathf.FloorToInt((float)(NostalgiaSettings.gridSize / (float)(NostalgiaSettings.gridSplitNum)));
+                            int gdv = Mathf.FloorToInt(NostalgiaSettings.gridSize / (float)(NostalgiaSettings.gridSplitNum));
                             if (gdv > 1)
                             {
                                 if (SceneView.currentDrawingSceneView.size <= (ds * gdv))
@@ -488,7 +488,7 @@ namespace NostalgiaEditor
 
                         if (NostalgiaSettings.gridSplitNum >= 1)
                         {
-                            int gdv = Mathf.FloorToInt((float)(NostalgiaSettings.gridSize / (float)(NostalgiaSettings.gridSplitNum)));
+                            int gdv = Mathf.FloorToInt(NostalgiaSettings.gridSize / (float)(NostalgiaSettings.gridSplitNum));
                             if (gdv > 1)
                             {
                                 if (SceneView.currentDrawingSceneView.size <= (ds * gdv))
@@ -571,13 +571,12 @@ namespace NostalgiaEditor
 
                 var orgColor = Handles.color;
                 var tr       = activeMap.transform;
-                var scale    = tr.lossyScale.magnitude;
 
-                Handles.color = s_collidercolor;
+                Handles.color = s_rangeColor;
 
 
                 {
-                    __ApplyDefaultMatrial(1);
+                    __ApplyDefaultMatrial(GL.LINES);
 
                     Vector3 p0 = tr.TransformPoint(_min.x, _min.y, 0f);
                     Vector3 p1 = tr.TransformPoint(_min.x, _max.y, 0f);
@@ -614,23 +613,23 @@ namespace NostalgiaEditor
         }
 
         //--------------------------------------------------
-        static void __DrawHandleRegularPolygon(Vector2[] points, Vector2 center, Vector2 start, float angle, float radius)
+        static void __CalcRegularPolygonPoints(Vector2[] points, Vector2 center, Vector2 start, float angle, float radius)
         {
-            int   num = points.Length;
+            int   count = points.Length;
             Vector2 dir = start; dir.Normalize();
-            Quaternion rqtr = Quaternion.AngleAxis(angle / (num - 1), Vector3.forward);
+            Quaternion stepRotation = Quaternion.AngleAxis(angle / (count - 1), Vector3.forward);
 
-            for (int i = 0; i < num; ++i)
+            for (int i = 0; i < count; ++i)
             {
                 points[i] = center + (dir * radius);
-                dir       = rqtr * dir;
+                dir       = stepRotation * dir;
             }
         }
 
         //--------------------------------------------------
         static void __DrawHandleRegularPolygon(Vector2 center, Vector2 start, float angle, float radius)
         {
-            __DrawHandleRegularPolygon(s_points, center, start, angle, radius);
+            __CalcRegularPolygonPoints(s_points, center, start, angle, radius);
 
             __DrawHandleClosedPolyline(s_points, Vector2.zero, false);
         }
@@ -707,17 +706,17 @@ namespace NostalgiaEditor
             var min = o - size;
             var max = o + size;
 
-            Vector2 tl = min;
-            Vector2 tr = new Vector2(min.x, max.y);
-            Vector2 bl = max;
-            Vector2 br = new Vector2(max.x, min.y);
+            Vector2 bottomLeft = min;
+            Vector2 topLeft = new Vector2(min.x, max.y);
+            Vector2 topRight = max;
+            Vector2 bottomRight = new Vector2(max.x, min.y);
 
             __ApplyDefaultMatrial(2);
-            GL.Vertex(tl);
-            GL.Vertex(tr);
-            GL.Vertex(bl);
-            GL.Vertex(br);
-            GL.Vertex(tl);
+            GL.Vertex(bottomLeft);
+            GL.Vertex(topLeft);
+            GL.Vertex(topRight);
+            GL.Vertex(bottomRight);
+            GL.Vertex(bottomLeft);
             __EndDefaultMatrial();
 
             Handles.matrix = matrix;
@@ -1384,7 +1383,7 @@ namespace NostalgiaEditor
                     }
                 }
 
-                bool isPutted = false;
+                bool isRemoved = false;
 
                 switch (eventtype)
                 {
@@ -1423,7 +1422,7 @@ namespace NostalgiaEditor
                                 __RegisterPreparationUndo(StringResources.StringResource90());
                                 if (activeMap.RemoveRectangleTile(pos, w, h, !evt.shift) == true)
                                 {
-                                    isPutted = true;
+                                    isRemoved = true;
                                 }
                             }
                             evt.Use();
@@ -1443,7 +1442,7 @@ namespace NostalgiaEditor
                                     var pos = new Vector2Int(_CursorPos.x - w / 2, _CursorPos.y - h / 2);
                                     if (activeMap.RemoveRectangleTile(pos, w, h, !evt.shift) == true)
                                     {
-                                        isPutted = true;
+                                        isRemoved = true;
                                     }
                                 }
                                 evt.Use();
@@ -1458,7 +1457,7 @@ namespace NostalgiaEditor
                         break;
                 }
 
-                if (isPutted == true)
+                if (isRemoved == true)
                 {
                     EditorUtility.SetDirty(activeMap);
                 }
@@ -1757,13 +1756,13 @@ namespace NostalgiaEditor
                 {
                     // ポップアップの対策する
                     case EventType.MouseMove:
-                        _Hit = activeMap.Raycast(HandleUtility.GUIPointToWorldRay(evt.mousePosition), out _ncp);
+                        _Hit = activeMap.Raycast(HandleUtility.GUIPointToWorldRay(evt.mousePosition), out _LocalCursorPos);
                         evt.Use();
                         break;
 
                     case EventType.Repaint:
                         if (_Hit == true) {
-                            __DrawCircle(_ncp, radius);
+                            __DrawCircle(_LocalCursorPos, radius);
                         }
                         break;
 
@@ -1785,7 +1784,7 @@ namespace NostalgiaEditor
                     case EventType.MouseDown:
                         if (evt.button == 0)
                         {
-                            _Hit = activeMap.Raycast(HandleUtility.GUIPointToWorldRay(evt.mousePosition), out _ncp);
+                            _Hit = activeMap.Raycast(HandleUtility.GUIPointToWorldRay(evt.mousePosition), out _LocalCursorPos);
                             if (_Hit == true)
                             {
                                 GUIUtility.keyboardControl = controlid;
@@ -1794,7 +1793,7 @@ namespace NostalgiaEditor
                                 // アンドゥ処理
                                 Undo.SetCurrentGroupName(StringResources.StringResource97());
                                 {
-                                    if (activeMap.ColorBrush(_ncp, radius, col, evt.shift) == true)
+                                    if (activeMap.ColorBrush(_LocalCursorPos, radius, col, evt.shift) == true)
                                     {
                                         EditorUtility.SetDirty(activeMap);
                                     }
@@ -1809,10 +1808,10 @@ namespace NostalgiaEditor
                         {
                             if (evt.button == 0)
                             {
-                                _Hit = activeMap.Raycast(HandleUtility.GUIPointToWorldRay(evt.mousePosition), out _ncp);
+                                _Hit = activeMap.Raycast(HandleUtility.GUIPointToWorldRay(evt.mousePosition), out _LocalCursorPos);
                                 if (_Hit == true)
                                 {
-                                    if (activeMap.ColorBrush(_ncp, radius, col, evt.shift) == true)
+                                    if (activeMap.ColorBrush(_LocalCursorPos, radius, col, evt.shift) == true)
                                     {
                                         EditorUtility.SetDirty(activeMap);
                                     }
@@ -1837,7 +1836,7 @@ namespace NostalgiaEditor
             {
                 var evt = Event.current;
 
-                _Hit = activeMap.Raycast(HandleUtility.GUIPointToWorldRay(evt.mousePosition), out _ncp);
+                _Hit = activeMap.Raycast(HandleUtility.GUIPointToWorldRay(evt.mousePosition), out _LocalCursorPos);
                 if (GUIUtility.hotControl == controlid)
                 {
                     // 表示
@@ -1846,10 +1845,10 @@ namespace NostalgiaEditor
                     float width = 1f;
                     float height = 1f;
 
-                    pos.x = Mathf.Min(_ncp.x, _pp.x);
-                    pos.y = Mathf.Min(_ncp.y, _pp.y);
-                    width = Mathf.Max(_ncp.x, _pp.x) - pos.x;
-                    height = Mathf.Max(_ncp.y, _pp.y) - pos.y;
+                    pos.x = Mathf.Min(_LocalCursorPos.x, _LocalStartPos.x);
+                    pos.y = Mathf.Min(_LocalCursorPos.y, _LocalStartPos.y);
+                    width = Mathf.Max(_LocalCursorPos.x, _LocalStartPos.x) - pos.x;
+                    height = Mathf.Max(_LocalCursorPos.y, _LocalStartPos.y) - pos.y;
 
                     __DrawRectangle(pos, width, height);
                 }
@@ -1859,7 +1858,7 @@ namespace NostalgiaEditor
                 {
                     // ポップアップの対策する
                     case EventType.MouseMove:
-                        _Hit = activeMap.Raycast(HandleUtility.GUIPointToWorldRay(evt.mousePosition), out _ncp);
+                        _Hit = activeMap.Raycast(HandleUtility.GUIPointToWorldRay(evt.mousePosition), out _LocalCursorPos);
                         evt.Use();
                         break;
 
@@ -1872,10 +1871,10 @@ namespace NostalgiaEditor
                             float width = 1f;
                             float height = 1f;
 
-                            pos.x = Mathf.Min(_ncp.x, _pp.x);
-                            pos.y = Mathf.Min(_ncp.y, _pp.y);
-                            width = Mathf.Max(_ncp.x, _pp.x) - pos.x;
-                            height = Mathf.Max(_ncp.y, _pp.y) - pos.y;
+                            pos.x = Mathf.Min(_LocalCursorPos.x, _LocalStartPos.x);
+                            pos.y = Mathf.Min(_LocalCursorPos.y, _LocalStartPos.y);
+                            width = Mathf.Max(_LocalCursorPos.x, _LocalStartPos.x) - pos.x;
+                            height = Mathf.Max(_LocalCursorPos.y, _LocalStartPos.y) - pos.y;
 
                             __DrawRectangle(pos, width, height);
                         }
@@ -1884,12 +1883,12 @@ namespace NostalgiaEditor
                     case EventType.MouseDown:
                         if (evt.button == 0)
                         {
-                            _Hit = activeMap.Raycast(HandleUtility.GUIPointToWorldRay(evt.mousePosition), out _ncp);
+                            _Hit = activeMap.Raycast(HandleUtility.GUIPointToWorldRay(evt.mousePosition), out _LocalCursorPos);
                             if (_Hit == true)
                             {
                                 GUIUtility.keyboardControl = controlid;
                                 GUIUtility.hotControl = controlid;
-                                _pp = _ncp;
+                                _LocalStartPos = _LocalCursorPos;
                             }
                             evt.Use();
                         }
@@ -1898,7 +1897,7 @@ namespace NostalgiaEditor
                     case EventType.MouseDrag:
                         if (GUIUtility.hotControl == controlid)
                         {
-                            _Hit = activeMap.Raycast(HandleUtility.GUIPointToWorldRay(evt.mousePosition), out _ncp);
+                            _Hit = activeMap.Raycast(HandleUtility.GUIPointToWorldRay(evt.mousePosition), out _LocalCursorPos);
                             evt.Use();
                         }
                         break;
@@ -1906,16 +1905,16 @@ namespace NostalgiaEditor
                     case EventType.MouseUp:
                         if (GUIUtility.hotControl == controlid)
                         {
-                            _Hit = activeMap.Raycast(HandleUtility.GUIPointToWorldRay(evt.mousePosition), out _ncp);
+                            _Hit = activeMap.Raycast(HandleUtility.GUIPointToWorldRay(evt.mousePosition), out _LocalCursorPos);
 
                             Vector2 pos;
                             pos = default(Vector2);
                             float width = 1f;
                             float height = 1f;
-                            pos.x = Mathf.Min(_ncp.x, _pp.x);
-                            pos.y = Mathf.Min(_ncp.y, _pp.y);
-                            width = Mathf.Max(_ncp.x, _pp.x) - pos.x;
-                            height = Mathf.Max(_ncp.y, _pp.y) - pos.y;
+                            pos.x = Mathf.Min(_LocalCursorPos.x, _LocalStartPos.x);
+                            pos.y = Mathf.Min(_LocalCursorPos.y, _LocalStartPos.y);
+                            width = Mathf.Max(_LocalCursorPos.x, _LocalStartPos.x) - pos.x;
+                            height = Mathf.Max(_LocalCursorPos.y, _LocalStartPos.y) - pos.y;
 
                             GUIUtility.hotControl = 0;
                             GUIUtility.keyboardControl = 0;
@@ -1956,7 +1955,7 @@ namespace NostalgiaEditor
             }
 
 
-            var local_p = activeMap.MapPointToLocalPoint(p + new Vector2Int(1, 1), false);
+            var localPos = activeMap.MapPointToLocalPoint(p + new Vector2Int(1, 1), false);
 
             var org      = Handles.matrix;
             Handles.matrix = activeMap.transform.localToWorldMatrix;
@@ -1967,31 +1966,31 @@ namespace NostalgiaEditor
             // X軸方向
             if (size.x > 0)
             {
-                var pp = new[]
+                var corners = new[]
                 {
-                            new Vector3(local_p.x,          0f ),
-                            new Vector3(local_p.x + size.x, 0f ),
-                            new Vector3(local_p.x + size.x, activeMap.height ),
-                            new Vector3(local_p.x,          activeMap.height ),
+                            new Vector3(localPos.x,          0f ),
+                            new Vector3(localPos.x + size.x, 0f ),
+                            new Vector3(localPos.x + size.x, activeMap.height ),
+                            new Vector3(localPos.x,          activeMap.height ),
             };
 
-                var col2 = Handles.color; col2.a = 0.2f;
-                Handles.DrawSolidRectangleWithOutline(pp, col2, Handles.color);
+                var fillColor = Handles.color; fillColor.a = 0.2f;
+                Handles.DrawSolidRectangleWithOutline(corners, fillColor, Handles.color);
             }
 
             if (size.y > 0)
             {
                 // Y軸方向
-                var pp = new[]
+                var corners = new[]
                 {
-                            new Vector3(0, local_p.y),
-                            new Vector3(0, local_p.y + size.y),
-                            new Vector3(activeMap.width, local_p.y + size.y),
-                            new Vector3(activeMap.width, local_p.y),
+                            new Vector3(0, localPos.y),
+                            new Vector3(0, localPos.y + size.y),
+                            new Vector3(activeMap.width, localPos.y + size.y),
+                            new Vector3(activeMap.width, localPos.y),
             };
 
-                var col2 = Handles.color; col2.a = 0.2f;
-                Handles.DrawSolidRectangleWithOutline(pp, col2, Handles.color);
+                var fillColor = Handles.color; fillColor.a = 0.2f;
+                Handles.DrawSolidRectangleWithOutline(corners, fillColor, Handles.color);
             }
 
             Handles.color = orgcol;
@@ -2257,17 +2256,17 @@ namespace NostalgiaEditor
                 GUILayout.FlexibleSpace();
 
                 EditorGUI.BeginChangeCheck();
-                var grid = GUILayout.Toggle(NostalgiaSettings.showGrid, Localization.GetTextContent(StringResources.StringResource110()), EditorStyles.toolbarButton);
+                var showGrid = GUILayout.Toggle(NostalgiaSettings.showGrid, Localization.GetTextContent(StringResources.StringResource110()), EditorStyles.toolbarButton);
                 if (EditorGUI.EndChangeCheck())
                 {
-                    NostalgiaSettings.showGrid = grid;
+                    NostalgiaSettings.showGrid = showGrid;
                     SceneView.RepaintAll();
                 }
                 EditorGUI.BeginChangeCheck();
-                var collider = GUILayout.Toggle(NostalgiaSettings.showCollider, Localization.GetTextContent(StringResources.StringResource111()), EditorStyles.toolbarButton);
+                var showCollider = GUILayout.Toggle(NostalgiaSettings.showCollider, Localization.GetTextContent(StringResources.StringResource111()), EditorStyles.toolbarButton);
                 if (EditorGUI.EndChangeCheck())
                 {
-                    NostalgiaSettings.showCollider = collider;
+                    NostalgiaSettings.showCollider = showCollider;
                     SceneView.RepaintAll();
                 }
 
