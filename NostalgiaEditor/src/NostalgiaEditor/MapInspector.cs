@@ -13,8 +13,8 @@ namespace NostalgiaEditor
 
 		private SerializedProperty _spSortingLayer;
 		private SerializedProperty _spOrderInLayer;
-		private SerializedProperty _spChunkSize_Runtime;
-		private SerializedProperty _spEditorWidth;
+		private SerializedProperty _spColor;
+		private SerializedProperty _spEdgeCombine;
 
 		private PreviewRenderUtility _previewUtil;
 
@@ -25,8 +25,8 @@ namespace NostalgiaEditor
 			_map             = target as Map;
 			_spSortingLayer  = serializedObject.FindProperty(StringResources.StringResource138());
 			_spOrderInLayer  = serializedObject.FindProperty(StringResources.StringResource139());
-			_spChunkSize_Runtime = serializedObject.FindProperty(StringResources.StringResource140());
-			_spEditorWidth      = serializedObject.FindProperty(StringResources.StringResource141());
+			_spColor         = serializedObject.FindProperty(StringResources.StringResource140());
+			_spEdgeCombine   = serializedObject.FindProperty(StringResources.StringResource141());
 		}
 
 		public override void OnInspectorGUI()
@@ -68,8 +68,8 @@ namespace NostalgiaEditor
 					}
 
 					// Other fields
-					EditorGUILayout.PropertyField(_spChunkSize_Runtime);
-					EditorGUILayout.PropertyField(_spEditorWidth);
+					EditorGUILayout.PropertyField(_spColor);
+					EditorGUILayout.PropertyField(_spEdgeCombine);
 				}
 
 				using (new ProfilerScope(StringResources.StringResource151()))

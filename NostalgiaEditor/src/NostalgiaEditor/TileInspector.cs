@@ -66,9 +66,8 @@ namespace NostalgiaEditor
 			case EventType.MouseDown:
 				if ((rect.Contains(ec.mousePosition) && ec.button == 0) && (Application.platform != RuntimePlatform.OSXEditor || !ec.control))
 				{
-					int num3 = id;
-					GUIUtility.keyboardControl = num3;
-					GUIUtility.hotControl = num3;
+					GUIUtility.keyboardControl = id;
+					GUIUtility.hotControl = id;
 					ec.Use();
 				}
 				break;
@@ -103,19 +102,18 @@ namespace NostalgiaEditor
 
 			case EventType.Repaint:
 				bool mouseover	= rect.Contains(ec.mousePosition);
-				bool on			= GUIUtility.hotControl == id;
-				bool drag		= expanded;
+				bool active		= GUIUtility.hotControl == id;
 				bool focused	= GUIUtility.keyboardControl == id;
 
-				TileInspectorStyles.ToggleStyle.Draw(rect, GUIContent.none, mouseover, on, drag, focused);
+				TileInspectorStyles.ToggleStyle.Draw(rect, GUIContent.none, mouseover, active, expanded, focused);
 
 				// アイコン
-				GUIStyle.none.Draw(iconRect, EditorTools.GetThumbnailContent(targetObject), mouseover, on, drag, focused);
+				GUIStyle.none.Draw(iconRect, EditorTools.GetThumbnailContent(targetObject), mouseover, active, expanded, focused);
 
 				// 名前
-				TileInspectorStyles.LabelStyle.Draw (labelRect, componentName, mouseover, on, drag, focused);
+				TileInspectorStyles.LabelStyle.Draw (labelRect, componentName, mouseover, active, expanded, focused);
 
-				TileInspectorStyles.RemoveButtonStyle.Draw(new Rect(rect.x + 3, rect.y + 3, 16, 16), mouseover, on, drag, focused);
+				TileInspectorStyles.RemoveButtonStyle.Draw(new Rect(rect.x + 3, rect.y + 3, ICON_SIZE, ICON_SIZE), mouseover, active, expanded, focused);
 				break;
 			}
 			return expanded;
@@ -147,13 +145,13 @@ namespace NostalgiaEditor
 
 				if (editor.expanded)
 				{
-					var _editor = editor.editor;
-					if (_editor != null)
+					var componentEditor = editor.editor;
+					if (componentEditor != null)
 					{
-						EditorGUILayout.BeginVertical(_editor.UseDefaultMargins() ? EditorStyles.inspectorDefaultMargins : GUIStyle.none);
+						EditorGUILayout.BeginVertical(componentEditor.UseDefaultMargins() ? EditorStyles.inspectorDefaultMargins : GUIStyle.none);
 						try
 						{
-							_editor.OnInspectorGUI();
+							componentEditor.OnInspectorGUI();
 						}
 						catch (Exception e)
 						{
@@ -319,64 +317,64 @@ namespace NostalgiaEditor
 			using (new ProfilerScope(StringResources.StringResource247()))
 			using (new ComponentUtility.InEditorScope())
 			{
-				var layerProp		= serializedObject.FindProperty(StringResources.StringResource248());
-				var modeP			= serializedObject.FindProperty(StringResources.StringResource249());
-				var sortingLayerP	= serializedObject.FindProperty(StringResources.StringResource250());
-				var orderInLayerP	= serializedObject.FindProperty(StringResources.StringResource251());
-				var sizeXP			= serializedObject.FindProperty(StringResources.StringResource252());
-				var sizeYP			= serializedObject.FindProperty(StringResources.StringResource253());
-				var optionP			= serializedObject.FindProperty(StringResources.StringResource254());
-				var optionCountP	= serializedObject.FindProperty(StringResources.StringResource255());
-				var posZVisibleP	= serializedObject.FindProperty(StringResources.StringResource256());
-				var posZBackgroundP = serializedObject.FindProperty(StringResources.StringResource257());
-				var scriptPathP		= serializedObject.FindProperty(StringResources.StringResource258());
-				var scriptCodeP		= serializedObject.FindProperty(StringResources.StringResource259());
+				var tileSetProp					= serializedObject.FindProperty(StringResources.StringResource248());
+				var typeProp					= serializedObject.FindProperty(StringResources.StringResource249());
+				var positionProp				= serializedObject.FindProperty(StringResources.StringResource250());
+				var sizeProp					= serializedObject.FindProperty(StringResources.StringResource251());
+				var widthProp					= serializedObject.FindProperty(StringResources.StringResource252());
+				var heightProp					= serializedObject.FindProperty(StringResources.StringResource253());
+				var colorProp					= serializedObject.FindProperty(StringResources.StringResource254());
+				var animationProp				= serializedObject.FindProperty(StringResources.StringResource255());
+				var animationFrameRateProp		= serializedObject.FindProperty(StringResources.StringResource256());
+				var uvShiftInsideProp			= serializedObject.FindProperty(StringResources.StringResource257());
+				var combinationGroupNameProp	= serializedObject.FindProperty(StringResources.StringResource258());
+				var combinationSideFlagsProp	= serializedObject.FindProperty(StringResources.StringResource259());
 
-				var colliderType	= serializedObject.FindProperty(StringResources.StringResource260());
+				var tileColliderProp			= serializedObject.FindProperty(StringResources.StringResource260());
 
 				EditorGUILayout.BeginVertical(EditorStyles.inspectorDefaultMargins);
 				{
 					serializedObject.Update();
 
-					EditorGUILayout.PropertyField(layerProp);
-					EditorGUILayout.PropertyField(modeP);
-					EditorGUILayout.PropertyField(sortingLayerP);
-					EditorGUILayout.PropertyField(orderInLayerP);
+					EditorGUILayout.PropertyField(tileSetProp);
+					EditorGUILayout.PropertyField(typeProp);
+					EditorGUILayout.PropertyField(positionProp);
+					EditorGUILayout.PropertyField(sizeProp);
 
-					var mode = modeP.enumValueIndex;
-					if(mode == 0)
+					var type = typeProp.enumValueIndex;
+					if(type == (int)Tile.Type.Plane)
 					{
-						EditorTools.IntMinField(sizeXP, 1);
-						EditorTools.IntMinField(sizeYP, 1);
+						EditorTools.IntMinField(widthProp, 1);
+						EditorTools.IntMinField(heightProp, 1);
 					}
 					else
 					{
-						if(sizeXP.intValue != 1)
+						if(widthProp.intValue != 1)
 						{
-							sizeXP.intValue = 1;
+							widthProp.intValue = 1;
 						}
-						if(sizeYP.intValue != 1)
+						if(heightProp.intValue != 1)
 						{
-							sizeYP.intValue = 1;
+							heightProp.intValue = 1;
 						}
 					}
 
-					EditorGUILayout.PropertyField(optionP);
-					EditorTools.IntMinField(optionCountP, 1);
+					EditorGUILayout.PropertyField(colorProp);
+					EditorTools.IntMinField(animationProp, 1);
 
-					// Z位置
-					EditorGUILayout.PropertyField(posZVisibleP);
-					EditorGUILayout.PropertyField(posZBackgroundP);
+					// アニメーション速度とUVのずらし
+					EditorGUILayout.PropertyField(animationFrameRateProp);
+					EditorGUILayout.PropertyField(uvShiftInsideProp);
 
 
-					// スクリプト
-					EditorGUILayout.PropertyField(scriptPathP);
+					// 組み合わせ
+					EditorGUILayout.PropertyField(combinationGroupNameProp);
 
-					if(mode != 0 || !string.IsNullOrEmpty(scriptPathP.stringValue))
+					if(type != (int)Tile.Type.Plane || !string.IsNullOrEmpty(combinationGroupNameProp.stringValue))
 					{
-						EditorGUILayout.PropertyField(scriptCodeP);
+						EditorGUILayout.PropertyField(combinationSideFlagsProp);
 					}
-					ColliderGUI(colliderType);
+					ColliderGUI(tileColliderProp);
 
 					serializedObject.ApplyModifiedProperties();
 				}
@@ -501,16 +499,16 @@ namespace NostalgiaEditor
 					PhysicsMaterial2D material = null;
 					bool trigger = false;
 					bool isCombine = NostalgiaSettings.tileColliderIsCombineDefault;
-					bool combineMap = true;
+					bool isSplitMapCollider = true;
 
 					if(tile.tileCollider != null)
 					{
 						material = tile.tileCollider.physicsMaterial;
 						trigger = tile.tileCollider.isTrigger;
-						if(tile.tileCollider is ITileColliderCombinable enableCCombine)
+						if(tile.tileCollider is ITileColliderCombinable oldCombinable)
 						{
-							isCombine = enableCCombine.isCombine;
-							combineMap = enableCCombine.isSplitMapCollider;
+							isCombine = oldCombinable.isCombine;
+							isSplitMapCollider = oldCombinable.isSplitMapCollider;
 						}
 					}
 
@@ -530,10 +528,10 @@ namespace NostalgiaEditor
 						// 保持したものを適応
 						tile.tileCollider.physicsMaterial = material;
 						tile.tileCollider.isTrigger = trigger;
-						if(tile.tileCollider is ITileColliderCombinable disableCCombine)
+						if(tile.tileCollider is ITileColliderCombinable newCombinable)
 						{
-							disableCCombine.isCombine = isCombine;
-							disableCCombine.isSplitMapCollider = combineMap;
+							newCombinable.isCombine = isCombine;
+							newCombinable.isSplitMapCollider = isSplitMapCollider;
 						}
 
 						ComponentUtility.SetDirty(tile.tileCollider);
@@ -558,8 +556,8 @@ namespace NostalgiaEditor
 		/// <summary>
 		/// Colliderの設定
 		/// </summary>
-		/// <param name="colliderType"></param>
-		private void ColliderGUI(SerializedProperty colliderType)
+		/// <param name="tileColliderProp"></param>
+		private void ColliderGUI(SerializedProperty tileColliderProp)
 		{
 			var tile = target as Tile;
 
@@ -567,15 +565,15 @@ namespace NostalgiaEditor
 			var headerRect = GUILayoutUtility.GetRect(GUIContent.none, titleLabelStyle);
 			var controlId = GUIUtility.GetControlID(menuId, FocusType.Passive, headerRect);
 
-			var res = EditorGUI.PrefixLabel(headerRect, controlId, new GUIContent(ObjectNames.NicifyVariableName(colliderType.name)));
+			var labelRect = EditorGUI.PrefixLabel(headerRect, controlId, new GUIContent(ObjectNames.NicifyVariableName(tileColliderProp.name)));
 
 			var popupContent = EditorGUIUtility.IconContent(StringResources.StringResource246());
 			var popupContentSize = GUI.skin.button.CalcSize(popupContent);
 
 			// 優先度が高くなるためボタンを右側へ優先
-			res.width -= popupContentSize.x + 2;
-			var buttonRect = new Rect(res);
-			buttonRect.x += res.width + 2;
+			labelRect.width -= popupContentSize.x + 2;
+			var buttonRect = new Rect(labelRect);
+			buttonRect.x += labelRect.width + 2;
 			buttonRect.width = popupContentSize.x;
 
 			var collider = tile.tileColliderObj;
@@ -600,15 +598,15 @@ namespace NostalgiaEditor
 			switch(typeForControl)
 			{
 			case EventType.MouseDown:
-				if(res.Contains(ec.mousePosition))
+				if(labelRect.Contains(ec.mousePosition))
 				{
 					//クリック
-					SetTileColliderMenu.Open(res, type, SetCollider);
+					SetTileColliderMenu.Open(labelRect, type, SetCollider);
 				}
 				break;
 
 			case EventType.Repaint:
-				titleLabelStyle.Draw(res, labelContent, controlId);
+				titleLabelStyle.Draw(labelRect, labelContent, controlId);
 				break;
 			}
 

@@ -29,21 +29,21 @@ namespace NostalgiaEditor
 		{
 			var beforeColor = Handles.color;
 			Handles.color = kColliderHandleColor;
-			var pos = _target.offset;
-			var array = _target.paths;
-			var ln = array.Length;
-			for(int i = 0; i < ln; i++)
+			var offset = _target.offset;
+			var paths = _target.paths;
+			var pathCount = paths.Length;
+			for(int i = 0; i < pathCount; i++)
 			{
-				var points = array[i].points;
-				var pn = points.Length;
-				var hpn = pn + 1;
-				var v = new Vector3[hpn];
-				for(int k = 0; k < hpn; k++)
+				var points = paths[i].points;
+				var pointCount = points.Length;
+				var polyLineLength = pointCount + 1;
+				var polyLine = new Vector3[polyLineLength];
+				for(int k = 0; k < polyLineLength; k++)
 				{
-					var index = k % pn;
-					v[k] = points[index] + pos;
+					var pointIndex = k % pointCount;
+					polyLine[k] = points[pointIndex] + offset;
 				}
-				Handles.DrawAAPolyLine(v);
+				Handles.DrawAAPolyLine(polyLine);
 			}
 			Handles.color = beforeColor;
 		}
@@ -57,8 +57,8 @@ namespace NostalgiaEditor
 
 			if(isCombine.boolValue)
 			{
-				var combineMap = serializedObject.FindProperty(StringResources.StringResource431());
-				EditorGUILayout.PropertyField(combineMap);
+				var isSplitMapCollider = serializedObject.FindProperty(StringResources.StringResource431());
+				EditorGUILayout.PropertyField(isSplitMapCollider);
 			}
 		}
 

@@ -40,9 +40,9 @@ namespace NostalgiaEditor
 
 				// Component Remove
 				var components = tile.GetComponents<TileComponent>();
-				foreach(var equip in components)
+				foreach(var component in components)
 				{
-					tile.RemoveComponent(equip);
+					tile.RemoveComponent(component);
 				}
 
 				target.RemoveTile(tile);
@@ -95,9 +95,9 @@ namespace NostalgiaEditor
 		public static void CreateAssetFromSelection()
 		{
 			var path = AssetDatabase.GetAssetPath(Selection.activeObject);
-			var diectory = System.IO.Path.GetDirectoryName(path);
+			var directory = System.IO.Path.GetDirectoryName(path);
 			var name = System.IO.Path.GetFileNameWithoutExtension(path);
-			var tsPath = AssetDatabase.GenerateUniqueAssetPath(diectory + StringResources.StringResource5() + name + StringResources.StringResource266());
+			var tsPath = AssetDatabase.GenerateUniqueAssetPath(directory + StringResources.StringResource5() + name + StringResources.StringResource266());
 
 			var tileSet = ScriptableObject.CreateInstance<TileSet>();
 			if(Selection.activeObject is Material material)
@@ -106,7 +106,7 @@ namespace NostalgiaEditor
 			}
 			else if(Selection.activeObject is Texture2D texture2D)
 			{
-				var mtPath = diectory + StringResources.StringResource5() + name + StringResources.StringResource6();
+				var mtPath = directory + StringResources.StringResource5() + name + StringResources.StringResource6();
 				tileSet.material = AssetDatabase.LoadAssetAtPath(mtPath, typeof(Material)) as Material;
 				if(tileSet.material != null && tileSet.material.mainTexture != Selection.activeObject)
 				{

@@ -17,13 +17,13 @@ namespace NostalgiaEditor
 	{
 		private TileSet tileSet;
 		private int tileIndex;
-		private static class Styles2
+		private static class Styles
 		{
 			public static readonly GUIStyle NormalStyle = "RL Background";
 			public static readonly GUIStyle BoldStyle = new GUIStyle("RL Header");
 			public static readonly GUIStyle BoxStyle = "IN Title";
 
-			static Styles2()
+			static Styles()
 			{
 				BoldStyle.fontStyle = FontStyle.Bold;
 			}
@@ -31,12 +31,11 @@ namespace NostalgiaEditor
 
 		private bool Titlebar(bool foldout, string title, params GUILayoutOption[] options)
 		{
-			GUIStyle box = Styles2.NormalStyle;
-			GUIStyle header = Styles2.BoldStyle;
+			GUIStyle box = Styles.NormalStyle;
+			GUIStyle header = Styles.BoldStyle;
 			GUIContent content = new GUIContent(title);
 			Rect rect = GUILayoutUtility.GetRect(content, box, options);
-			int hashCode = tileHash;
-			int controlID = GUIUtility.GetControlID(hashCode, FocusType.Passive, rect);
+			int controlID = GUIUtility.GetControlID(tileHash, FocusType.Passive, rect);
 
 			Event current = Event.current;
 			switch (current.type)
@@ -82,10 +81,10 @@ namespace NostalgiaEditor
 		{
 			Undo.undoRedoPerformed -= UndoRedoPerformed;
 
-			if (tmpEditor != null)
+			if (tileEditor != null)
 			{
-				DestroyImmediate(tmpEditor);
-				tmpEditor = null;
+				DestroyImmediate(tileEditor);
+				tileEditor = null;
 			}
 		}
 
@@ -133,22 +132,22 @@ namespace NostalgiaEditor
 				if (scrollView != null)
 				{
 					var container = scrollView.contentViewport;
-					float height2 = container.layout.height - 4;
+					float availableHeight = container.layout.height - 4;
 
 					string title = ObjectNames.GetInspectorTitle(target);
 					var titlebar = container.Q<IMGUIContainer>(title + "_IMGUIContainer");
 					if (titlebar != null)
 					{
-						height2 -= titlebar.layout.height;
+						availableHeight -= titlebar.layout.height;
 					}
 
 					var warning = container.Q<IMGUIContainer>(title + "_HelpBox_IMGUIContainer");
 					if(warning != null)
 					{
-						height2 -= warning.layout.height;
+						availableHeight -= warning.layout.height;
 					}
 
-					height = GUILayout.Height(height2);
+					height = GUILayout.Height(availableHeight);
 				}
 
 				if (height != null)
@@ -199,7 +198,7 @@ namespace NostalgiaEditor
 					_ImportFoldout = Titlebar(_ImportFoldout, "Create Tile from Sliced Sprite");
 					if (_ImportFoldout)
 					{
-						EditorGUILayout.BeginVertical(Styles2.BoxStyle);
+						EditorGUILayout.BeginVertical(Styles.BoxStyle);
 
 						if (importer != null && importer.spriteImportMode != SpriteImportMode.None)
 						{
@@ -231,13 +230,13 @@ namespace NostalgiaEditor
 
 								RectOffset padding = new RectOffset(4, 4, 4, 4);
 
-								EditorGUILayout.BeginHorizontal(Styles2.BoxStyle);
+								EditorGUILayout.BeginHorizontal(Styles.BoxStyle);
 
 								importSelection[i] = EditorGUILayout.ToggleLeft("", importSelection[i], GUILayout.Width(16));
 
-								float size = spriteMetaData.rect.width * previewSize + 8;
-								float size2 = spriteMetaData.rect.height * previewSize + 8;
-								Rect area = GUILayoutUtility.GetRect(size, size, size2, size2, GUILayout.ExpandHeight(false), GUILayout.ExpandWidth(false));
+								float previewWidth = spriteMetaData.rect.width * previewSize + 8;
+								float previewHeight = spriteMetaData.rect.height * previewSize + 8;
+								Rect area = GUILayoutUtility.GetRect(previewWidth, previewWidth, previewHeight, previewHeight, GUILayout.ExpandHeight(false), GUILayout.ExpandWidth(false));
 								area = padding.Remove(area);
 
 								Rect tileRect = new Rect(
@@ -327,7 +326,7 @@ namespace NostalgiaEditor
 
 						EditorTools.DrawBorderLastRect();
 
-						NostalgiaSettings.tileSetTilesWidth = DragLine.SliderValue(NostalgiaSettings.tileSetTilesWidth, 200, float.MaxValue);
+						NostalgiaSettings.tileSetTilesWidth = splitter.SliderValue(NostalgiaSettings.tileSetTilesWidth, 200, float.MaxValue);
 
 						using (new EditorGUILayout.VerticalScope())
 						{
@@ -346,8 +345,8 @@ namespace NostalgiaEditor
 			}
 		}
 
-		private EditorSupport.TileGridView mtile = new EditorSupport.TileGridView();
-		private EditorSupport.HorizontalSliderControl DragLine = new EditorSupport.HorizontalSliderControl();
+		private EditorSupport.TileGridView tileGridView = new EditorSupport.TileGridView();
+		private EditorSupport.HorizontalSliderControl splitter = new EditorSupport.HorizontalSliderControl();
 
 		private int tileSize = 32;
 		private float previewSize = 1;
@@ -393,7 +392,7 @@ namespace NostalgiaEditor
 				value = InternalEditorUtility.GetIsInspectorExpanded(tile) ? 1 : 0;
 				isShowDetails.Add(tile, value);
 			}
-			return value == 1 ? true : false;
+			return value == 1;
 		}
 
 		void SetShowDetails(Tile tile, bool value)
@@ -421,17 +420,17 @@ namespace NostalgiaEditor
 				Tile tile = tileSet.GetTile(tileIndex);
 				if (tile != null)
 				{
-					if (tmpEditor == null)
+					if (tileEditor == null)
 					{
-						tmpEditor = CreateEditor(tile);
+						tileEditor = CreateEditor(tile);
 					}
-					else if (tmpEditor.target != tile)
+					else if (tileEditor.target != tile)
 					{
-						DestroyImmediate(tmpEditor);
-						tmpEditor = CreateEditor(tile);
+						DestroyImmediate(tileEditor);
+						tileEditor = CreateEditor(tile);
 					}
 
-					if (tmpEditor != null)
+					if (tileEditor != null)
 					{
 						GUILayout.Space(-2f);
 
@@ -444,13 +443,13 @@ namespace NostalgiaEditor
 
 						if (show)
 						{
-							using (new EditorGUILayout.VerticalScope(tmpEditor.UseDefaultMargins() ? EditorStyles.inspectorDefaultMargins : GUIStyle.none))
+							using (new EditorGUILayout.VerticalScope(tileEditor.UseDefaultMargins() ? EditorStyles.inspectorDefaultMargins : GUIStyle.none))
 							{
 								float labelWidth = EditorGUIUtility.labelWidth;
 								EditorGUIUtility.labelWidth = labelWidth * 0.9f;
 								try
 								{
-									tmpEditor.OnInspectorGUI();
+									tileEditor.OnInspectorGUI();
 								}
 								catch (System.Exception exception)
 								{
@@ -467,7 +466,7 @@ namespace NostalgiaEditor
 							}
 						}
 
-						if (tmpEditor is TileInspector tmpTileEditor)
+						if (tileEditor is TileInspector tmpTileEditor)
 						{
 							tmpTileEditor.RebuildEditors();
 						}
@@ -487,11 +486,11 @@ namespace NostalgiaEditor
 		{
 			tileIndex = Mathf.Clamp(tileIndex, 0, tileSet.tileCount - 1);
 
-			mtile.tileSet = tileSet;
-			mtile.currentTile = tileSet.GetTile(tileIndex);
-			mtile.OnGUILayout(GUILayout.ExpandHeight(true));
+			tileGridView.tileSet = tileSet;
+			tileGridView.currentTile = tileSet.GetTile(tileIndex);
+			tileGridView.OnGUILayout(GUILayout.ExpandHeight(true));
 
-			int newIndex = tileSet.IndexOfTile(mtile.currentTile);
+			int newIndex = tileSet.IndexOfTile(tileGridView.currentTile);
 			if (newIndex != tileIndex)
 			{
 				tileIndex = newIndex;
@@ -556,7 +555,7 @@ namespace NostalgiaEditor
 
 		#region Focus
 
-		private Editor tmpEditor;
+		private Editor tileEditor;
 
 		[InitializeOnLoadMethodAttribute]
 		private static void DestroyTileInspectors()

@@ -8,11 +8,11 @@ namespace NostalgiaEditor
 	{
 		public static AssetDeleteResult OnWillDeleteAsset(string assetPath, RemoveAssetOptions removeAssetOptions)
 		{
-			var obj = AssetDatabase.LoadAssetAtPath<TileSet>(assetPath);
+			var tileSet = AssetDatabase.LoadAssetAtPath<TileSet>(assetPath);
 
-			if (obj != null)
+			if (tileSet != null)
 			{
-				obj.OnPreDestroy();
+				tileSet.OnPreDestroy();
 			}
 
 			return AssetDeleteResult.DidNotDelete;
