@@ -112,7 +112,7 @@ namespace NostalgiaEditor
 
             Popup(_StencilComp, PopupOptions.CompareFunctionNames);
 
-            if ((int)_StencilComp.floatValue != 0)
+            if ((int)_StencilComp.floatValue != (int)CompareFunction.Disabled)
             {
                 materialEditor.ShaderProperty(_Stencil, _Stencil.displayName);
                 materialEditor.ShaderProperty(_StencilReadMask, _StencilReadMask.displayName);
@@ -139,7 +139,7 @@ namespace NostalgiaEditor
                     {
                         if (mask == -1)
                         {
-                            mask = 0b1111; ;
+                            mask = 0b1111;
                         }
                         materialEditor.RegisterPropertyChangeUndo(_ColorMask.displayName);
                         _ColorMask.floatValue = mask;
@@ -151,7 +151,7 @@ namespace NostalgiaEditor
 
         protected virtual bool IsAlphaTest(Material material)
         {
-            if ((int)material.GetFloat(Constants.STENCIL_COMP) != 0)
+            if ((int)material.GetFloat(Constants.STENCIL_COMP) != (int)CompareFunction.Disabled)
             {
                 StencilOp stencilPass = (StencilOp)(int)material.GetFloat(Constants.STENCIL_OP);
                 StencilOp stencilFail = (StencilOp)(int)material.GetFloat(StringResources.StringResource195());
@@ -180,7 +180,7 @@ namespace NostalgiaEditor
                 && stencilFail == StencilOp.Keep
                 && stencilZFail == StencilOp.Keep))
             {
-                material.SetFloat(Constants.COLOR_MASK, (float)0b1111);
+                material.SetFloat(Constants.COLOR_MASK, 0b1111);
             }
 
             SetMaterialKeywords(material);

@@ -18,9 +18,9 @@ public class TilesStandardShaderGUI:TilesShaderGUI
 
   private MaterialProperty smoothness;
 
-  private MaterialProperty advancedOption1;
+  private MaterialProperty specularHighlights;
 
-  private MaterialProperty advancedOption2;
+  private MaterialProperty glossyReflections;
 
   private MaterialProperty normalScale;
 
@@ -59,8 +59,8 @@ public class TilesStandardShaderGUI:TilesShaderGUI
       workflowMode=WorkflowMode.Dielectric;
     }
     smoothness=ShaderGUI.FindProperty(StringResources.StringResource393(),properties);
-    advancedOption1=ShaderGUI.FindProperty(StringResources.StringResource394(),properties,false);
-    advancedOption2=ShaderGUI.FindProperty(StringResources.StringResource395(),properties,false);
+    specularHighlights=ShaderGUI.FindProperty(StringResources.StringResource394(),properties,false);
+    glossyReflections=ShaderGUI.FindProperty(StringResources.StringResource395(),properties,false);
     normalScale=ShaderGUI.FindProperty(StringResources.StringResource396(),properties);
     normalMap=ShaderGUI.FindProperty(StringResources.StringResource397(),properties);
     detailMaskStrength=ShaderGUI.FindProperty(StringResources.StringResource398(),properties);
@@ -74,10 +74,10 @@ public class TilesStandardShaderGUI:TilesShaderGUI
   protected override void ShaderPropertiesGUI(Material material)
   {
     BlendModePopup();
-    GUILayout.Label(Styles2.MainHeaderText,EditorStyles.boldLabel);
+    GUILayout.Label(Styles.MainHeaderText,EditorStyles.boldLabel);
     DoAlbedoArea(material);
     DoSpecularMetallicArea();
-    materialEditor.TexturePropertySingleLine(Styles2.AlbedoMapLabel,normalMap,normalMap.textureValue!=null?normalScale:null);
+    materialEditor.TexturePropertySingleLine(Styles.NormalMapLabel,normalMap,normalMap.textureValue!=null?normalScale:null);
     EditorGUILayout.BeginHorizontal();
     GUILayout.FlexibleSpace();
     if(GUILayout.Button(StringResources.StringResource404(),EditorStyles.miniButton))
@@ -85,7 +85,7 @@ public class TilesStandardShaderGUI:TilesShaderGUI
       TileSetNormalMapGenerator.Open();
     }
     EditorGUILayout.EndHorizontal();
-    materialEditor.TexturePropertySingleLine(Styles2.DetailMaskLabel,detailMask,detailMask.textureValue!=null?detailMaskStrength:null);
+    materialEditor.TexturePropertySingleLine(Styles.DetailMaskLabel,detailMask,detailMask.textureValue!=null?detailMaskStrength:null);
     DoEmissionArea(material);
     EditorGUILayout.Space();
     materialEditor.ShaderProperty(pixelSnap,pixelSnap.displayName);
@@ -94,13 +94,13 @@ public class TilesStandardShaderGUI:TilesShaderGUI
     EditorGUILayout.Space();
     DoCutoff(material);
     GUILayout.Label(StringResources.StringResource405(),EditorStyles.boldLabel);
-    if(advancedOption1!=null)
+    if(specularHighlights!=null)
     {
-      materialEditor.ShaderProperty(advancedOption1,advancedOption1.displayName);
+      materialEditor.ShaderProperty(specularHighlights,specularHighlights.displayName);
     }
-    if(advancedOption2!=null)
+    if(glossyReflections!=null)
     {
-      materialEditor.ShaderProperty(advancedOption2,advancedOption2.displayName);
+      materialEditor.ShaderProperty(glossyReflections,glossyReflections.displayName);
     }
   }
 
@@ -141,7 +141,7 @@ public class TilesStandardShaderGUI:TilesShaderGUI
 
   protected override bool IsAlphaTest(Material material)
   {
-    return base.IsAlphaTest(material)||(int) material.GetFloat(StringResources.StringResource388())==1;
+    return base.IsAlphaTest(material)||(int) material.GetFloat(StringResources.StringResource388())==(int) BlendMode.Cutout;
   }
 
   private void BlendModePopup()
@@ -149,7 +149,7 @@ public class TilesStandardShaderGUI:TilesShaderGUI
     EditorGUI.showMixedValue=blendMode.hasMixedValue;
     BlendMode mode=(BlendMode) (int) blendMode.floatValue;
     EditorGUI.BeginChangeCheck();
-    mode=(BlendMode) EditorGUILayout.Popup(Styles2.BlendModeLabel,(int) mode,Styles2.BlendModeNames);
+    mode=(BlendMode) EditorGUILayout.Popup(Styles.BlendModeLabel,(int) mode,Styles.BlendModeNames);
     if(EditorGUI.EndChangeCheck())
     {
       materialEditor.RegisterPropertyChangeUndo(StringResources.StringResource408());
@@ -160,14 +160,14 @@ public class TilesStandardShaderGUI:TilesShaderGUI
 
   private void DoAlbedoArea(Material material)
   {
-    materialEditor.TexturePropertySingleLine(Styles2.AlbedoLabel,albedoMap,albedoColor);
+    materialEditor.TexturePropertySingleLine(Styles.AlbedoLabel,albedoMap,albedoColor);
   }
 
   private void DoEmissionArea(Material material)
   {
     bool showEmission=emissionIntensity.floatValue>0.0f;
     bool hadEmissionTexture=emissionMap.textureValue!=null;
-    materialEditor.TexturePropertySingleLine(Styles2.EmissionLabel,emissionMap,showEmission?emissionTint:null,emissionIntensity);
+    materialEditor.TexturePropertySingleLine(Styles.EmissionLabel,emissionMap,showEmission?emissionTint:null,emissionIntensity);
     if(emissionMap.textureValue!=null&&!hadEmissionTexture&&emissionIntensity.floatValue<=0.0f)
     {
       emissionIntensity.floatValue=1.0f;
@@ -180,7 +180,7 @@ public class TilesStandardShaderGUI:TilesShaderGUI
     }
     if(!HasValidEmissiveKeyword(material))
     {
-      EditorGUILayout.HelpBox(Styles2.EmissionWarning.text,MessageType.Warning);
+      EditorGUILayout.HelpBox(Styles.EmissionWarning.text,MessageType.Warning);
     }
   }
 
@@ -190,19 +190,19 @@ public class TilesStandardShaderGUI:TilesShaderGUI
     {
       if(specularMap.textureValue==null)
       {
-        materialEditor.TexturePropertyTwoLines(Styles2.SpecularLabel,specularMap,specularColor,Styles2.NormalLabel,smoothness);
+        materialEditor.TexturePropertyTwoLines(Styles.SpecularLabel,specularMap,specularColor,Styles.SmoothnessLabel,smoothness);
       }else
       {
-        materialEditor.TexturePropertySingleLine(Styles2.SpecularLabel,specularMap);
+        materialEditor.TexturePropertySingleLine(Styles.SpecularLabel,specularMap);
       }
     }else if(workflowMode==WorkflowMode.Metallic)
     {
       if(metallicMap.textureValue==null)
       {
-        materialEditor.TexturePropertyTwoLines(Styles2.MetallicLabel,metallicMap,metallic,Styles2.NormalLabel,smoothness);
+        materialEditor.TexturePropertyTwoLines(Styles.MetallicLabel,metallicMap,metallic,Styles.SmoothnessLabel,smoothness);
       }else
       {
-        materialEditor.TexturePropertySingleLine(Styles2.MetallicLabel,metallicMap);
+        materialEditor.TexturePropertySingleLine(Styles.MetallicLabel,metallicMap);
       }
     }
   }
@@ -233,7 +233,7 @@ public class TilesStandardShaderGUI:TilesShaderGUI
     MaterialGlobalIlluminationFlags flags=material.globalIlluminationFlags;
     if((flags&(MaterialGlobalIlluminationFlags.BakedEmissive|MaterialGlobalIlluminationFlags.RealtimeEmissive))!=0)
     {
-      flags&=unchecked((MaterialGlobalIlluminationFlags) (~MaterialGlobalIlluminationFlags.EmissiveIsBlack));
+      flags&=~MaterialGlobalIlluminationFlags.EmissiveIsBlack;
       if(!emissionEnabled)
       {
         flags|=MaterialGlobalIlluminationFlags.EmissiveIsBlack;
@@ -305,7 +305,7 @@ public class TilesStandardShaderGUI:TilesShaderGUI
     base.MaterialChanged(material);
   }
 
-  private static class Styles2
+  private static class Styles
   {
     public static GUIContent AlbedoLabel=new GUIContent(StringResources.StringResource448(),StringResources.StringResource449());
 
@@ -313,9 +313,9 @@ public class TilesStandardShaderGUI:TilesShaderGUI
 
     public static GUIContent MetallicLabel=new GUIContent(StringResources.StringResource452(),StringResources.StringResource453());
 
-    public static GUIContent NormalLabel=new GUIContent(StringResources.StringResource454(),StringResources.StringResource55());
+    public static GUIContent SmoothnessLabel=new GUIContent(StringResources.StringResource454(),StringResources.StringResource55());
 
-    public static GUIContent AlbedoMapLabel=new GUIContent(StringResources.StringResource455(),StringResources.StringResource455());
+    public static GUIContent NormalMapLabel=new GUIContent(StringResources.StringResource455(),StringResources.StringResource455());
 
     public static GUIContent DetailMaskLabel=new GUIContent(StringResources.StringResource456(),StringResources.StringResource457());
 
@@ -332,7 +332,7 @@ public class TilesStandardShaderGUI:TilesShaderGUI
     public static readonly string[] BlendModeNames;
 
 
-    static Styles2()
+    static Styles()
     {
       BlendModeLabel=StringResources.StringResource408();
       BlendModeNames=System.Enum.GetNames(typeof(BlendMode));
