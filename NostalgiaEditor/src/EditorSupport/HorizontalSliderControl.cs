@@ -31,8 +31,8 @@ namespace EditorSupport
                 case EventType.MouseDrag:
                     if (GUIUtility.hotControl == controlID)
                     {
-                        var offset1 = (e.mousePosition - r.position) - offset;
-                        x = Mathf.Clamp(x + offset1.x, minX, maxX);
+                        var dragDelta = (e.mousePosition - r.position) - offset;
+                        x = Mathf.Clamp(x + dragDelta.x, minX, maxX);
                         e.Use();
                     }
                     break;

@@ -49,7 +49,7 @@ namespace EditorSupport {
 			return _resultText;
 		}
 
-		public UpdateInfo GetDataList() {
+		public UpdateInfo GetUpdateInfo() {
 			return _updateInfo;
 		}
 

@@ -11,18 +11,18 @@ namespace EditorSupport {
 			Release
 		}
 		
-		private static GUIContent k_FlowChartIcon;
+		private static GUIContent s_Icon;
 
 		private TabType _tabType;
 		private Vector2 _scrollPosition;
 		private bool _hasTab;
 
-		private static GUIContent k_Icon {
+		private static GUIContent icon {
 			get {
-				if (k_FlowChartIcon == null) {
-					k_FlowChartIcon = new GUIContent(NostalgiaEditor.Icons.iconImage);
+				if (s_Icon == null) {
+					s_Icon = new GUIContent(NostalgiaEditor.Icons.iconImage);
 				}
-				return k_FlowChartIcon;
+				return s_Icon;
 			}
 		}
 
@@ -32,12 +32,12 @@ namespace EditorSupport {
 
 		[Obfuscation(Exclude = true)]
 		void OnEnable() {
-			var data = NostalgiaEditor.ScriptableSingleton<UpdateCheckState>.instance;
+			var state = NostalgiaEditor.ScriptableSingleton<UpdateCheckState>.instance;
 			_hasTab = false;
-			if (data.CanUpgrade()) {
+			if (state.CanUpgrade()) {
 				_tabType = TabType.Upgrade;
 				_hasTab = true;
-			} else if (data.HasPatch()) {
+			} else if (state.HasPatch()) {
 				_tabType = TabType.Release;
 				_hasTab = true;
 			}
@@ -45,13 +45,13 @@ namespace EditorSupport {
 
 		[Obfuscation(Exclude = true)]
 		void OnGUI() {
-			var data = NostalgiaEditor.ScriptableSingleton<UpdateCheckState>.instance;
-			UpdateInfo data2 = data.GetDataList();
+			var state = NostalgiaEditor.ScriptableSingleton<UpdateCheckState>.instance;
+			UpdateInfo updateInfo = state.GetUpdateInfo();
 
 			using (new GUILayout.VerticalScope()) {
-				if (data.HasPatch() && data.CanUpgrade()) {
+				if (state.HasPatch() && state.CanUpgrade()) {
 					using (new GUILayout.HorizontalScope()) {
-						_tabType = (TabType) GUILayout.Toolbar((int) _tabType, new[] {NostalgiaEditor.EditorContents.upgrade, (data.IsRelease() ? NostalgiaEditor.EditorContents.release : NostalgiaEditor.EditorContents.patch)});
+						_tabType = (TabType) GUILayout.Toolbar((int) _tabType, new[] {NostalgiaEditor.EditorContents.upgrade, (state.IsRelease() ? NostalgiaEditor.EditorContents.release : NostalgiaEditor.EditorContents.patch)});
 					}
 				} else {
 					GUILayout.Space(10);
@@ -62,7 +62,7 @@ namespace EditorSupport {
 
 					var oldIconSize = EditorGUIUtility.GetIconSize();
 					EditorGUIUtility.SetIconSize(new Vector2(64f, 64f));
-					GUILayout.Label(k_Icon, GUIStyle.none);
+					GUILayout.Label(icon, GUIStyle.none);
 					EditorGUIUtility.SetIconSize(oldIconSize);
 
 					GUILayout.Space(5f);
@@ -71,23 +71,23 @@ namespace EditorSupport {
 							switch (_tabType) {
 								case TabType.Upgrade:
 									GUILayout.Label(StringResources.StringResource327(), StringResources.StringResource328());
-									GUILayout.Label(string.Format(NostalgiaEditor.Localization.GetWord(StringResources.StringResource329()), NostalgiaEditor.UpdateCheck.NostalgiaVersion.version, data2.Upgrade.Version), StringResources.StringResource330(), GUILayout.Width(405f));
+									GUILayout.Label(string.Format(NostalgiaEditor.Localization.GetWord(StringResources.StringResource329()), NostalgiaEditor.UpdateCheck.NostalgiaVersion.version, updateInfo.Upgrade.Version), StringResources.StringResource330(), GUILayout.Width(405f));
 									GUILayout.Space(20f);
 
 									_scrollPosition = EditorGUILayout.BeginScrollView(_scrollPosition, GUILayout.Width(405f), GUILayout.Height(200f));
-									GUILayout.Label(data2.Upgrade.Message.GetText(), StringResources.StringResource330());
+									GUILayout.Label(updateInfo.Upgrade.Message.GetText(), StringResources.StringResource330());
 									EditorGUILayout.EndScrollView();
 
 									GUILayout.Space(20);
 									using (new GUILayout.HorizontalScope()) {
-										UpdatePackage data3 = data2.Upgrade;
+										UpdatePackage upgrade = updateInfo.Upgrade;
 
 										if (GUILayout.Button(NostalgiaEditor.EditorContents.assetStore, GUILayout.Width(200f))) {
-											data3.OpenAssetStore();
+											upgrade.OpenAssetStore();
 										}
 
 										if (GUILayout.Button(NostalgiaEditor.EditorContents.releaseNotes, GUILayout.Width(200f))) {
-											data3.OpenReleaseNotes();
+											upgrade.OpenReleaseNotes();
 										}
 									}
 
@@ -98,12 +98,12 @@ namespace EditorSupport {
 									string version = string.Empty;
 									string releaseNote = string.Empty;
 
-									if (data.IsRelease()) {
-										version = data2.Release.Version;
-										releaseNote = data2.Release.Message.GetText();
-									} else if (data2.Patch != null) {
-										version = data2.Patch.Version + StringResources.StringResource332();
-										releaseNote = data2.Patch.Message.GetText();
+									if (state.IsRelease()) {
+										version = updateInfo.Release.Version;
+										releaseNote = updateInfo.Release.Message.GetText();
+									} else if (updateInfo.Patch != null) {
+										version = updateInfo.Patch.Version + StringResources.StringResource332();
+										releaseNote = updateInfo.Patch.Message.GetText();
 									}
 									
 									GUILayout.Label(string.Format(NostalgiaEditor.Localization.GetWord(StringResources.StringResource333()), NostalgiaEditor.UpdateCheck.NostalgiaVersion.version, version), StringResources.StringResource330(), GUILayout.Width(405f));
@@ -120,19 +120,19 @@ namespace EditorSupport {
 
 									GUILayout.Space(20);
 									using (new GUILayout.HorizontalScope()) {
-										if (data.IsRelease()) {
-											UpdatePackage val = data2.Release;
+										if (state.IsRelease()) {
+											UpdatePackage release = updateInfo.Release;
 
 											if (GUILayout.Button(NostalgiaEditor.EditorContents.assetStore, GUILayout.Width(200f))) {
-												val.OpenAssetStore();
+												release.OpenAssetStore();
 											}
 
 											if (GUILayout.Button(NostalgiaEditor.EditorContents.releaseNotes, GUILayout.Width(200f))) {
-												val.OpenReleaseNotes();
+												release.OpenReleaseNotes();
 											}
 										} else {
 											if (GUILayout.Button(NostalgiaEditor.EditorContents.downloadPage, GUILayout.Width(200f))) {
-												data2.Patch.OpenDownloadPage();
+												updateInfo.Patch.OpenDownloadPage();
 											}
 										}
 									}

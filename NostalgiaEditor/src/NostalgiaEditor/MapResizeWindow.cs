@@ -41,7 +41,7 @@ namespace NostalgiaEditor
 		{
 			using (new ComponentUtility.InEditorScope())
 			{
-				GUI.BeginGroup(new Rect(0, 0, position.width, position.height), Styles2.backgroundStyle);
+				GUI.BeginGroup(new Rect(0, 0, position.width, position.height), Styles.backgroundStyle);
 
 				// Size
 				EditorGUILayout.LabelField(StringResources.StringResource155(), EditorStyles.boldLabel);
@@ -61,7 +61,7 @@ namespace NostalgiaEditor
 				
 				EditorGUI.indentLevel--;
 
-				GUILayout.Label(GUIContent.none, Styles2.dividerStyle);
+				GUILayout.Label(GUIContent.none, Styles.dividerStyle);
 
 				EditorGUILayout.LabelField(StringResources.StringResource156(), EditorStyles.boldLabel);
 
@@ -88,7 +88,7 @@ namespace NostalgiaEditor
 				GUILayout.FlexibleSpace();
 				EditorGUILayout.EndHorizontal();
 
-				GUILayout.Label(GUIContent.none, Styles2.dividerStyle);
+				GUILayout.Label(GUIContent.none, Styles.dividerStyle);
 
 				// Buttons
 				GUI.backgroundColor = new Color(1, 1, 1, 0.7f);
@@ -120,7 +120,7 @@ namespace NostalgiaEditor
 
 		//////////////////////////////////////////////////////////////////////////
 
-		private class Styles2
+		private class Styles
 		{
 			public static GUIStyle backgroundStyle = StringResources.StringResource380();
 			public static GUIStyle dividerStyle    = StringResources.StringResource381();

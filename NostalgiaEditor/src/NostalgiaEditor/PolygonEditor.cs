@@ -37,9 +37,9 @@ namespace NostalgiaEditor
 		private float _distance         = 0;
 		private float _pasteDistance    = 0;
 
-		private bool _temporaryDrag;
-		private bool _prevTemporaryDrag;
-		private bool _prevPasteTemporaryDrag;
+		private bool _deleteMode;
+		private bool _leftIntersect;
+		private bool _rightIntersect;
 
 		public PolygonEditor()
 		{
@@ -107,7 +107,7 @@ namespace NostalgiaEditor
 			var offset   = _collider.offset;
 
 			var e        = Event.current;
-			_temporaryDrag = e.command || e.control;
+			_deleteMode = e.command || e.control;
 
 			GUIUtility.keyboardControl   = 0;
 			var mousePos = EditorTools.GUIToHandlesPoint(e.mousePosition);
@@ -121,8 +121,8 @@ namespace NostalgiaEditor
 						{
 							dirty = true;
 						}
-						_prevTemporaryDrag       = false;
-						_prevPasteTemporaryDrag  = false;
+						_leftIntersect           = false;
+						_rightIntersect          = false;
 						break;
 					}
 				case EventType.MouseMove:
@@ -181,14 +181,14 @@ namespace NostalgiaEditor
 				pasteMode = true;
 			}
 
-			if (_temporaryDrag && pasteMode)
+			if (_deleteMode && pasteMode)
 			{
 				pasteMode = false;
 				draw    = true;
 			}
 
 			var drawingCut = false;
-			if (pasteMode && !_temporaryDrag)
+			if (pasteMode && !_deleteMode)
 			{
 				var line1 = Vertex(_pastePathIndex, _pasteSelection) + offset;
 				var line2 = Vertex(_pastePathIndex, _pasteEdge) + offset;
@@ -215,7 +215,7 @@ namespace NostalgiaEditor
 			{
 				var vertex = Vertex(_selectedPathIndex, _selection) + offset;
 				var rect = EditorTools.GetHandleRect(vertex);
-				if ((_temporaryDrag && eventType == EventType.MouseDown && rect.Contains(mousePos)) || IsShortcutEvent(e))
+				if ((_deleteMode && eventType == EventType.MouseDown && rect.Contains(mousePos)) || IsShortcutEvent(e))
 				{
 					if (eventType != EventType.ValidateCommand && GetPointsCount(_selectedPathIndex) > _minimumPoints)
 					{
@@ -228,19 +228,19 @@ namespace NostalgiaEditor
 				}
 
 				EditorGUI.BeginChangeCheck();
-				Handles.color = _temporaryDrag ? Color.red : Color.green;
+				Handles.color = _deleteMode ? Color.red : Color.green;
 				var pos = EditorTools.Slider2D(vertex, new Rect(-0.5f, -0.5f, 1f, 1f), id);
 				Handles.color = Color.white;
-				if (EditorGUI.EndChangeCheck() && !_temporaryDrag)
+				if (EditorGUI.EndChangeCheck() && !_deleteMode)
 				{
-					SelectNearestSegments(_selectedPathIndex, _selection, pos - offset, out _prevTemporaryDrag, out _prevPasteTemporaryDrag, _loop);
+					SelectNearestSegments(_selectedPathIndex, _selection, pos - offset, out _leftIntersect, out _rightIntersect, _loop);
 					SetPoint(_selectedPathIndex, _selection, pos - offset);
 					drawingCut = true;
 				}
 
 				if (!drawingCut)
 				{
-					DrawCutLine(pos, _prevTemporaryDrag, _prevPasteTemporaryDrag, _loop);
+					DrawCutLine(pos, _leftIntersect, _rightIntersect, _loop);
 				}
 			}
 
@@ -261,8 +261,8 @@ namespace NostalgiaEditor
 			_pastePathIndex         = -1;
 			_pasteSelection         = -1;
 			_pasteEdge              = -1;
-			_prevTemporaryDrag      = false;
-			_prevPasteTemporaryDrag = false;
+			_leftIntersect          = false;
+			_rightIntersect         = false;
 		}
 
 		//////////////////////////////////////////////////////////////////////////
@@ -343,7 +343,7 @@ namespace NostalgiaEditor
 			return count;
 		}
 
-		private void SelectNearestSegments(int pathIndex, int index, Vector2 mousePos, out bool select1, out bool select2, bool loop)
+		private void SelectNearestSegments(int pathIndex, int index, Vector2 draggedPoint, out bool select1, out bool select2, bool loop)
 		{
 			Vector2[] points = null;
 			if (_edgeCollider)
@@ -386,16 +386,16 @@ namespace NostalgiaEditor
 				var line2 = (i + 1) % count;
 				if (s1 && !select1 && line1 != index && line2 != index) // no shared points
 				{
-					select1 = Intersect(mousePos, points[index1], points[line1], points[line2]);
+					select1 = Intersect(draggedPoint, points[index1], points[line1], points[line2]);
 				}
 				if (s2 && !select2 && line1 != index && line2 != index) // no shared points
 				{
-					select2 = Intersect(mousePos, points[index2], points[line1], points[line2]);
+					select2 = Intersect(draggedPoint, points[index2], points[line1], points[line2]);
 				}
 			}
 		}
 
-		private void DrawCutLine(Vector2 mousePos, bool line1select, bool line2select, bool loop)
+		private void DrawCutLine(Vector2 vertexPos, bool line1select, bool line2select, bool loop)
 		{
 			var line1BothSides  = true;
 			var line2BothSides  = true;
@@ -417,13 +417,13 @@ namespace NostalgiaEditor
 			var p2 = Vertex(_selectedPathIndex, index2) + offset;
 			if (line1BothSides)
 			{
-				Handles.color = line1select || _temporaryDrag ? Color.red : Color.green;
-				Handles.DrawAAPolyLine(4, mousePos, p0);
+				Handles.color = line1select || _deleteMode ? Color.red : Color.green;
+				Handles.DrawAAPolyLine(4, vertexPos, p0);
 			}
 			if (line2BothSides)
 			{
-				Handles.color = line2select || _temporaryDrag ? Color.red : Color.green;
-				Handles.DrawAAPolyLine(4, mousePos, p2);
+				Handles.color = line2select || _deleteMode ? Color.red : Color.green;
+				Handles.DrawAAPolyLine(4, vertexPos, p2);
 			}
 			Handles.color = Color.white;
 		}
@@ -525,7 +525,7 @@ namespace NostalgiaEditor
 			return index != -1;
 		}
 
-		private static float DistanceToLine(Vector2 v, Vector2 w, Vector2 p)
+		private static float SqrDistanceToSegment(Vector2 v, Vector2 w, Vector2 p)
 		{
 			var distSqrd = 0f;
 			Vector2 vw = w - v;
@@ -570,7 +570,7 @@ namespace NostalgiaEditor
 				var i1 = (i + 1) % count;
 				var v = poly[i0];
 				var w = poly[i1];
-				var d = DistanceToLine(v, w, pos);
+				var d = SqrDistanceToSegment(v, w, pos);
 				if (d <= smallestDistance)
 				{
 					index1 = i0;

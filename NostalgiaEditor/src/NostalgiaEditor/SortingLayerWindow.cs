@@ -19,19 +19,19 @@ namespace NostalgiaEditor
         [SerializeField]
         List<int> _ExpandsLayers = new List<int>();
 
-        Vector2 _Position = Vector2.zero;
+        Vector2 _ScrollPosition = Vector2.zero;
         List<ISortingEntry> _Targets = new List<ISortingEntry>();
 
         //色関連
-        private static readonly UnityEngine.Color[] _TextColors; //ダーク時でも見やすくするためにProライトとProダークで色を分ける
-        private static readonly UnityEngine.Color[] _TextColorsFocused; //ダーク時でも見やすくするためにProライトとProダークで色を分ける
-        private static readonly int _SceneDragID;
+        private static readonly UnityEngine.Color[] _TextColorsPersonalSkin; //ダーク時でも見やすくするためにProライトとProダークで色を分ける
+        private static readonly UnityEngine.Color[] _TextColorsProSkin; //ダーク時でも見やすくするためにProライトとProダークで色を分ける
+        private static readonly int _FoldoutControlHash;
 
         static SortingLayerWindow()
         {
-            _SceneDragID = StringResources.StringResource205().GetHashCode();
+            _FoldoutControlHash = StringResources.StringResource205().GetHashCode();
 
-            _TextColors = new UnityEngine.Color[]{Color.black,
+            _TextColorsPersonalSkin = new UnityEngine.Color[]{Color.black,
                                       new UnityEngine.Color(0f, 0.15f, 0.51f, 1f),
                                       new UnityEngine.Color(0.25f, 0.05f, 0.05f, 1f),
                                       Color.black,
@@ -40,7 +40,7 @@ namespace NostalgiaEditor
                                       new UnityEngine.Color(1f, 0.71f, 0.71f),
                                       Color.white};
 
-            _TextColorsFocused = new UnityEngine.Color[] {new UnityEngine.Color(0.705f, 0.705f, 0.705f, 1f),
+            _TextColorsProSkin = new UnityEngine.Color[] {new UnityEngine.Color(0.705f, 0.705f, 0.705f, 1f),
                                               new UnityEngine.Color(0.3f, 0.5f, 0.85f, 1f),
                                               new UnityEngine.Color(0.7f, 0.4f, 0.4f, 1f),
                                               new UnityEngine.Color(0.705f, 0.705f, 0.705f, 1f),
@@ -102,10 +102,10 @@ namespace NostalgiaEditor
 
 
 
-            var hit = new HierarchyProperty(HierarchyType.GameObjects);
-            while (hit.Next(null))
+            var hierarchy = new HierarchyProperty(HierarchyType.GameObjects);
+            while (hierarchy.Next(null))
             {
-                var go = hit.pptrValue as GameObject;
+                var go = hierarchy.pptrValue as GameObject;
                 if (go == null)
                 {
                     continue;
@@ -115,7 +115,7 @@ namespace NostalgiaEditor
                 var map = go.GetComponent<global::Nostalgia.Map>();
                 if (map != null)
                 {
-                    _Targets.Add(new MapEntry(map, hit.colorCode));
+                    _Targets.Add(new MapEntry(map, hierarchy.colorCode));
                     continue;
                 }
 
@@ -135,7 +135,7 @@ namespace NostalgiaEditor
                 }
                 if (renderer != null)
                 {
-                    _Targets.Add(new RendererEntry(renderer, hit.colorCode));
+                    _Targets.Add(new RendererEntry(renderer, hierarchy.colorCode));
                     continue;
                 }
             }
@@ -182,7 +182,7 @@ namespace NostalgiaEditor
             var content = new GUIContent(label);
             var rect = GUILayoutUtility.GetRect(content, labelstyle, options);
 
-            var controlID = GUIUtility.GetControlID(_SceneDragID, FocusType.Passive, rect);
+            var controlID = GUIUtility.GetControlID(_FoldoutControlHash, FocusType.Passive, rect);
             var hotspot = new Rect(rect.xMax - labelstyle.padding.right - 2 - 16, rect.y, 16, 16);
 
             switch (Event.current.type)
@@ -227,7 +227,7 @@ namespace NostalgiaEditor
         /// </summary>
         void DoTarget(ISortingEntry item)
         {
-            var isFocused = EditorWindow.focusedWindow == (EditorWindow)this;
+            var isFocused = EditorWindow.focusedWindow == this;
             var padding = new RectOffset(4, 4, 4, 4);
             var rect = GUILayoutUtility.GetRect(0, 0, GUILayout.ExpandWidth(true), GUILayout.Height(32 + padding.vertical));
             var controlID = GUIUtility.GetControlID(item.GetGameObject().GetInstanceID(), FocusType.Passive, rect);
@@ -255,7 +255,7 @@ namespace NostalgiaEditor
                 var isActive = EditorGUI.Toggle(origin, item.IsActive());
                 if (EditorGUI.EndChangeCheck())
                 {
-                    item.SetActive2(isActive);
+                    item.SetActive(isActive);
                 }
             }
 
@@ -290,7 +290,7 @@ namespace NostalgiaEditor
                 var order = new GUIContent(item.GetSortingOrder().ToString());
 
                 var nameLabelStyle = StyleCache.ValueLabelStyle;
-                var oderLabelStyle = StyleCache.RightValueStyle;
+                var orderLabelStyle = StyleCache.RightValueStyle;
 
                 //名前
                 origin = new Rect(rect);
@@ -305,28 +305,28 @@ namespace NostalgiaEditor
                 {
                     numRect.x = rect.xMax - 100;
                     numRect.width = 100;
-                    var numHeight = oderLabelStyle.CalcHeight(order, numRect.width);
-                    numRect.y += (numRect.height - numHeight) * 0.5f; ;
+                    var numHeight = orderLabelStyle.CalcHeight(order, numRect.width);
+                    numRect.y += (numRect.height - numHeight) * 0.5f;
                     numRect.height = numHeight;
                 }
 
-                var color = EditorGUIUtility.isProSkin ? _TextColorsFocused : _TextColors;
+                var textColors = EditorGUIUtility.isProSkin ? _TextColorsProSkin : _TextColorsPersonalSkin;
                 var colorCode = item.GetColorCode();
-                var orderColorPro = color[colorCode & 3];
-                var orderColorDark = color[(colorCode & 3) + 4];
+                var textColor = textColors[colorCode & 3];
+                var selectedTextColor = textColors[(colorCode & 3) + 4];
                 var alpha = colorCode >= 4 ? 0.6f : 1f;
-                orderColorDark.a = alpha;
-                orderColorPro.a = alpha;
-                nameLabelStyle.normal.textColor = orderColorPro;
-                nameLabelStyle.focused.textColor = orderColorPro;
-                nameLabelStyle.hover.textColor = orderColorPro;
-                nameLabelStyle.active.textColor = orderColorPro;
-                nameLabelStyle.onNormal.textColor = orderColorDark;
-                nameLabelStyle.onHover.textColor = orderColorDark;
-                nameLabelStyle.onActive.textColor = orderColorDark;
-                nameLabelStyle.onFocused.textColor = orderColorDark;
+                selectedTextColor.a = alpha;
+                textColor.a = alpha;
+                nameLabelStyle.normal.textColor = textColor;
+                nameLabelStyle.focused.textColor = textColor;
+                nameLabelStyle.hover.textColor = textColor;
+                nameLabelStyle.active.textColor = textColor;
+                nameLabelStyle.onNormal.textColor = selectedTextColor;
+                nameLabelStyle.onHover.textColor = selectedTextColor;
+                nameLabelStyle.onActive.textColor = selectedTextColor;
+                nameLabelStyle.onFocused.textColor = selectedTextColor;
                 nameLabelStyle.Draw(origin, name, false, false, isSelected, isFocused);
-                oderLabelStyle.Draw(numRect, order, false, false, isSelected, isFocused);
+                orderLabelStyle.Draw(numRect, order, false, false, isSelected, isFocused);
             }
 
             //クリック
@@ -418,7 +418,7 @@ namespace NostalgiaEditor
             //ソートした情報に基づいて描画していく
             _Targets.Sort(CompareLayer);
 
-            _Position = EditorGUILayout.BeginScrollView(_Position);
+            _ScrollPosition = EditorGUILayout.BeginScrollView(_ScrollPosition);
             var index = 0;
             for (int i = SortingLayerUtility.GetSortingLayerCount() - 1; i >= 0; i--)
             {
@@ -439,7 +439,7 @@ namespace NostalgiaEditor
                 }
                 if (isExpand)
                 {
-                    GUILayout.Label(GUIContent.none, StyleCache.LabelStyle);
+                    GUILayout.Label(GUIContent.none, StyleCache.SplitLineStyle);
                 }
 
                 //ソート順に対して同じものを列挙する
@@ -459,7 +459,7 @@ namespace NostalgiaEditor
                     if (isExpand)
                     {
                         DoTarget(item);
-                        GUILayout.Label(GUIContent.none, StyleCache.LabelStyle);
+                        GUILayout.Label(GUIContent.none, StyleCache.SplitLineStyle);
                     }
                     index++;
                 }
@@ -470,10 +470,10 @@ namespace NostalgiaEditor
                 var layerID = _Targets[index].GetSortingLayerID();
                 var isExpand = _ExpandsLayers.Contains(layerID);
                 EditorGUI.BeginChangeCheck();
-                var origin = GUI.color;
+                var oldColor = GUI.color;
                 GUI.color = Color.red;
                 var newExpand = DoCollabsible(isExpand, StringResources.StringResource206(), GUILayout.ExpandWidth(true));
-                GUI.color = origin;
+                GUI.color = oldColor;
                 if (EditorGUI.EndChangeCheck())
                 {
                     if (newExpand)
@@ -487,7 +487,7 @@ namespace NostalgiaEditor
                 }
                 if (isExpand)
                 {
-                    GUILayout.Label(GUIContent.none, StyleCache.LabelStyle);
+                    GUILayout.Label(GUIContent.none, StyleCache.SplitLineStyle);
                 }
                 while (index < _Targets.Count)
                 {
@@ -502,7 +502,7 @@ namespace NostalgiaEditor
                     if (isExpand)
                     {
                         DoTarget(item);
-                        GUILayout.Label(GUIContent.none, StyleCache.LabelStyle);
+                        GUILayout.Label(GUIContent.none, StyleCache.SplitLineStyle);
                     }
                     index++;
                 }
@@ -542,7 +542,7 @@ namespace NostalgiaEditor
             string GetName();
             GameObject GetGameObject();
             bool IsActive();
-            void SetActive2(bool value);
+            void SetActive(bool value);
             bool IsEnabled();
             void SetEnabled(bool value);
             int GetColorCode();
@@ -558,20 +558,20 @@ namespace NostalgiaEditor
         /// </summary>
         private class MapEntry : ISortingEntry
         {
-            global::Nostalgia.Map renderer;
-            int sortingOrderIndex_;
+            global::Nostalgia.Map map;
+            int colorCode_;
             UnityEditor.Editor editor;
-            public MapEntry(global::Nostalgia.Map renderer, int order)
+            public MapEntry(global::Nostalgia.Map map, int colorCode)
             {
-                this.renderer = renderer;
-                sortingOrderIndex_ = order;
+                this.map = map;
+                colorCode_ = colorCode;
             }
 
-            public string GetName() => renderer.name;
-            public GameObject GetGameObject() => renderer.gameObject;
+            public string GetName() => map.name;
+            public GameObject GetGameObject() => map.gameObject;
 
             public bool IsActive() => GetGameObject().activeSelf;
-            public void SetActive2(bool value)
+            public void SetActive(bool value)
             {
                 if (GetGameObject().activeSelf != value)
                 {
@@ -580,52 +580,52 @@ namespace NostalgiaEditor
                     EditorUtility.SetDirty(GetGameObject());
                 }
             }
-            public bool IsEnabled() => renderer.enabled;
+            public bool IsEnabled() => map.enabled;
             public void SetEnabled(bool value)
             {
-                if (renderer.enabled != value)
+                if (map.enabled != value)
                 {
-                    UnityEditor.Undo.RecordObject(renderer, value ? StringResources.StringResource464() : StringResources.StringResource468());
-                    renderer.enabled = value;
-                    EditorUtility.SetDirty(renderer);
+                    UnityEditor.Undo.RecordObject(map, value ? StringResources.StringResource464() : StringResources.StringResource468());
+                    map.enabled = value;
+                    EditorUtility.SetDirty(map);
                 }
             }
-            public int GetColorCode() => sortingOrderIndex_;
-            public int GetSortingLayerID() => renderer.sortingLayerID;
+            public int GetColorCode() => colorCode_;
+            public int GetSortingLayerID() => map.sortingLayerID;
             public void SetSortingLayerID(int value)
             {
-                if (renderer.sortingLayerID != value)
+                if (map.sortingLayerID != value)
                 {
-                    UnityEditor.Undo.RecordObject(renderer, StringResources.StringResource465());
-                    renderer.sortingLayerID = value;
-                    EditorUtility.SetDirty(renderer);
+                    UnityEditor.Undo.RecordObject(map, StringResources.StringResource465());
+                    map.sortingLayerID = value;
+                    EditorUtility.SetDirty(map);
                 }
             }
-            public int GetSortingOrder() => renderer.sortingOrder;
+            public int GetSortingOrder() => map.sortingOrder;
             public void SetSortingOrder(int value)
             {
-                if (renderer.sortingOrder != value)
+                if (map.sortingOrder != value)
                 {
-                    UnityEditor.Undo.RecordObject(renderer, StringResources.StringResource466());
-                    renderer.sortingOrder = value;
-                    EditorUtility.SetDirty(renderer);
+                    UnityEditor.Undo.RecordObject(map, StringResources.StringResource466());
+                    map.sortingOrder = value;
+                    EditorUtility.SetDirty(map);
                 }
             }
-            public bool IsDestroyed() => renderer == null;
+            public bool IsDestroyed() => map == null;
 
             public void SetSorting(int layerID, int order)
             {
-                UnityEditor.Undo.RecordObject(renderer, StringResources.StringResource467());
-                renderer.sortingLayerID = layerID;
-                renderer.sortingOrder = order;
-                EditorUtility.SetDirty(renderer);
+                UnityEditor.Undo.RecordObject(map, StringResources.StringResource467());
+                map.sortingLayerID = layerID;
+                map.sortingOrder = order;
+                EditorUtility.SetDirty(map);
             }
 
             public void DrawPreview(Rect rect, GUIStyle background)
             {
                 if (editor == null)
                 {
-                    editor = UnityEditor.Editor.CreateEditor(renderer);
+                    editor = UnityEditor.Editor.CreateEditor(map);
                 }
 
                 if (editor != null && editor.HasPreviewGUI())
@@ -636,7 +636,7 @@ namespace NostalgiaEditor
 
                 if (Event.current.type == EventType.Repaint)
                 {
-                    EditorGUI.DrawTextureTransparent(rect, AssetPreview.GetMiniTypeThumbnail(renderer.GetType()));
+                    EditorGUI.DrawTextureTransparent(rect, AssetPreview.GetMiniTypeThumbnail(map.GetType()));
                 }
             }
 
@@ -654,19 +654,19 @@ namespace NostalgiaEditor
         private class RendererEntry : ISortingEntry
         {
             Renderer renderer;
-            int sortingOrderIndex_;
+            int colorCode_;
             UnityEditor.Editor editor;
-            public RendererEntry(Renderer renderer, int order)
+            public RendererEntry(Renderer renderer, int colorCode)
             {
                 this.renderer = renderer;
-                sortingOrderIndex_ = order;
+                colorCode_ = colorCode;
             }
 
             public string GetName() => renderer.name;
             public GameObject GetGameObject() => renderer.gameObject;
 
             public bool IsActive() => GetGameObject().activeSelf;
-            public void SetActive2(bool value)
+            public void SetActive(bool value)
             {
                 if (GetGameObject().activeSelf != value)
                 {
@@ -685,7 +685,7 @@ namespace NostalgiaEditor
                     EditorUtility.SetDirty(renderer);
                 }
             }
-            public int GetColorCode() => sortingOrderIndex_;
+            public int GetColorCode() => colorCode_;
             public int GetSortingLayerID() => renderer.sortingLayerID;
             public void SetSortingLayerID(int value)
             {
@@ -832,7 +832,7 @@ namespace NostalgiaEditor
                     return titleSettingsIcon_;
                 }
             }
-            public static GUIStyle LabelStyle
+            public static GUIStyle SplitLineStyle
             {
                 get
                 {

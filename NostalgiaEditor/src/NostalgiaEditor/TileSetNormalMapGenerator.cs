@@ -21,7 +21,7 @@ namespace NostalgiaEditor
         [MenuItem("Window/Nostalgia/NormalMap Generator")]
         public static void Open()
         {
-            var window = GetWindow<TileSetNormalMapGenerator>();
+            GetWindow<TileSetNormalMapGenerator>();
         }
 
         private TileSet tileSet;
@@ -132,9 +132,9 @@ namespace NostalgiaEditor
 
             {
                 int tileCount = tileSet.tileCount;
-                for (int k = 0; k < tileCount; ++k)
+                for (int tileIndex = 0; tileIndex < tileCount; ++tileIndex)
                 {
-                    var tile = tileSet.GetTile(k);
+                    var tile = tileSet.GetTile(tileIndex);
                     Vector2Int tileSize = new Vector2Int(1, 1);
                     if (tile.type == Tile.Type.Plane)
                     {
@@ -147,18 +147,18 @@ namespace NostalgiaEditor
                     {
                         for (tilePos.y = 0; tilePos.y < tileSize.y; ++tilePos.y)
                         {
-                            int tileIndexLength = (tile.type == Tile.Type.Plane) ? 1 : 5;
-                            for (int tileIndex = 0; tileIndex < tileIndexLength; ++tileIndex)
+                            int partCount = (tile.type == Tile.Type.Plane) ? 1 : 5;
+                            for (int part = 0; part < partCount; ++part)
                             {
                                 for (int isRight = 0; isRight < 2; ++isRight)
                                 {
                                     for (int isDown = 0; isDown < 2; ++isDown)
                                     {
-                                        var tilePixelPos = tile.IndexToPos(tileIndex, isRight, isDown, tilePos);
+                                        var tilePixelPos = tile.IndexToPos(part, isRight, isDown, tilePos);
 
-                                        for (int num = 0; num < tile.animation; num++)
+                                        for (int frame = 0; frame < tile.animation; frame++)
                                         {
-                                            var drawPosition = tilePixelPos + new Vector2(tile.size * num, 0);
+                                            var drawPosition = tilePixelPos + new Vector2(tile.size * frame, 0);
                                             var drawSize = drawPosition + new Vector2(tile.size * 0.5f, tile.size * 0.5f) - drawPosition;
 
                                             for (int x = 0; x < drawSize.x; ++x)
@@ -176,10 +176,10 @@ namespace NostalgiaEditor
 
                                                     if (left)
                                                     {
-                                                        Tile tile2 = tile;
-                                                        int tileIndex2 = tileIndex;
+                                                        Tile sideTile = tile;
+                                                        int sidePart = part;
 
-                                                        switch (tileIndex)
+                                                        switch (part)
                                                         {
                                                             case 0:
                                                                 if (isRight == 0 && tile.type == Tile.Type.Plane && tilePos.x - 1 < 0)
@@ -190,17 +190,17 @@ namespace NostalgiaEditor
                                                                         var newTile = GetTileWithCombinationGroupName(tile.combinationGroupName);
                                                                         if (newTile != null)
                                                                         {
-                                                                            tile2 = newTile;
-                                                                            tileIndex2 = 0;
+                                                                            sideTile = newTile;
+                                                                            sidePart = 0;
                                                                         }
                                                                         else
                                                                         {
-                                                                            tileIndex2 = -1;
+                                                                            sidePart = -1;
                                                                         }
                                                                     }
                                                                     else
                                                                     {
-                                                                        tileIndex2 = -1;
+                                                                        sidePart = -1;
                                                                     }
                                                                 }
                                                                 break;
@@ -208,31 +208,31 @@ namespace NostalgiaEditor
                                                             case 4:
                                                                 if (isRight == 0)
                                                                 {
-                                                                    tileIndex2 = -1;
+                                                                    sidePart = -1;
                                                                 }
                                                                 break;
                                                             case 3:
                                                                 if (isRight == 0)
                                                                 {
-                                                                    tileIndex2 = 1;
+                                                                    sidePart = 1;
                                                                 }
                                                                 break;
                                                         }
 
-                                                        if (tileIndex2 != -1)
+                                                        if (sidePart != -1)
                                                         {
-                                                            var tilePos2 = tilePos;
-                                                            if (tile2.type == Tile.Type.Plane)
+                                                            var sideTilePos = tilePos;
+                                                            if (sideTile.type == Tile.Type.Plane)
                                                             {
                                                                 if (isRight == 0)
                                                                 {
                                                                     if (tilePos.x - 1 >= 0)
                                                                     {
-                                                                        tilePos2.x = tilePos.x - 1;
+                                                                        sideTilePos.x = tilePos.x - 1;
                                                                     }
                                                                 }
                                                             }
-                                                            var sidePixelPos = tile2.IndexToPos(tileIndex2, (isRight + 1) % 2, isDown, tilePos2) + new Vector2(tile.size * num, 0);
+                                                            var sidePixelPos = sideTile.IndexToPos(sidePart, (isRight + 1) % 2, isDown, sideTilePos) + new Vector2(tile.size * frame, 0);
                                                             heightL.x = (int)((sidePixelPos + new Vector2(tile.size * 0.5f, tile.size * 0.5f)).x - x - 1);
                                                             heightL.y = (int)(sidePixelPos.y + y);
                                                         }
@@ -248,10 +248,10 @@ namespace NostalgiaEditor
                                                     Vector2Int heightR = new Vector2Int((int)(drawPosition.x + x + 1), (int)(drawPosition.y + y));
                                                     if (right)
                                                     {
-                                                        Tile tile2 = tile;
-                                                        int tileIndex2 = tileIndex;
+                                                        Tile sideTile = tile;
+                                                        int sidePart = part;
 
-                                                        switch (tileIndex)
+                                                        switch (part)
                                                         {
                                                             case 0:
                                                                 if (isRight == 1 && tile.type == Tile.Type.Plane && tilePos.x + 1 >= tileSize.x)
@@ -262,17 +262,17 @@ namespace NostalgiaEditor
                                                                         var newTile = GetTileWithCombinationGroupName(tile.combinationGroupName);
                                                                         if (newTile != null)
                                                                         {
-                                                                            tile2 = newTile;
-                                                                            tileIndex2 = 0;
+                                                                            sideTile = newTile;
+                                                                            sidePart = 0;
                                                                         }
                                                                         else
                                                                         {
-                                                                            tileIndex2 = -1;
+                                                                            sidePart = -1;
                                                                         }
                                                                     }
                                                                     else
                                                                     {
-                                                                        tileIndex2 = -1;
+                                                                        sidePart = -1;
                                                                     }
                                                                 }
                                                                 break;
@@ -280,28 +280,28 @@ namespace NostalgiaEditor
                                                             case 4:
                                                                 if (isRight == 1)
                                                                 {
-                                                                    tileIndex2 = -1;
+                                                                    sidePart = -1;
                                                                 }
                                                                 break;
                                                             case 3:
                                                                 if (isRight == 1)
                                                                 {
-                                                                    tileIndex2 = 1;
+                                                                    sidePart = 1;
                                                                 }
                                                                 break;
                                                         }
 
-                                                        if (tileIndex2 != -1)
+                                                        if (sidePart != -1)
                                                         {
-                                                            var tilePos2 = tilePos;
-                                                            if (tile2.type == Tile.Type.Plane)
+                                                            var sideTilePos = tilePos;
+                                                            if (sideTile.type == Tile.Type.Plane)
                                                             {
                                                                 if (isRight == 1 && tilePos.x + 1 < tileSize.x)
                                                                 {
-                                                                    tilePos2.x = tilePos.x + 1;
+                                                                    sideTilePos.x = tilePos.x + 1;
                                                                 }
                                                             }
-                                                            var sidePixelPos = tile2.IndexToPos(tileIndex2, (isRight + 1) % 2, isDown, tilePos2) + new Vector2(tile.size * num, 0);
+                                                            var sidePixelPos = sideTile.IndexToPos(sidePart, (isRight + 1) % 2, isDown, sideTilePos) + new Vector2(tile.size * frame, 0);
                                                             heightR.x = (int)(sidePixelPos.x + (x + 1) % drawSize.x);
                                                             heightR.y = (int)(sidePixelPos.y + y);
                                                         }
@@ -318,10 +318,10 @@ namespace NostalgiaEditor
 
                                                     if (up)
                                                     {
-                                                        Tile tile2 = tile;
-                                                        int tileIndex2 = tileIndex;
+                                                        Tile sideTile = tile;
+                                                        int sidePart = part;
 
-                                                        switch (tileIndex)
+                                                        switch (part)
                                                         {
                                                             case 0:
                                                                 if (isDown == 0 && tile.type == Tile.Type.Plane && tilePos.y - 1 < 0)
@@ -332,17 +332,17 @@ namespace NostalgiaEditor
                                                                         var newTile = GetTileWithCombinationGroupName(tile.combinationGroupName);
                                                                         if (newTile != null)
                                                                         {
-                                                                            tile2 = newTile;
-                                                                            tileIndex2 = 0;
+                                                                            sideTile = newTile;
+                                                                            sidePart = 0;
                                                                         }
                                                                         else
                                                                         {
-                                                                            tileIndex2 = -1;
+                                                                            sidePart = -1;
                                                                         }
                                                                     }
                                                                     else
                                                                     {
-                                                                        tileIndex2 = -1;
+                                                                        sidePart = -1;
                                                                     }
                                                                 }
                                                                 break;
@@ -350,31 +350,31 @@ namespace NostalgiaEditor
                                                             case 4:
                                                                 if (isDown == 0)
                                                                 {
-                                                                    tileIndex2 = -1;
+                                                                    sidePart = -1;
                                                                 }
                                                                 break;
                                                             case 3:
                                                                 if (isDown == 0)
                                                                 {
-                                                                    tileIndex2 = 2;
+                                                                    sidePart = 2;
                                                                 }
                                                                 break;
                                                         }
 
-                                                        if (tileIndex2 != -1)
+                                                        if (sidePart != -1)
                                                         {
-                                                            var tilePos2 = tilePos;
-                                                            if (tile2.type == Tile.Type.Plane)
+                                                            var sideTilePos = tilePos;
+                                                            if (sideTile.type == Tile.Type.Plane)
                                                             {
                                                                 if (isDown == 0)
                                                                 {
                                                                     if (tilePos.y - 1 >= 0)
                                                                     {
-                                                                        tilePos2.y = tilePos.y - 1;
+                                                                        sideTilePos.y = tilePos.y - 1;
                                                                     }
                                                                 }
                                                             }
-                                                            var sidePixelPos = tile2.IndexToPos(tileIndex2, isRight, (isDown + 1) % 2, tilePos2) + new Vector2(tile.size * num, 0);
+                                                            var sidePixelPos = sideTile.IndexToPos(sidePart, isRight, (isDown + 1) % 2, sideTilePos) + new Vector2(tile.size * frame, 0);
                                                             var heightCenter = sidePixelPos + new Vector2(tile.size * 0.5f, tile.size * 0.5f);
                                                             heightD.x = (int)(sidePixelPos.x + x);
                                                             heightD.y = (int)(heightCenter.y - y - 1);
@@ -392,10 +392,10 @@ namespace NostalgiaEditor
 
                                                     if (down)
                                                     {
-                                                        Tile tile2 = tile;
-                                                        int tileIndex2 = tileIndex;
+                                                        Tile sideTile = tile;
+                                                        int sidePart = part;
 
-                                                        switch (tileIndex)
+                                                        switch (part)
                                                         {
                                                             case 0:
 
@@ -407,17 +407,17 @@ namespace NostalgiaEditor
                                                                         var newTile = GetTileWithCombinationGroupName(tile.combinationGroupName);
                                                                         if (newTile != null)
                                                                         {
-                                                                            tile2 = newTile;
-                                                                            tileIndex2 = 0;
+                                                                            sideTile = newTile;
+                                                                            sidePart = 0;
                                                                         }
                                                                         else
                                                                         {
-                                                                            tileIndex2 = -1;
+                                                                            sidePart = -1;
                                                                         }
                                                                     }
                                                                     else
                                                                     {
-                                                                        tileIndex2 = -1;
+                                                                        sidePart = -1;
                                                                     }
                                                                 }
                                                                 break;
@@ -425,28 +425,28 @@ namespace NostalgiaEditor
                                                             case 4:
                                                                 if (isDown == 1)
                                                                 {
-                                                                    tileIndex2 = -1;
+                                                                    sidePart = -1;
                                                                 }
                                                                 break;
                                                             case 3:
                                                                 if (isDown == 1)
                                                                 {
-                                                                    tileIndex2 = 2;
+                                                                    sidePart = 2;
                                                                 }
                                                                 break;
                                                         }
 
-                                                        if (tileIndex2 != -1)
+                                                        if (sidePart != -1)
                                                         {
-                                                            var tilePos2 = tilePos;
-                                                            if (tile2.type == Tile.Type.Plane)
+                                                            var sideTilePos = tilePos;
+                                                            if (sideTile.type == Tile.Type.Plane)
                                                             {
                                                                 if (isDown == 1 && tilePos.y + 1 < tileSize.y)
                                                                 {
-                                                                    tilePos2.y = tilePos.y + 1;
+                                                                    sideTilePos.y = tilePos.y + 1;
                                                                 }
                                                             }
-                                                            var sidePixelPos = tile2.IndexToPos(tileIndex2, isRight, (isDown + 1) % 2, tilePos2) + new Vector2(tile.size * num, 0);
+                                                            var sidePixelPos = sideTile.IndexToPos(sidePart, isRight, (isDown + 1) % 2, sideTilePos) + new Vector2(tile.size * frame, 0);
                                                             heightT.x = (int)(sidePixelPos.x + x);
                                                             heightT.y = (int)(sidePixelPos.y + (y + 1) % drawSize.y);
                                                         }
@@ -485,7 +485,7 @@ namespace NostalgiaEditor
             public static GUIStyle PreviewStyle = StringResources.StringResource444();
         }
 
-        private void DrawSetting(Rect rect)
+        private void DrawPreview(Rect rect)
         {
             EditorTools.DrawPreviewTexture(rect, normalMap, PreviewStyles.PreviewStyle);
         }
@@ -572,7 +572,7 @@ namespace NostalgiaEditor
             EditorGUILayout.HelpBox(Localization.GetWord(Words.htNotImplemented), MessageType.Error);
 
             Rect rect = GUILayoutUtility.GetRect(0, 0, GUILayout.ExpandWidth(true), GUILayout.ExpandHeight(true));
-            DrawSetting(rect);
+            DrawPreview(rect);
         }
     }
 }

@@ -126,7 +126,7 @@ namespace Nostalgia.Tests.Editor
                 Click(window, EditorContents.release.text);
                 GUIHost.FindControl("Nostalgia 2.2.0 has been released. You are using 2.1.0.");
                 NostalgiaSettings.language = SystemLanguage.Japanese;
-                Assert.Equal("Nostalgia 2.2.0: 新しいツール。", state.GetDataList().Release.Message.GetText());
+                Assert.Equal("Nostalgia 2.2.0: 新しいツール。", state.GetUpdateInfo().Release.Message.GetText());
                 window.Close();
                 tool.Close();
             }
