@@ -48,14 +48,14 @@ namespace Nostalgia
 			{
 				if (loop && points.Length > 2)
 				{
-					var pointCount1 = points.Length;
-					var pointCount2 = pointCount1 + 1;
+					var pointCount = points.Length;
+					var newPointCount = pointCount + 1;
 
-					var newPoints = new Vector2[pointCount2];
+					var newPoints = new Vector2[newPointCount];
 
-					for (int i = 0 ; i < pointCount2 ; i++)
+					for (int i = 0 ; i < newPointCount ; i++)
 					{
-						var index = i % pointCount1;
+						var index = i % pointCount;
 						newPoints[i] = points[index];
 					}
 
